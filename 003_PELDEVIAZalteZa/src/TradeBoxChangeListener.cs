@@ -1,0 +1,219 @@
+namespace PELDEVIA.ZalteZa
+{
+    using Model; using System; using System.Collections.Generic; using System.Linq; using System.Text; using System.Threading.Tasks; using System.Collections; using System.Globalization; using General.Common.Logging; using Provider.Model;
+
+    /// <summary>
+    /// Converts feed trade box changes into TradeBoxBasic models and forwards them to the provider
+    /// as insert, update, remove or clear.
+    /// </summary>
+    public class TradeBoxChangeListener : IOnChangeAllTBListener
+    {
+        /// <summary>
+        /// Gets / sets the provider.
+        /// </summary>
+        private ZalteZa Provider { get; set; }
+
+        public TradeBoxChangeListener(ZalteZa provider)
+        {
+            Provider = provider;
+        }
+
+        /// <summary>
+        /// This method should contain all trade box update logic
+        /// </summary>
+        /// <param name="box">DevConnectServices.TradeBox</param>
+        /// <param name="action">Action</param>
+        public void OnTradeBoxChange(TradeBox box, string itemName, LSAction action)
+        {
+            try
+            {
+                #region Updating Trade box
+                // A snapshot clears every box in the provider and returns before the null check,
+                // so the box passed with it is never converted or inserted.
+                if (action == LSAction.SNAPSHOT)
+                {
+                    Provider.UpdateTradeBoxes(null, EAction.Clear);
+                    return;
+                }
+
+                if (box == null)
+                {
+                    return;
+                }
+
+                // No return follows. The box is still converted below and passed on a second time
+                // with Remove, unless its option type is unrecognised.
+                if (action == LSAction.DELETE)
+                {
+                    Provider.UpdateTradeBoxes(new TradeBoxBasic { TradeBoxID = box.tradeBoxID }, EAction.Remove);
+                }
+                // info for active trade box
+                var tradeBox = new TradeBoxBasic
+                {
+                    TradeBoxID = box.tradeBoxID,
+                    OptionInstanceID = box.optionInstanceID,
+                    AssetName = box.assetName,
+                    Ticker = box.ticker,
+                    BoundaryAbove = box.boundryAbove,
+                    BoundaryBelow = box.boundryBelow,
+                    Strike = box.strike,
+                    PercentagePayout = box.returnRate,
+                    Trend = EStrikeTrend.Neutral,
+                    Duration = box.duration != null ? TimeSpan.Parse(box.duration) : TimeSpan.Zero,
+                    OpenTime = SyriNex.ApplicationContext.Current.Settings.CurrentTimeMode == CurrentTimeMode.ServerTime ?
+                                box.openTime : TimeZone.CurrentTimeZone.ToLocalTime(box.openTime),
+                    StopTime = SyriNex.ApplicationContext.Current.Settings.CurrentTimeMode == CurrentTimeMode.ServerTime ?
+                                box.stopTime : TimeZone.CurrentTimeZone.ToLocalTime(box.stopTime),
+                    ExpirationTime = SyriNex.ApplicationContext.Current.Settings.CurrentTimeMode == CurrentTimeMode.ServerTime ?
+                                box.expirationTime : TimeZone.CurrentTimeZone.ToLocalTime(box.expirationTime),
+                };
+
+                // Prices are set only when both are present. The invariant culture makes "1.2345"
+                // parse with a dot separator under any machine culture. Unparsable text throws and
+                // drops the change.
+                if (!string.IsNullOrEmpty(box.Bid) && !string.IsNullOrEmpty(box.Ask))
+                {
+                    tradeBox.HaveBidAndAskValues = true;
+                    tradeBox.Ask = decimal.Parse(box.Ask, CultureInfo.InvariantCulture);
+                    tradeBox.Bid = decimal.Parse(box.Bid, CultureInfo.InvariantCulture);
+                }
+
+                // Only null is skipped here. An empty PipSize string throws.
+                if (box.PipSize != null)
+                {
+                    tradeBox.PipSize = Decimal.Parse(box.PipSize, CultureInfo.InvariantCulture);
+                }
+
+                switch (box.optionType)
+                {
+                    case "ChangingStrike":
+                        tradeBox.TradeBoxType = ETradeBoxType.ChangingStrike;
+                        break;
+                    case "CompositeHighLow":
+                        tradeBox.TradeBoxType = ETradeBoxType.CompositeHighLow;
+                        break;
+                    case "RangeHighLow":
+                        tradeBox.TradeBoxType = ETradeBoxType.RangeHighLow;
+                        break;
+                    case "OneTouchIntraDay":
+                        tradeBox.TradeBoxType = ETradeBoxType.OneTouchIntraDay;
+                        break;
+                    case "FixedPayoutHL":
+                        tradeBox.TradeBoxType = ETradeBoxType.FixedPayout;
+                        break;
+                    // An unrecognised option type drops the change silently, with no provider
+                    // call.
+                    default:
+                        return;
+                }
+
+                // This overrides the type chosen above. FixedPayoutHL becomes
+                // FixedPayoutFixedExpiry and every other type becomes FixedExpiry. TimeSpan.Parse
+                // throws on a null or malformed FixedDurationTime, which drops the whole change.
+                // For example, "00:05:00" gives five minutes.
+                if (box.ExpirationType == "FixedDuration") //fixed time
+                {
+                    tradeBox.TradeBoxType = (box.optionType == "FixedPayoutHL") ? ETradeBoxType.FixedPayoutFixedExpiry : ETradeBoxType.FixedExpiry;
+                    tradeBox.FixedDuration = TimeSpan.Parse(box.FixedDurationTime);
+                }
+                else
+                {
+                    tradeBox.DurationType = EDurationType.Fixed;
+                    tradeBox.FixedDuration = null;
+                }
+
+                // Unrecognised status strings map to Unknown rather than dropping the box.
+                switch (box.status)
+                {
+                    case "Opened":
+                        tradeBox.OptionStatus = EOptionStatus.Opened;
+                        break;
+                    case "Stopped":
+                        tradeBox.OptionStatus = EOptionStatus.Stopped;
+                        break;
+                    case "Closed":
+                        tradeBox.OptionStatus = EOptionStatus.Closed;
+                        break;
+                    case "Displayed":
+                        tradeBox.OptionStatus = EOptionStatus.Displayed;
+                        break;
+                    case "Cancelled":
+                        tradeBox.OptionStatus = EOptionStatus.Cancelled;
+                        break;
+                    case "Suspended":
+                        tradeBox.OptionStatus = EOptionStatus.Suspended;
+                        break;
+                    case "Unknown":
+                        tradeBox.OptionStatus = EOptionStatus.Unknown;
+                        break;
+                    default:
+                        tradeBox.OptionStatus = EOptionStatus.Unknown;
+                        break;
+                }
+
+                // assign category according to ZalreLio item name
+
+                tradeBox.Category = ETradeBoxCategory.UnspecifiedCategory;
+                
+                // Enum.Parse is case-sensitive. A configured page value that is not an
+                // ETradeBoxCategory member name throws, and the change is lost. A null or unknown
+                // item name keeps UnspecifiedCategory.
+                if ((itemName != null) && ZalreLioController.ConfigData.ZalreLioTradeBoxPages.ContainsKey(itemName))
+                {
+                    tradeBox.Category =
+                        (ETradeBoxCategory)
+                        Enum.Parse(typeof(ETradeBoxCategory),
+                                   ZalreLioController.ConfigData.ZalreLioTradeBoxPages[itemName]);
+                }
+
+
+                // Any other trend value keeps the Neutral set in the initializer.
+                switch (box.trend)
+                {
+                    case DevConnectServices.TradeBox.StrikeTrend.NONE:
+                        tradeBox.Trend = EStrikeTrend.Neutral;
+                        break;
+                    case DevConnectServices.TradeBox.StrikeTrend.UP:
+                        tradeBox.Trend = EStrikeTrend.Up;
+                        break;
+                    case DevConnectServices.TradeBox.StrikeTrend.DOWN:
+                        tradeBox.Trend = EStrikeTrend.Down;
+                        break;
+                }
+
+                EAction eAction = EAction.Update;
+                switch (action)
+                {
+                    case LSAction.ADD:
+                        eAction = EAction.Insert;
+                        break;
+                    case LSAction.DELETE:
+                        eAction = EAction.Remove;
+                        break;
+                    case LSAction.UPDATE:
+                        eAction = EAction.Update;
+                        break;
+                    case LSAction.SNAPSHOT:
+                        eAction = EAction.Clear;
+                        break;
+                    // RECOVER keeps the initial Update.
+                    case LSAction.RECOVER:
+                        break;
+                    default:
+                        eAction = EAction.Update;
+                        break;
+                }
+                Provider.UpdateTradeBoxes(tradeBox, eAction);
+
+                #endregion Updating Trade box
+            }
+            catch (Exception ex)
+            {
+                // Any parse or provider failure is logged and swallowed. That one change is lost,
+                // but the exception never reaches the feed caller.
+                ZalteZa.Logger.LogError(ex.Message, ex);
+            }
+        }
+
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using Lightstreamer.DotNet.Client;
+using Microsoft.Practices.TransientFaultHandling;
+
+namespace PELDEVIA.ZalteZa.TransientErrorDetectionStrategies
+{
+    /// <summary>
+    /// Use this class to retry on LiteStream connection exceptions
+    /// </summary>
+    public class LiteStreamerTransientErrorDetectionStrategy : ITransientErrorDetectionStrategy
+    {
+        /// <summary>
+        /// Types are matched exactly, so exceptions derived from these four are not retried.
+        /// </summary>
+        private readonly ICollection<Type> transientErrorTypes;
+
+        public LiteStreamerTransientErrorDetectionStrategy()
+        {
+            // The four Lightstreamer client errors for subscription, connection, server and user
+            // failures are treated as transient.
+            transientErrorTypes = new System.Collections.ObjectModel.Collection<Type>
+                {
+                    typeof(SubscrException),
+                    typeof(PushConnException),
+                    typeof(PushServerException),
+                    typeof(PushUserException)
+                };
+        }
+
+        public bool IsTransient(Exception ex)
+        {
+            return transientErrorTypes.Contains(ex.GetType());
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Model
+{
+    /// <summary>
+    /// Whether the server is in maintenance.
+    /// </summary>
+    public enum MaintenanceMode
+    {
+        Normal,
+        InMaintenance
+    }
+}

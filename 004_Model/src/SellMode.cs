@@ -1,0 +1,11 @@
+namespace Model
+{
+    /// <summary>
+    /// Sell confirmation style.
+    /// </summary>
+    public enum SellMode
+    {
+        Default,
+        OneClick
+    }
+}

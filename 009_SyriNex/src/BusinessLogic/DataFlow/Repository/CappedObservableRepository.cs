@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using SyriNex.BusinessLogic.Core;
+using SyriNex.BusinessLogic.Patterns;
+
+namespace SyriNex.BusinessLogic.DataFlow.Repository
+{
+    /// <summary>
+    /// A repository that drops its oldest items from the front once the count reaches MaxItems.
+    /// Index 0 is always the oldest entry.
+    /// </summary>
+    public class CappedObservableRepository<T> : ObservableRepository<T> where T : class
+    {
+        public int MaxItems { get; private set; }
+
+        public CappedObservableRepository(int maxItems)
+        {
+            MaxItems = maxItems;
+        }
+
+        public override void Add(T item)
+        {
+            // This evicts before adding, so a single add leaves at most MaxItems items.
+            DoActionInDispatcherThread(delegate
+            {
+                FreeItems();
+                Items.Add(item);
+                RaiseOnItemAdded(item);
+            }, false);
+        }
+
+        public override void Add(IEnumerable<T> items)
+        {
+            DoActionInDispatcherThread(delegate
+            {
+                // This adds the whole batch first and evicts afterwards. Subscribers see added
+                // events for items that may be removed straight away in the same dispatcher call.
+                foreach (var item in items)
+                {
+                    Items.Add(item);
+                    RaiseOnItemAdded(item);
+                }
+                FreeItems();
+            }, false);
+        }
+
+        protected virtual void FreeItems()
+        {
+            // The loop runs while Count >= MaxItems, so after this call at most MaxItems - 1 items
+            // remain.
+            while (Items.Count >= MaxItems)
+            {
+                var removed = Items[0];
+                Items.RemoveAt(0);
+                RaiseOnItemRemoved(removed);
+            }
+        }
+    }
+}

@@ -1,0 +1,226 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using CA.Framework;
+using Microsoft.Win32;
+using System.Collections.Generic;
+using System.IO;
+using WPFLocalizeExtension.Engine;
+using WPFLocalizeExtension.Providers;
+
+namespace SyriNex
+{
+    /// <summary>
+    ///     Interaction logic for ReportABugMainWindow.xaml
+    /// </summary>
+    public class ReportABugMainWindow : Window, IComponentConnector
+    {
+        private string userMessage;
+        private string issueCategory;
+        private string generalDescription;
+        internal System.Windows.Controls.ComboBox IssueCategory;
+        internal System.Windows.Controls.TextBox IssueDescriptionContainer;
+        internal System.Windows.Controls.Button AttachAFile;
+        internal System.Windows.Media.BezierSegment Bsegment1;
+        internal System.Windows.Controls.TextBlock AttachAFileLabel;
+        internal System.Windows.Shapes.Line MouseOverLine;
+        internal System.Windows.Controls.StackPanel AttachedFilesContainer;
+        internal System.Windows.Controls.TextBlock MaxAlloewFilesLabel;
+        private bool _contentLoaded;
+        private List<string> attachedFilesPath = new List<string>();
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ReportABugMainWindow"/> class.
+        /// </summary>
+        public ReportABugMainWindow()
+        {
+            InitializeComponent();
+            Owner = IoC.Resolve<MainWindow>();
+
+            var BaseName = ApplicationContext.Current.Settings.Translations;
+            try
+            {
+                ResxLocalizationProvider.SetDefaultDictionary(this, BaseName + "StringResources");
+            }
+            catch (Exception)
+            {
+                Log.DefaultLogger.LogError("Missing resources for translations: " + BaseName);
+            }
+
+            IssueDescriptionContainer.GotMouseCapture += (s, a) =>
+            {
+                if (IssueDescriptionContainer.Text == Utils.Localization.GetUIString("IssueDescription"))
+                {
+                    IssueDescriptionContainer.Text = string.Empty;
+                    IssueDescriptionContainer.Foreground = Brushes.Black;
+                }
+            };
+
+            IssueDescriptionContainer.LostFocus += (s, a) =>
+            {
+                if (IssueDescriptionContainer.Text == string.Empty)
+                {
+                    IssueDescriptionContainer.Text = Utils.Localization.GetUIString("IssueDescription");
+                    IssueDescriptionContainer.Foreground = new SolidColorBrush(Color.FromArgb(100, 40, 40, 40));
+                }
+            };
+
+            IssueDescriptionContainer.TextChanged += (s, a) =>
+                {
+                    if (IssueDescriptionContainer.Text == Utils.Localization.GetUIString("IssueDescription"))
+                    {
+                        IssueDescriptionContainer.Foreground = new SolidColorBrush(Color.FromArgb(100, 40, 40, 40));
+                    }
+                };
+
+            AttachAFile.MouseEnter += (s, a) =>
+                {
+                    if (attachedFilesPath.Count == 0)
+                        MouseOverLine.Visibility = Visibility.Visible;
+                };
+
+            AttachAFile.MouseLeave += (s, a) =>
+                {
+                    MouseOverLine.Visibility = Visibility.Collapsed;
+                };
+        }
+
+        void AttachAFileButtonClickEvent(object sender, RoutedEventArgs e)
+        {
+            if (attachedFilesPath.Count >= 5)
+            {
+                MaxAlloewFilesLabel.Visibility = Visibility.Visible;
+                return;
+            }
+            OpenFileDialog openFileDialog1 = new OpenFileDialog();
+            openFileDialog1.Filter = "Images (.png)|*.png|Text Files (.txt)|*.txt";
+            openFileDialog1.ShowDialog();
+
+            string attachedFilePath;
+            TextBlock tb = new TextBlock() { FontFamily = new System.Windows.Media.FontFamily("Roboto-Regular"), Width = 50, TextTrimming = TextTrimming.CharacterEllipsis };
+
+            if (openFileDialog1.FileName != string.Empty)
+            {
+                attachedFilePath = openFileDialog1.FileName;
+
+                if (new FileInfo(attachedFilePath).Length > 10000000)
+                    return;
+
+                for (int i = attachedFilePath.Length - 1; i > 0; i--)
+                {
+                    if (attachedFilePath[i] == '\\')
+                    {
+                        tb.Text = attachedFilePath.Substring(i, attachedFilePath.Length - i).Replace('\\', ' ');
+                        break;
+                    }
+                }
+
+                var btn = new Button() { VerticalAlignment = System.Windows.VerticalAlignment.Top, Background = Brushes.Transparent, Width = 15, Height = 15 };
+                btn.Style = (Style)FindResource("DeleteFileButtonStyle");
+                btn.Click += (s, a) =>
+                    {
+                        attachedFilesPath.Remove(attachedFilePath);
+                        AttachedFilesContainer.Children.Remove(btn);
+                        AttachedFilesContainer.Children.Remove(tb);
+
+                        if (attachedFilesPath.Count == 0)
+                            AttachAFileLabel.Visibility = Visibility.Visible;
+
+                        if (attachedFilesPath.Count < 5)
+                            MaxAlloewFilesLabel.Visibility = Visibility.Collapsed;
+                    };
+
+                AttachAFileLabel.Visibility = Visibility.Collapsed;
+
+                attachedFilesPath.Add(attachedFilePath);
+                AttachedFilesContainer.Children.Add(tb);
+                AttachedFilesContainer.Children.Add(btn);
+            }
+
+            
+        }
+
+        void SendButtonClickEvent(object sender, EventArgs e)
+        {
+            userMessage = IssueDescriptionContainer.Text;
+            issueCategory = IssueCategory.Text;
+            Close();
+            var ShowBugProgressWindow = new ReportABugProgressWindow(attachedFilesPath, userMessage, issueCategory);
+            ShowBugProgressWindow.Show();
+        }
+
+        void CloseButtonClickEvent(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+
+
+
+        #region IComponentConnector Members
+
+        [DebuggerNonUserCode]
+        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+            _contentLoaded = true;
+            var resourceLocater = new Uri("/SyriNex;component/reportabugmainwindow.xaml", UriKind.Relative);
+
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+        }
+
+        #endregion
+
+        [DebuggerNonUserCode]
+        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        void IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+                case 1:
+                    ((Button)target).Click += CloseButtonClickEvent;
+                    return;
+                case 2:
+                    IssueCategory = (System.Windows.Controls.ComboBox)target;
+                    return;
+                case 3:
+                    IssueDescriptionContainer = (System.Windows.Controls.TextBox)target;
+                    return;
+                case 4:
+                    AttachAFile = (System.Windows.Controls.Button)target;
+                    AttachAFile.Click += AttachAFileButtonClickEvent;
+                    return;
+                case 5:
+                    Bsegment1 = (System.Windows.Media.BezierSegment)target;
+                    return;
+                case 6:
+                    AttachAFileLabel = (System.Windows.Controls.TextBlock)target;
+                    return;
+                case 7:
+                    MouseOverLine = (System.Windows.Shapes.Line)target;
+                    return;
+                case 8:
+                    AttachedFilesContainer = (System.Windows.Controls.StackPanel)target;
+                    return;
+                case 9:
+                    MaxAlloewFilesLabel = (System.Windows.Controls.TextBlock)target;
+                    return;
+                case 10:
+                    ((Button)target).Click += SendButtonClickEvent;
+                    return;
+            }
+            _contentLoaded = true;
+        }
+    }
+}
