@@ -184,11 +184,11 @@ namespace RALTAFEN.ClientHistoryProvider
                 // gives mixed zones.
                 var target = new Candle
                 {
-                    Date = SyriNex.ApplicationContext.Current.Settings.CurrentTimeMode == CurrentTimeMode.UTC ? source.StartTimestampUtc : TimeZone.CurrentTimeZone.ToLocalTime(source.StartTimestampUtc)
+                    Date = SyriNex.ApplicationContext.Current.Settings.CurrentTimeMode == CurrentTimeMode.ServerTime ? source.StartTimestampUtc : TimeZone.CurrentTimeZone.ToLocalTime(source.StartTimestampUtc)
                 };
 
                 // End comes from the last tick time, not from Start plus the width.
-                target.End = SyriNex.ApplicationContext.Current.Settings.CurrentTimeMode == CurrentTimeMode.UTC ? source.LastTickTime : TimeZone.CurrentTimeZone.ToLocalTime(source.LastTickTime);
+                target.End = SyriNex.ApplicationContext.Current.Settings.CurrentTimeMode == CurrentTimeMode.ServerTime ? source.LastTickTime : TimeZone.CurrentTimeZone.ToLocalTime(source.LastTickTime);
                 target.Start = target.Date;
 
                 target.Close = source.Close;

@@ -97,16 +97,16 @@ namespace Model
                     return;
                 }
 
-                double close = (from KeyValuePair<DateTime, double> g in Strikes
+                Close = (from KeyValuePair<DateTime, double> g in Strikes
                                 where g.Key == Strikes.Keys.Max()
                                 select g).First().Value;
 
-                double open = (from KeyValuePair<DateTime, double> g in Strikes
+                Open = (from KeyValuePair<DateTime, double> g in Strikes
                                where g.Key == Strikes.Keys.Min()
                                select g).First().Value;
 
-                double max = Strikes.Values.Max();
-                double min = Strikes.Values.Min();
+                High = Strikes.Values.Max();
+                Low = Strikes.Values.Min();
             }
 
         }

@@ -6,6 +6,7 @@ namespace Model
     public enum EProviderMode
     {
         SyriNex = 1,
-        Client = 2
+        Client = 2,
+        CySec = 3
     }
 }

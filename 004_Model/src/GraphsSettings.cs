@@ -19,7 +19,7 @@ namespace Model
             // Falls back to All when the DefaultGraphsViewMode setting is missing or does not
             // parse as an EWindowViewMode name.
             EWindowViewMode graphsMode;
-            this.GraphsMode = Enum.TryParse(ConfigurationManager.AppSettings.Get("DefaultGraphsViewMode"), out graphsMode) ? graphsMode : EWindowViewMode.All;
+            this.GraphsMode = Enum.TryParse(ConfigurationManager.AppSettings.Get("DefaultGraphsViewMode"), out graphsMode) ? graphsMode : EWindowViewMode.AllFour;
             this.IsOneClick = false;
             // Each new instance gets a fresh random id, so it differs between runs unless a stored
             // value is assigned over it.

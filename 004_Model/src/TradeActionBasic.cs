@@ -519,7 +519,7 @@ namespace Model
         /// </summary>
         public void UpdateExpirationTimer(DateTime currentTime, long offsetMiliseconds)
         {
-            if (Status != ETradeOpenStatus.Open)
+            if (Status != ETradeOpenStatus.Opened)
             {
                 // Clears the field directly, so the setter's events do not fire. The notifications
                 // at the end cover this.

@@ -37,7 +37,7 @@ namespace TORDALOR.ZalteZa
 		{
             get 
             {
-                return EProviderID.ZalreLio;
+                return EProviderID.MainProvider;
             }
         }
         #endregion // Members
@@ -254,7 +254,7 @@ namespace TORDALOR.ZalteZa
 
         protected override Model.BuyResponse ProviderBuy(Model.BuyProperties buyProperties)
         {
-            var request = new BuyRequest
+            var request = new Models.BuyRequest
             {
                 amount = buyProperties.Amount,
                 additionalStrike = buyProperties.AdditionalStrike,
@@ -277,16 +277,16 @@ namespace TORDALOR.ZalteZa
                 request.lotAmount = (decimal)buyProperties.LotAmount.Value;
                 request.lotPremium = buyProperties.Amount;
                 request.lotSize = buyProperties.LotSize;
-                request.tradeActionType = (buyProperties.InvestType == EInvestType.Call ? 9 : 8);
+                request.tradeActionType = (buyProperties.InvestType == EInvestType.Up ? 9 : 8);
 
             }
             else if (request.optionType == (int)EMPOptionType.Regular)
             {
-                request.tradeActionType = (buyProperties.InvestType == EInvestType.Call ? 2 : 1);
+                request.tradeActionType = (buyProperties.InvestType == EInvestType.Up ? 2 : 1);
             }
             else if (request.optionType == (int)EMPOptionType.Multiple)
             {
-                request.tradeActionType = (buyProperties.InvestType == EInvestType.Call ? 3 : 4);
+                request.tradeActionType = (buyProperties.InvestType == EInvestType.Up ? 3 : 4);
             }
             else if (request.optionType == (int)EMPOptionType.Perpetual)
             {
@@ -295,11 +295,11 @@ namespace TORDALOR.ZalteZa
             }
             else if (request.optionType == (int)EMPOptionType.Life)
             {
-                request.tradeActionType = (buyProperties.InvestType == EInvestType.Call ? 7 : 6);
+                request.tradeActionType = (buyProperties.InvestType == EInvestType.Up ? 7 : 6);
             }
             
 
-            var response = Get<BuyRequest, Model.BuyResponse>("Buy", request);
+            var response = Get<Models.BuyRequest, Model.BuyResponse>("Buy", request);
             if (response == null || response.hasErrors)
             {
                 return new Model.BuyResponse {ErrorCode = HandleBuyError(response != null ? response.errors : new ErrorMessage[] { }), ErrorMessage = string.Empty };
@@ -319,14 +319,14 @@ namespace TORDALOR.ZalteZa
 
         protected override Model.SellResponse ProviderSell(Model.SellProperties sellProperties)
         {
-            var request = new SellRequest
+            var request = new Models.SellRequest
             {
                 sellPrice = (decimal)(double)sellProperties.SellPrice,
                 sessionID = sellProperties.User.SessionID,
                 tradeActionID = sellProperties.TradeActionID
             };
 
-            var response = Get<SellRequest, Models.SellResponse>("Sell", request);
+            var response = Get<Models.SellRequest, Models.SellResponse>("Sell", request);
             if (response != null && !response.hasErrors)
             {
                 return new Model.SellResponse();
@@ -638,23 +638,23 @@ namespace TORDALOR.ZalteZa
         /// </summary>
         private int HandleLoginError(IEnumerable<ErrorMessage> errors)
         {
-            var errorCode = (int)Model.EErrorLogin.ErrorNotSet;
+            var errorCode = (int)Model.EErrorLogin.GeneralError;
             var errorsString = string.Empty;
             foreach (var error in errors)
             {
                 errorsString += error.errorCode + " - " + error.description + Environment.NewLine;
-                if (errorCode == (int)Model.EErrorLogin.ErrorNotSet)
+                if (errorCode == (int)Model.EErrorLogin.GeneralError)
                 {
                     switch (error.errorCode)
                     {
                         case ErrorCode.AutAccountInvalidUsernamePassword:
-                            errorCode = (int)Model.EErrorLogin.InvalidLonginDetails;
+                            errorCode = (int)Model.EErrorLogin.AccountNotFound;
                             break;
                         case ErrorCode.AutAccountLocked:
-                            errorCode = (int)Model.EErrorLogin.TradingRoomsNotAvailable;
+                            errorCode = (int)Model.EErrorLogin.AccountIsLocked;
                             break;
                         case ErrorCode.AutAccountIPBlocked:
-                            errorCode = (int)Model.EErrorLogin.TradingRoomsNotAvailable;
+                            errorCode = (int)Model.EErrorLogin.IPIsBlocked;
                             break;
                     }
                 }
@@ -678,22 +678,22 @@ namespace TORDALOR.ZalteZa
                 switch (error.errorCode)
                 {
                     case ErrorCode.AutInvalidSessionID:
-                        errorCode = (int)EErrorBuy.InvalidSessionID;
+                        errorCode = (int)EErrorBuy.AutInvalidSessionID;
                         break;
                     case ErrorCode.TAInvalidOptionInstance:
-                        errorCode = (int)EErrorBuy.InvalidOptionRegular;
+                        errorCode = (int)EErrorBuy.InvalidOptionInstance;
                         break;
                     case ErrorCode.TAExceedMaxTradeActions:
-                        errorCode = (int)EErrorBuy.MaxNumberOfOptionsExceeded;
+                        errorCode = (int)EErrorBuy.ExceedMaxTradeActions;
                         break;
                     case ErrorCode.TAInvestmentOutOfRange:
-                        errorCode = (int)EErrorBuy.InvestAmountOutOfRange;
+                        errorCode = (int)EErrorBuy.InvestmentOutOfRange;
                         break;
                     case ErrorCode.TAExceedMaxProfits:
-                        errorCode = (int)EErrorBuy.MaxDayProfitExceeded;
+                        errorCode = (int)EErrorBuy.ExceedMaxProfits;
                         break;
                     case ErrorCode.TAExceedMaxLosses:
-                        errorCode = (int)EErrorBuy.MaxNumberOfOptionsExceeded;
+                        errorCode = (int)EErrorBuy.ExceedMaxLosses;
                         break;
                     case ErrorCode.TAAddTradeActionFailed:
                         errorCode = (int)EErrorBuy.AddTradeActionFailed;
@@ -708,16 +708,16 @@ namespace TORDALOR.ZalteZa
                         errorCode = (int)EErrorBuy.InvestAmountTooLow;
                         break;
                     case ErrorCode.TAExceedMaxTradeVolume:
-                        errorCode = (int)EErrorBuy.TradeVolumeExceeded;
+                        errorCode = (int)EErrorBuy.ExceedMaxTradeVolume;
                         break;
                     case ErrorCode.TAInvalidTradingStrike:
                         errorCode = (int)EErrorBuy.InvalidTradingStrike;
                         break;
                     case ErrorCode.TAExceedMaxTraderExposure:
-                        errorCode = (int)EErrorBuy.TraderExposureExceeded;
+                        errorCode = (int)EErrorBuy.ExceedMaxTraderExposure;
                         break;
                     case ErrorCode.TAExceedMaxMarginToAllowTrade:
-                        errorCode = (int)EErrorBuy.MaxMarginToAllowTradeExceeded;
+                        errorCode = (int)EErrorBuy.ExceedMaxMarginToAllowTrade;
                         break;
                     case ErrorCode.TAMinMarginTimeToAllowTrade:
                         errorCode = (int)EErrorBuy.MinMarginTimeToAllowTrade;
@@ -732,7 +732,7 @@ namespace TORDALOR.ZalteZa
                         errorCode = (int)EErrorBuy.MaxLossPerDayExceeded;
                         break;
                     case ErrorCode.AccPlayerIsSuspended:
-                        errorCode = (int)EErrorBuy.TradingRoomsNotAvailable;
+                        errorCode = (int)EErrorBuy.AccPlayerIsSuspended;
                         break;
                     case ErrorCode.GeneralError:
                         errorCode = (int)EErrorBuy.GeneralError;
@@ -765,13 +765,13 @@ namespace TORDALOR.ZalteZa
                         errorCode = (int)ECancelTradeActionError.GeneralError;
                         break;
                     case ErrorCode.AutInvalidSessionID:
-                        errorCode = (int)ECancelTradeActionError.InvalidSessionID;
+                        errorCode = (int)ECancelTradeActionError.AutInvalidSessionID;
                         break;
                     case ErrorCode.TAInvalidTradeActionID:
-                        errorCode = (int)ECancelTradeActionError.InvalidTradeID;
+                        errorCode = (int)ECancelTradeActionError.TAInvalidTradeActionID;
                         break;
                     case ErrorCode.TATradingNotAllowed:
-                        errorCode = (int)ECancelTradeActionError.TradingNotAllowed;
+                        errorCode = (int)ECancelTradeActionError.TATradingNotAllowed;
                         break;
                     case ErrorCode.UnExpectedCancellationFee:
                         errorCode = (int)ECancelTradeActionError.UnExpectedCancellationFee;
