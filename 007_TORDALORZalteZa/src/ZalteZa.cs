@@ -206,7 +206,7 @@ namespace TORDALOR.ZalteZa
             var response = Get<Model.Requests.CancelTradeActionRequest, Model.Responses.CancelTradeActionResponse>("CancelTradeAction", request);
             if (response == null || response.hasErrors)
             {
-                Logger.Warn("Get operator site state failed");
+                Logger.Warn("Cancel trade action failed");
                 return new Model.Responses.CancelTradeActionResponse { ErrorMessage = string.Empty, ErrorCode = HandleCancelTradeActionError(response != null ? response.errors : new ErrorMessage[] { }) };
             }
             return new Model.Responses.CancelTradeActionResponse();
@@ -502,9 +502,9 @@ namespace TORDALOR.ZalteZa
             {
                 return new Model.Responses.GetTokenResponse(-1, string.Empty);
             }
-            // Any non-null errors array counts as a failure, and the first error's description is
+            // A non-empty errors array counts as a failure, and the first error's description is
             // passed on.
-            if (response.errors != null)
+            if (response.hasErrors)
             {
                 return new Model.Responses.GetTokenResponse(-1, response.errors.FirstOrDefault().description);
             }

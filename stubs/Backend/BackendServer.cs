@@ -1,0 +1,199 @@
+// Part of the stand-in trading back end (stubs/Backend). The HTTP side: an HttpListener on
+// http://127.0.0.1:{port}/ that hands each call to the SWS API (at the root), the provider API (under
+// provider/ and marketing/), the candle history (Candles/Get) or the server clock (time), and writes
+// the reply as JSON. Start and Stop let tests run it inside their own process.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+
+namespace SyriNex.Backend
+{
+    /// <summary>
+    /// One incoming call as the handlers see it.
+    /// </summary>
+    public class Call
+    {
+        public string Body { get; set; }
+        public NameValueCollection Query { get; set; }
+        /// <summary>
+        /// The address the call came in on, e.g. "http://127.0.0.1:8085/", from which the URLs
+        /// handed to clients are built.
+        /// </summary>
+        public string BaseUrl { get; set; }
+
+        public T Read<T>()
+        {
+            var value = JsonConvert.DeserializeObject<T>(Body);
+            if (value == null)
+            {
+                throw new JsonSerializationException("The call carries no body");
+            }
+            return value;
+        }
+    }
+
+    public sealed class BackendServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly Dictionary<string, Func<Call, object>> routes = new Dictionary<string, Func<Call, object>>(StringComparer.OrdinalIgnoreCase);
+        private Thread loop;
+
+        public BackendServer(int port, string dataFile)
+        {
+            Port = port;
+            Desk = new TradingDesk(dataFile);
+            new SwsApi(Desk).AddRoutes(routes);
+            new ProviderApi(Desk).AddRoutes(routes);
+            routes["Candles/Get"] = GetCandles;
+            routes["time"] = call => (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
+            listener.Prefixes.Add(BaseUrl);
+        }
+
+        public int Port { get; }
+        public TradingDesk Desk { get; }
+
+        public string BaseUrl
+        {
+            get { return "http://127.0.0.1:" + Port + "/"; }
+        }
+
+        public void Start()
+        {
+            listener.Start();
+            loop = new Thread(Listen) { IsBackground = true, Name = "SyriNex.Backend" };
+            loop.Start();
+        }
+
+        public void Stop()
+        {
+            if (listener.IsListening)
+            {
+                listener.Stop();
+            }
+            listener.Close();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+        }
+
+        private void Listen()
+        {
+            while (listener.IsListening)
+            {
+                try
+                {
+                    var context = listener.GetContext();
+                    ThreadPool.QueueUserWorkItem(state => Answer(context));
+                }
+                catch (HttpListenerException)
+                {
+                    return;
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
+                catch (InvalidOperationException)
+                {
+                    return;
+                }
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            try
+            {
+                Reply(context.Request, context.Response);
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("{0} {1}: {2}", context.Request.HttpMethod, context.Request.Url.AbsolutePath, ex.Message);
+                try
+                {
+                    // A call the stand-in cannot read is the caller's fault; anything else is its own.
+                    context.Response.StatusCode = ex is JsonException || ex is FormatException || ex is ArgumentException || ex is OverflowException ? 400 : 500;
+                }
+                catch (ObjectDisposedException)
+                {
+                    // The listener has already answered (e.g. 411 for a POST without a length).
+                }
+            }
+            finally
+            {
+                try
+                {
+                    context.Response.Close();
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }
+        }
+
+        private void Reply(HttpListenerRequest request, HttpListenerResponse response)
+        {
+            Func<Call, object> handler;
+            if (!routes.TryGetValue(request.Url.AbsolutePath.Trim('/'), out handler))
+            {
+                response.StatusCode = 404;
+                return;
+            }
+            string body;
+            using (var reader = new StreamReader(request.InputStream, request.ContentEncoding ?? Encoding.UTF8))
+            {
+                body = reader.ReadToEnd();
+            }
+            var reply = handler(new Call { Body = body, Query = request.QueryString, BaseUrl = "http://" + request.Url.Authority + "/" });
+            if (reply != null)
+            {
+                var bytes = Encoding.UTF8.GetBytes(reply as string ?? JsonConvert.SerializeObject(reply));
+                response.ContentType = "application/json; charset=utf-8";
+                response.ContentLength64 = bytes.Length;
+                response.OutputStream.Write(bytes, 0, bytes.Length);
+            }
+        }
+
+        /// <summary>
+        /// GET Candles/Get?assetName=&amp;timeFrame=&amp;timeFrameDuration=&amp;startDateTicks=&amp;endDateTicks=&amp;numOfCandlesLimit=
+        /// The width is timeFrameDuration units of timeFrame (7 second, 1 minute, 2 hour, 3 day);
+        /// the ticks are UTC. The reply is a JSON array of candles.
+        /// </summary>
+        private static object GetCandles(Call call)
+        {
+            int unitSeconds;
+            switch (int.Parse(call.Query["timeFrame"]))
+            {
+                case 7: unitSeconds = 1; break;
+                case 1: unitSeconds = 60; break;
+                case 2: unitSeconds = 3600; break;
+                case 3: unitSeconds = 86400; break;
+                default: throw new ArgumentException("Unsupported timeFrame " + call.Query["timeFrame"]);
+            }
+            int width = unitSeconds * int.Parse(call.Query["timeFrameDuration"]);
+            if (width <= 0)
+            {
+                throw new ArgumentException("timeFrameDuration must be positive");
+            }
+            double limit;
+            double.TryParse(call.Query["numOfCandlesLimit"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out limit);
+            var candles = CandleSource.Compute(
+                call.Query["assetName"],
+                width,
+                new DateTime(long.Parse(call.Query["startDateTicks"]), DateTimeKind.Utc),
+                new DateTime(long.Parse(call.Query["endDateTicks"]), DateTimeKind.Utc),
+                (int)Math.Ceiling(limit));
+            // Bound by fields like the client's [Serializable] candle, so the keys are the backing
+            // fields' names.
+            var settings = new JsonSerializerSettings { ContractResolver = new Newtonsoft.Json.Serialization.DefaultContractResolver { IgnoreSerializableAttribute = false } };
+            return JsonConvert.SerializeObject(candles, settings);
+        }
+    }
+}

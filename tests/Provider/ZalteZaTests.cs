@@ -1,0 +1,223 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using Model;
+using Model.Requests;
+using Model.Responses;
+using SyriNex.Backend;
+using TORDALOR.ZalteZa;
+using Xunit;
+
+namespace SyriNex.Tests.Provider
+{
+    /// <summary>
+    /// The provider client against the stand-in back end, joined as the program joins them: the
+    /// operator configs come from User/GetOperatorConfigs and the provider is built from them. Each
+    /// test gets a fresh back end on a free loopback port, holding the accounts of backend.json
+    /// ("trader" has 2500 USD).
+    /// </summary>
+    public sealed class ZalteZaTests : IDisposable
+    {
+        private readonly BackendServer server;
+        private readonly ZalteZa provider;
+
+        public ZalteZaTests()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            server = new BackendServer(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "backend.json"));
+            server.Start();
+
+            using (var client = new HttpClient { BaseAddress = new Uri(server.BaseUrl) })
+            {
+                var configs = client.PostAsJsonAsync("User/GetOperatorConfigs", new LoginData(Guid.NewGuid(), "trader", "trader123", "1.0")).Result
+                    .Content.ReadAsAsync<LoginResponse>().Result;
+                provider = new ZalteZa(configs);
+            }
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+        }
+
+        private UserIdentification LogIn()
+        {
+            var login = provider.Login(new LoginData(Guid.Empty, "trader", "trader123", "1.0"));
+            return new UserIdentification(login.SessionID, Guid.Empty, login.TraderID, "trader");
+        }
+
+        private BuyResponse Buy(UserIdentification user, decimal amount, EInvestType investType = EInvestType.Up)
+        {
+            return provider.Buy(new BuyProperties { User = user, OptionID = 1, OptionType = (int)EMPOptionType.Regular, InvestType = investType, Amount = amount, Strike = 1.2345m });
+        }
+
+        private decimal Balance(UserIdentification user)
+        {
+            return provider.GetBalance(user).Balance;
+        }
+
+        [Fact]
+        public void LoginOpensASessionWithTheTradersParamsAndAWrongPasswordIsRefused()
+        {
+            var login = provider.Login(new LoginData(Guid.Empty, "trader", "trader123", "1.0"));
+            var refused = provider.Login(new LoginData(Guid.Empty, "trader", "wrong", "1.0"));
+
+            Assert.Equal(0, login.ErrorCode);
+            Assert.False(string.IsNullOrEmpty(login.SessionID));
+            Assert.Equal("Tess", login.TraderFirstName);
+            Assert.Equal("USD", login.CurrencyText);
+            Assert.Equal(10, login.LotAmount);
+            Assert.Equal(5000, login.MaxInvestmentAmount);
+            Assert.Equal(2500m, Balance(new UserIdentification(login.SessionID, Guid.Empty, login.TraderID, "trader")));
+            Assert.Equal((int)EErrorLogin.AccountNotFound, refused.ErrorCode);
+            Assert.Null(refused.SessionID);
+        }
+
+        [Fact]
+        public void QuickDemoLoginOpensADemoSession()
+        {
+            var login = provider.QuickDemoLogin();
+
+            Assert.Equal(0, login.ErrorCode);
+            Assert.Equal("USD", login.CurrencyText);
+            Assert.Equal(10000m, Balance(new UserIdentification(login.SessionID, Guid.Empty, login.TraderID, "demo")));
+        }
+
+        [Fact]
+        public void BalanceIsTheAccountsAndAnUnknownSessionGetsNone()
+        {
+            var balance = provider.GetBalance(LogIn());
+            var unknown = provider.GetBalance(new UserIdentification("nope", Guid.Empty, "0", "trader"));
+
+            Assert.Equal(0, balance.ErrorCode);
+            Assert.Equal(2500m, balance.Balance);
+            Assert.Equal(-1, unknown.ErrorCode);
+        }
+
+        [Fact]
+        public void BuyTakesTheAmountFromTheBalanceAndMoreThanTheBalanceIsRefused()
+        {
+            var user = LogIn();
+
+            var bought = Buy(user, 100);
+            var tooMuch = Buy(user, 3000);
+
+            Assert.Equal(0, bought.ErrorCode);
+            Assert.True(bought.TradeActionID > 0);
+            Assert.Equal((int)EErrorBuy.NotEnoughMoney, tooMuch.ErrorCode);
+            Assert.Equal(2400m, Balance(user));
+        }
+
+        [Fact]
+        public void ReportListsTheSessionsTradesNewestFirst()
+        {
+            var user = LogIn();
+            var first = Buy(user, 100);
+            var second = Buy(user, 50, EInvestType.Down);
+
+            var report = provider.GetReport(new ReportProperties { User = user });
+
+            Assert.Equal(0, report.ErrorCode);
+            Assert.Equal(new[] { second.TradeActionID.ToString(), first.TradeActionID.ToString() }, report.Rows.Select(r => r.TradeActionID));
+            var row = report.Rows.Single(r => r.TradeActionID == first.TradeActionID.ToString());
+            Assert.Equal("GBPUSD", row.AssetName);
+            Assert.Equal(EMPTradeActionType.Call, row.TradeType);
+            Assert.Equal(EMPTradeActionStatus.Opened, row.Status);
+            Assert.Equal(100m, row.MoneyInvestment);
+            Assert.Equal(1.2345m, row.TradingStrike);
+            Assert.Equal(EMPTradeActionType.Put, report.Rows.Single(r => r.TradeActionID == second.TradeActionID.ToString()).TradeType);
+            Assert.Equal(2350m, Balance(user));
+        }
+
+        [Fact]
+        public void CancellingInsideTheWindowPaysBackTheAmountLessTheToldFee()
+        {
+            var user = LogIn();
+            var trade = Buy(user, 100).TradeActionID;
+
+            var info = provider.GetTradeActionCancelationInformation(new GetTradeActionCancelationInformationRequest { tradeActionID = trade, sessionID = user.SessionID });
+            var wrongFee = provider.CancelTradeAction(new CancelTradeActionRequest { tradeActionID = trade, cancellationFee = 1, sessionID = user.SessionID });
+            var cancelled = provider.CancelTradeAction(new CancelTradeActionRequest { tradeActionID = trade, cancellationFee = info.CancellationFee, sessionID = user.SessionID });
+            var again = provider.CancelTradeAction(new CancelTradeActionRequest { tradeActionID = trade, cancellationFee = info.CancellationFee, sessionID = user.SessionID });
+
+            Assert.True(info.IsCancellable);
+            Assert.Equal(10m, info.CancellationFee);
+            Assert.Equal((int)ECancelTradeActionError.UnExpectedCancellationFee, wrongFee.ErrorCode);
+            Assert.Equal(0, cancelled.ErrorCode);
+            Assert.Equal((int)ECancelTradeActionError.TradeActionNotCancellable, again.ErrorCode);
+            Assert.False(provider.GetTradeActionCancelationInformation(new GetTradeActionCancelationInformationRequest { tradeActionID = trade, sessionID = user.SessionID }).IsCancellable);
+            Assert.Equal(2490m, Balance(user));
+        }
+
+        [Fact]
+        public void SellingSettlesTheTradeAtTheSellPriceOnce()
+        {
+            var user = LogIn();
+            var trade = Buy(user, 100).TradeActionID;
+
+            var sold = provider.Sell(new SellProperties { User = user, TradeActionID = trade, SellPrice = 150 });
+            var again = provider.Sell(new SellProperties { User = user, TradeActionID = trade, SellPrice = 150 });
+
+            Assert.Equal(0, sold.ErrorCode);
+            Assert.Equal(-1, again.ErrorCode);
+            var row = provider.GetReport(new ReportProperties { User = user }).Rows.Single();
+            Assert.Equal(EMPTradeActionStatus.Sold, row.Status);
+            Assert.Equal(50m, row.TraderIncome);
+            Assert.Equal(2550m, Balance(user));
+        }
+
+        [Fact]
+        public void LogoutEndsTheSession()
+        {
+            var user = LogIn();
+
+            var logout = provider.Logout(user);
+
+            Assert.Equal(0, logout.ErrorCode);
+            Assert.Equal(-1, provider.GetBalance(user).ErrorCode);
+            Assert.Equal((int)EErrorBuy.AutInvalidSessionID, Buy(user, 100).ErrorCode);
+            Assert.Equal(2500m, Balance(LogIn()));
+        }
+
+        [Fact]
+        public void TokenIsTheSessionsAndAnEndedSessionGetsAnError()
+        {
+            var user = LogIn();
+
+            var token = provider.GetToken(new GetTokenRequest { sessionID = user.SessionID });
+            provider.Logout(user);
+            var ended = provider.GetToken(new GetTokenRequest { sessionID = user.SessionID });
+
+            Assert.Equal(0, token.ErrorCode);
+            Assert.False(string.IsNullOrEmpty(token.token));
+            Assert.Equal(-1, ended.ErrorCode);
+            Assert.Equal("AutInvalidSessionID", ended.ErrorMessage);
+        }
+
+        [Fact]
+        public void OperatorSiteIsActiveOnlyForTheConfiguredOperator()
+        {
+            Assert.True(provider.GetOperatorSiteState(new GetOperatorSiteStateRequest { operatorName = "SyriNex" }).isActive);
+            Assert.False(provider.GetOperatorSiteState(new GetOperatorSiteStateRequest { operatorName = "Other" }).isActive);
+        }
+
+        [Fact]
+        public void MarketingInfoCountsTheTradersVolume()
+        {
+            Buy(LogIn(), 100);
+
+            var vip = provider.GetMarketingInfo(new MarketingRequest { Username = "trader", Currency = "USD" });
+
+            Assert.Equal(0, vip.ErrorCode);
+            Assert.Equal("Bronze", vip.VipStatus);
+            Assert.Equal(100, vip.VipPoints);
+            Assert.Equal(100, vip.VipTotalPoints);
+        }
+    }
+}
