@@ -101,7 +101,9 @@ namespace SyriNex.Backend
                     Timeouts = 10,
                     IsCandlesHistoryFetchEnabled = true,
                     CandlesHistoryServerUrl = url,
-                    CandleWidths = new Dictionary<int, string> { { 5, "5s" }, { 60, "1m" }, { 300, "5m" }, { 900, "15m" }, { 3600, "1h" }, { 14400, "4h" } },
+                    // Six widths, ascending, as the chart's duration bands expect; the last letter
+                    // of each label is the unit's language resource key.
+                    CandleWidths = new Dictionary<int, string> { { 5, "5S" }, { 60, "1M" }, { 300, "5M" }, { 900, "15M" }, { 3600, "1H" }, { 14400, "4H" } },
                     DefaultCandleWidth = 60,
                     NumberOfCandlesOnGraph = 100,
                     Languages = new[] { "en-GB" },
