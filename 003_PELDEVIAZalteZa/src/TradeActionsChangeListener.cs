@@ -27,7 +27,7 @@ namespace PELDEVIA.ZalteZa
                 // A snapshot notification sends nothing to the provider, even when ta is null.
                 if (action == LSAction.SNAPSHOT)
                 {
-                    eAction = Model.EAction.SNAPSHOT;
+                    eAction = Model.EAction.Snapshot;
                 }
                 else if (ta != null)
                 {
@@ -40,7 +40,7 @@ namespace PELDEVIA.ZalteZa
                             TradeActionID = ta.tradeActionID,
                         };
 
-                        Provider.UpdateTradeActions(atMinSyncTradeAction, Model.EAction.DELETE);
+                        Provider.UpdateTradeActions(atMinSyncTradeAction, Model.EAction.Delete);
                     }
                     else
                     {
@@ -53,7 +53,7 @@ namespace PELDEVIA.ZalteZa
                             Amount = ta.moneyInvestment,
                             AssetName = ta.assetName,
                             CanSell = ta.canSell,
-                            ExpirationTime = ApplicationContext.Current.Settings.CurrentTimeMode == Model.CurrentTimeMode.UTC ? ta.expirationTime :  TimeZone.CurrentTimeZone.ToLocalTime(ta.expirationTime),
+                            ExpirationTime = ApplicationContext.Current.Settings.CurrentTimeMode == Model.CurrentTimeMode.ServerTime ? ta.expirationTime :  TimeZone.CurrentTimeZone.ToLocalTime(ta.expirationTime),
                             IncomeAmount = ta.traderIncome - ta.moneyInvestment,
                             LotAmount = ta.lotAmount == null ? 0 : ta.lotAmount.Value,
                             LotPremium = ta.lotPremium == null ? 0 : ta.lotPremium.Value,
@@ -76,7 +76,7 @@ namespace PELDEVIA.ZalteZa
                         }
                         else
                         {
-                            atMinSyncTradeAction.Status = ETradeOpenStatus.Trading;
+                            atMinSyncTradeAction.Status = ETradeOpenStatus.Opened;
                         }
 
                         atMinSyncTradeAction.TradeActionID = ta.tradeActionID;
@@ -85,19 +85,19 @@ namespace PELDEVIA.ZalteZa
                         atMinSyncTradeAction.TradingStrike = ta.tradingStrike;
                         // TradingTime follows the same UTC or local rule as ExpirationTime, so
                         // both times shown for one trade agree.
-                        atMinSyncTradeAction.TradingTime = ApplicationContext.Current.Settings.CurrentTimeMode == Model.CurrentTimeMode.UTC ? ta.tradingTime : TimeZone.CurrentTimeZone.ToLocalTime(ta.tradingTime);
+                        atMinSyncTradeAction.TradingTime = ApplicationContext.Current.Settings.CurrentTimeMode == Model.CurrentTimeMode.ServerTime ? ta.tradingTime : TimeZone.CurrentTimeZone.ToLocalTime(ta.tradingTime);
                         atMinSyncTradeAction.ReturnRate = ta.returnRate;
 
 
                         // Every action other than UPDATE is forwarded as ADD.
-                        eAction = Model.EAction.ADD;
+                        eAction = Model.EAction.Add;
                         switch (action)
                         {
                             case LSAction.ADD:
-                                eAction = Model.EAction.ADD;
+                                eAction = Model.EAction.Add;
                                 break;
                             case LSAction.UPDATE:
-                                eAction = Model.EAction.UPDATE;
+                                eAction = Model.EAction.Update;
                                 break;
                         }
 
@@ -129,20 +129,20 @@ namespace PELDEVIA.ZalteZa
                 case TradeAction.TradeActionType.OneTouchAbove:
                 case TradeAction.TradeActionType.FixedStrikeCall:
                 case TradeAction.TradeActionType.FixedPayoutCall:
-                    return Model.EInvestType.RisingRate;
+                    return Model.EInvestType.Up;
                 case TradeAction.TradeActionType.Put:
                 case TradeAction.TradeActionType.OneTouchBelow:
                 case TradeAction.TradeActionType.FixedStrikePut:
                 case TradeAction.TradeActionType.FixedPayoutPut:
-                    return Model.EInvestType.FallingRate;
+                    return Model.EInvestType.Down;
                 case TradeAction.TradeActionType.Range:
                     // Range direction comes from the two strikes: additionalStrike 1.35 over
                     // strike 1.30 gives RisingRate, and equal strikes give FallingRate.
                     // double.Parse throws on null or non-numeric text.
-                    if (double.Parse(tradeAction.additionalStrike) > double.Parse(tradeAction.strike))
-                        return Model.EInvestType.RisingRate;
+                    if (double.Parse(tradeAction.additionalStrike, System.Globalization.CultureInfo.InvariantCulture) > double.Parse(tradeAction.strike, System.Globalization.CultureInfo.InvariantCulture))
+                        return Model.EInvestType.Up;
                     else
-                        return Model.EInvestType.FallingRate;
+                        return Model.EInvestType.Down;
                 default:
                     throw new Exception("The trade action type is not supported: " + tradeAction.tradingType);
             }
@@ -155,23 +155,23 @@ namespace PELDEVIA.ZalteZa
                 case TradeAction.TradeActionType.Put:
                 case TradeAction.TradeActionType.Call:
                     if (optionCategory == TradeAction.OptionCategory.ChangingStrikeOOD)
-                        return Model.ETradeBoxType.ChangingStrikeOOD;
+                        return Model.ETradeBoxType.OnDemand;
                     else
-                        return Model.ETradeBoxType.ChangingStrike;
+                        return Model.ETradeBoxType.HighLow;
                 case TradeAction.TradeActionType.FixedStrikePut:
                 case TradeAction.TradeActionType.FixedStrikeCall:
-                    return Model.ETradeBoxType.FixedStrike;
+                    return Model.ETradeBoxType.NewHighLow;
                 case TradeAction.TradeActionType.OneTouchAbove:
                 case TradeAction.TradeActionType.OneTouchBelow:
                     return Model.ETradeBoxType.OneTouch;
                 case TradeAction.TradeActionType.Range:
-                    return Model.ETradeBoxType.Range;
+                    return Model.ETradeBoxType.RangeHighLow;
                 case TradeAction.TradeActionType.FixedPayoutCall:
                 case TradeAction.TradeActionType.FixedPayoutPut:
                     if (optionCategory == TradeAction.OptionCategory.FixedPayoutHighLowODD)
-                        return Model.ETradeBoxType.FixedPayoutHighLowODD;
+                        return Model.ETradeBoxType.SpreadOOD;
                     else
-                        return Model.ETradeBoxType.FixedPayoutHighLow;
+                        return Model.ETradeBoxType.Spread;
                 default:
                     throw new Exception("The trade action type is not supported: " + tradeActionType);
             }

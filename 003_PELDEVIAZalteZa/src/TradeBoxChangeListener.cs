@@ -1,6 +1,6 @@
 namespace PELDEVIA.ZalteZa
 {
-    using Model; using System; using System.Collections.Generic; using System.Linq; using System.Text; using System.Threading.Tasks; using System.Collections; using System.Globalization; using General.Common.Logging; using Provider.Model;
+    using Model; using System; using System.Collections.Generic; using System.Linq; using System.Text; using System.Threading.Tasks; using System.Collections; using System.Globalization;
 
     /// <summary>
     /// Converts feed trade box changes into TradeBoxBasic models and forwards them to the provider
@@ -28,11 +28,11 @@ namespace PELDEVIA.ZalteZa
             try
             {
                 #region Updating Trade box
-                // A snapshot clears every box in the provider and returns before the null check,
-                // so the box passed with it is never converted or inserted.
+                // The snapshot end goes on as Snapshot (all boxes loaded) and returns before the null
+                // check, so the box passed with it is never converted or inserted.
                 if (action == LSAction.SNAPSHOT)
                 {
-                    Provider.UpdateTradeBoxes(null, EAction.Clear);
+                    Provider.UpdateTradeBoxes(null, EAction.Snapshot);
                     return;
                 }
 
@@ -45,7 +45,7 @@ namespace PELDEVIA.ZalteZa
                 // with Remove, unless its option type is unrecognised.
                 if (action == LSAction.DELETE)
                 {
-                    Provider.UpdateTradeBoxes(new TradeBoxBasic { TradeBoxID = box.tradeBoxID }, EAction.Remove);
+                    Provider.UpdateTradeBoxes(new TradeBoxBasic { TradeBoxID = box.tradeBoxID }, EAction.Delete);
                 }
                 // info for active trade box
                 var tradeBox = new TradeBoxBasic
@@ -58,7 +58,7 @@ namespace PELDEVIA.ZalteZa
                     BoundaryBelow = box.boundryBelow,
                     Strike = box.strike,
                     PercentagePayout = box.returnRate,
-                    Trend = EStrikeTrend.Neutral,
+                    Trend = EStrikeTrend.None,
                     Duration = box.duration != null ? TimeSpan.Parse(box.duration) : TimeSpan.Zero,
                     OpenTime = SyriNex.ApplicationContext.Current.Settings.CurrentTimeMode == CurrentTimeMode.ServerTime ?
                                 box.openTime : TimeZone.CurrentTimeZone.ToLocalTime(box.openTime),
@@ -87,19 +87,19 @@ namespace PELDEVIA.ZalteZa
                 switch (box.optionType)
                 {
                     case "ChangingStrike":
-                        tradeBox.TradeBoxType = ETradeBoxType.ChangingStrike;
+                        tradeBox.TradeBoxType = ETradeBoxType.HighLow;
                         break;
                     case "CompositeHighLow":
-                        tradeBox.TradeBoxType = ETradeBoxType.CompositeHighLow;
+                        tradeBox.TradeBoxType = ETradeBoxType.NewHighLow;
                         break;
                     case "RangeHighLow":
                         tradeBox.TradeBoxType = ETradeBoxType.RangeHighLow;
                         break;
                     case "OneTouchIntraDay":
-                        tradeBox.TradeBoxType = ETradeBoxType.OneTouchIntraDay;
+                        tradeBox.TradeBoxType = ETradeBoxType.OneTouch;
                         break;
                     case "FixedPayoutHL":
-                        tradeBox.TradeBoxType = ETradeBoxType.FixedPayout;
+                        tradeBox.TradeBoxType = ETradeBoxType.Spread;
                         break;
                     // An unrecognised option type drops the change silently, with no provider
                     // call.
@@ -113,12 +113,12 @@ namespace PELDEVIA.ZalteZa
                 // For example, "00:05:00" gives five minutes.
                 if (box.ExpirationType == "FixedDuration") //fixed time
                 {
-                    tradeBox.TradeBoxType = (box.optionType == "FixedPayoutHL") ? ETradeBoxType.FixedPayoutFixedExpiry : ETradeBoxType.FixedExpiry;
+                    tradeBox.TradeBoxType = (box.optionType == "FixedPayoutHL") ? ETradeBoxType.SpreadOOD : ETradeBoxType.OnDemand;
                     tradeBox.FixedDuration = TimeSpan.Parse(box.FixedDurationTime);
                 }
                 else
                 {
-                    tradeBox.DurationType = EDurationType.Fixed;
+                    tradeBox.DurationType = EDurationType.FixedExpiration;
                     tradeBox.FixedDuration = null;
                 }
 
@@ -153,7 +153,7 @@ namespace PELDEVIA.ZalteZa
 
                 // assign category according to ZalreLio item name
 
-                tradeBox.Category = ETradeBoxCategory.UnspecifiedCategory;
+                tradeBox.Category = ETradeBoxCategory.None;
                 
                 // Enum.Parse is case-sensitive. A configured page value that is not an
                 // ETradeBoxCategory member name throws, and the change is lost. A null or unknown
@@ -170,13 +170,13 @@ namespace PELDEVIA.ZalteZa
                 // Any other trend value keeps the Neutral set in the initializer.
                 switch (box.trend)
                 {
-                    case DevConnectServices.TradeBox.StrikeTrend.NONE:
-                        tradeBox.Trend = EStrikeTrend.Neutral;
+                    case TradeBox.StrikeTrend.NONE:
+                        tradeBox.Trend = EStrikeTrend.None;
                         break;
-                    case DevConnectServices.TradeBox.StrikeTrend.UP:
+                    case TradeBox.StrikeTrend.UP:
                         tradeBox.Trend = EStrikeTrend.Up;
                         break;
-                    case DevConnectServices.TradeBox.StrikeTrend.DOWN:
+                    case TradeBox.StrikeTrend.DOWN:
                         tradeBox.Trend = EStrikeTrend.Down;
                         break;
                 }
@@ -185,16 +185,16 @@ namespace PELDEVIA.ZalteZa
                 switch (action)
                 {
                     case LSAction.ADD:
-                        eAction = EAction.Insert;
+                        eAction = EAction.Add;
                         break;
                     case LSAction.DELETE:
-                        eAction = EAction.Remove;
+                        eAction = EAction.Delete;
                         break;
                     case LSAction.UPDATE:
                         eAction = EAction.Update;
                         break;
                     case LSAction.SNAPSHOT:
-                        eAction = EAction.Clear;
+                        eAction = EAction.Snapshot;
                         break;
                     // RECOVER keeps the initial Update.
                     case LSAction.RECOVER:

@@ -239,8 +239,7 @@ namespace PELDEVIA.ZalteZa
 
         /// <summary>
         /// Called once per page. When every page has finished, the recover flag is cleared,
-        /// tradeBoxFinishLoad is set and the counter starts again. A SNAPSHOT is raised for every
-        /// page, and the last page raises one extra SNAPSHOT with an empty item name.
+        /// tradeBoxFinishLoad is set, one SNAPSHOT is raised and the counter starts again.
         /// </summary>
         public void onSnapshotEnd(int itemPos, String itemName)
         {
@@ -257,8 +256,6 @@ namespace PELDEVIA.ZalteZa
                 ZalreLioController.tradeBoxFinishLoad = true;
                 mTradePageFinished = 0;
             }
-
-            if (listeners.Count > 0) informListeners(null, null, LSAction.SNAPSHOT);
         }
 
         public void updateLightstreamerItem(String itemName, IUpdateInfo update)

@@ -47,6 +47,7 @@ namespace PELDEVIA.ZalteZa
         // listeners
         public static IOnChangeAllTBListener TradeBoxListener { get; set; }
         public static IOnChangeTAListener TradeActionsListener { get; set; }
+        public static IStatusListener StatusListener { get; set; }
 
         // use ConcurrentDictionary instead of Hashtable to improve performance
         public static ConcurrentDictionary<int, IOnChangeOIListener> OptionInstancesListeners { get; set; }
@@ -196,10 +197,11 @@ namespace PELDEVIA.ZalteZa
 
         #region SOI DS Subscription
         /// <summary>
-        /// Nothing is subscribed here, but UnsubscribeSoiDS still calls the manager.
+        /// The manager keeps the listener with its table; UnsubscribeSoiDS drops both.
         /// </summary>
         public static void SubscribeSoiDS(ZalteZa provider, int optionInstanceID)
         {
+            SoiDSManager.Subscribe(new SoiDSChangeListener(provider, optionInstanceID));
         }
 
         public static void UnsubscribeSoiDS(int optionInstanceID)

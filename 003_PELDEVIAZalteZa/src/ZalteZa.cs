@@ -13,12 +13,28 @@ namespace PELDEVIA.ZalteZa
     {
         public static readonly ILogger Logger = IoC.Resolve<ILoggerProvider>().GetLogger("ZalteZa");
 
+        /// <summary>
+        /// Raised on every change of the Lightstreamer connection status: CONNECTING on start,
+        /// STREAMING or POLLING once the session has started, DISCONNECTED when it ends or cannot
+        /// be opened.
+        /// </summary>
+        public event UpdateConnectionStatusDelegate UpdateConnectionStatusEvent;
+
+        public void UpdateConnectionStatus(EConnectionStatus status)
+        {
+            if (UpdateConnectionStatusEvent != null)
+            {
+                UpdateConnectionStatusEvent(status);
+            }
+        }
+
         public override void Init(string traderID, ProviderConfigurationData configData)
         {
             // Listeners are set before the controller's Init so that updates arriving during
             // initialisation already have somewhere to go.
             ZalreLioController.TradeBoxListener = new TradeBoxChangeListener(this);
             ZalreLioController.TradeActionsListener = new TradeActionsChangeListener(this);
+            ZalreLioController.StatusListener = new ConnectionStatusListener(this);
             // The "as" cast yields null if the config is another type; the controller receives
             // that null.
             ZalreLioController.Init(traderID, configData as ZalreLioConfigurationData);
@@ -67,4 +83,6 @@ namespace PELDEVIA.ZalteZa
             ZalreLioController.Shutdown();
         }
     }
+
+    public delegate void UpdateConnectionStatusDelegate(EConnectionStatus status);
 }
