@@ -121,7 +121,7 @@ namespace TORDALOR.ZalteZa
             if (response == null || response.hasErrors)
             {
                 // A null response passes an empty error list, so the mapped code comes out as
-                // ErrorNotSet.
+                // GeneralError.
                 return new Model.Responses.LoginResponse { ErrorMessage = string.Empty, ErrorCode = HandleLoginError(response != null ? response.errors : new ErrorMessage[] { }) };
             }
 
@@ -633,7 +633,7 @@ namespace TORDALOR.ZalteZa
         }
         /// <summary>
         /// The first recognised code wins, because later errors are only checked while the code is
-        /// still ErrorNotSet. Unrecognised codes and an empty list both give ErrorNotSet. The full
+        /// still GeneralError. Unrecognised codes and an empty list both give GeneralError. The full
         /// error list is always logged, even when it is empty.
         /// </summary>
         private int HandleLoginError(IEnumerable<ErrorMessage> errors)
