@@ -10,26 +10,21 @@ using System.Windows;
 using System.Windows.Input;
 using CA.Framework;
 using CA.Framework.Logging;
+using CA.Framework.Trading;
 using Castle.Core;
 using EventAggregator;
 using EventAggregator.Events;
 using General.Common;
 using ModulusFE.Indicators;
 using Model;
-using Model.CommonTypes;
-using Model.DbTypes;
-using Model.EntityTypes;
 using Model.Responses;
 using SyriNex.BusinessLogic;
-using SyriNex.BusinessLogic.Configuration;
 using SyriNex.BusinessLogic.DataFlow.Repository;
 using SyriNex.BusinessLogic.Services;
 using SyriNex.BusinessLogic.Windsor;
 using SyriNex.Models;
-using SyriNex.PluginHost.Services;
 using SyriNex.Utils;
 using SyriNex.ViewModels;
-using SyriNex.Windows;
 using IDisposable = System.IDisposable;
 
 namespace SyriNex
@@ -40,6 +35,8 @@ namespace SyriNex
 	public class AppController : ISubscriber<ConnectionLostEvent>, ISubscriber<ConnectionEstablishedEvent>
 	{
 		private static readonly List<Window> indicatorDialogs = new List<Window>();
+		// Holds the session's clock, whose timer would otherwise be collected.
+		private static TimeSyncronizer timeSyncronizer;
 		public static IServicesProvider Services { get; private set; }
 		public static AppModel AppModel { get; private set; }
 
@@ -68,6 +65,9 @@ namespace SyriNex
 			ServicePointManager.DefaultConnectionLimit = 10;
 			Services = IoC.Resolve<IServicesProvider>();
 			AppModel = new AppModel();
+
+			// The container's instance subscribes to the connection events.
+			IoC.Resolve<AppController>();
 		}
 
 		/// <summary>
@@ -86,6 +86,8 @@ namespace SyriNex
 
 			AppModel.StartSession(loginData);
 			Services.StartServices(loginData);
+
+			timeSyncronizer = new TimeSyncronizer(AppModel, IoC.Resolve<IClientUpdaterProviderServices>());
 		}
 
 		/// <summary>
@@ -95,7 +97,7 @@ namespace SyriNex
 		{
 			try
 			{
-				return AppModel.CurrentTime == null ? default(DateTime) : DateTime.Parse(AppModel.CurrentTime);
+				return AppModel.CurrentTime == null ? ApplicationContext.Current.Settings.CurrentTime : DateTime.Parse(AppModel.CurrentTime);
 			}
 			catch (Exception e)
 			{
@@ -134,29 +136,29 @@ namespace SyriNex
 
 			switch (AppModel.CurrentViewMode)
 			{
-				case EWindowViewMode.TopLeft:
-					liveGraphModels = AppModel.Graphs.Values.Where(c => c.GraphLocation == EWindowViewMode.TopLeft).ToList();
+				case EWindowViewMode.LeftUpper:
+					liveGraphModels = AppModel.Graphs.Values.Where(c => c.GraphLocation == EWindowViewMode.LeftUpper).ToList();
 					break;
-				case EWindowViewMode.TopRight:
-					liveGraphModels = AppModel.Graphs.Values.Where(c => c.GraphLocation == EWindowViewMode.TopRight).ToList();
+				case EWindowViewMode.RightUpper:
+					liveGraphModels = AppModel.Graphs.Values.Where(c => c.GraphLocation == EWindowViewMode.RightUpper).ToList();
 					break;
-				case EWindowViewMode.BottomLeft:
-					liveGraphModels = AppModel.Graphs.Values.Where(c => c.GraphLocation == EWindowViewMode.BottomLeft).ToList();
+				case EWindowViewMode.LeftLower:
+					liveGraphModels = AppModel.Graphs.Values.Where(c => c.GraphLocation == EWindowViewMode.LeftLower).ToList();
 					break;
-				case EWindowViewMode.BottomRight:
-					liveGraphModels = AppModel.Graphs.Values.Where(c => c.GraphLocation == EWindowViewMode.BottomRight).ToList();
+				case EWindowViewMode.RightLower:
+					liveGraphModels = AppModel.Graphs.Values.Where(c => c.GraphLocation == EWindowViewMode.RightLower).ToList();
 					break;
-				case EWindowViewMode.TwoTop:
+				case EWindowViewMode.LeftUpperAndRightUpper:
 					liveGraphModels = AppModel.Graphs.Values
-						.Where(c => c.GraphLocation == EWindowViewMode.TopLeft || c.GraphLocation == EWindowViewMode.TopRight)
+						.Where(c => c.GraphLocation == EWindowViewMode.LeftUpper || c.GraphLocation == EWindowViewMode.RightUpper)
 						.ToList();
 					break;
-				case EWindowViewMode.TwoLeft:
+				case EWindowViewMode.LeftUpperAndLeftLower:
 					liveGraphModels = AppModel.Graphs.Values
-						.Where(c => c.GraphLocation == EWindowViewMode.TopLeft || c.GraphLocation == EWindowViewMode.BottomLeft)
+						.Where(c => c.GraphLocation == EWindowViewMode.LeftUpper || c.GraphLocation == EWindowViewMode.LeftLower)
 						.ToList();
 					break;
-				case EWindowViewMode.Four:
+				case EWindowViewMode.AllFour:
 					liveGraphModels = AppModel.Graphs.Values.ToList();
 					break;
 				default:
@@ -284,14 +286,14 @@ namespace SyriNex
 
 				mainWin.Show();
 
-				ApplicationContext.Current.Settings.MaintenanceMode = MaintenanceMode.Disabled;
+				ApplicationContext.Current.Settings.MaintenanceMode = MaintenanceMode.Normal;
 			}));
 		}
 
 		private static bool CanStartNormalMode()
 		{
 			MainWindow mainWin = IoC.Resolve<MainWindow>();
-			return ApplicationContext.Current.Settings.MaintenanceMode == MaintenanceMode.Enabled 
+			return ApplicationContext.Current.Settings.MaintenanceMode == MaintenanceMode.InMaintenance 
 				&& mainWin != null 
 				&& ApplicationContext.Current.Settings.LiteStreamerIsOn;
 		}
@@ -307,7 +309,7 @@ namespace SyriNex
 					MarketIsClosedWindow win = IoC.Resolve<MarketIsClosedWindow>();
 					win.Show();
 
-					ApplicationContext.Current.Settings.MaintenanceMode = MaintenanceMode.Enabled;
+					ApplicationContext.Current.Settings.MaintenanceMode = MaintenanceMode.InMaintenance;
 				}));
 			}
 			else
@@ -319,15 +321,15 @@ namespace SyriNex
 					MaintenanceModeWindow win = IoC.Resolve<MaintenanceModeWindow>();
 					win.Show();
 					
-					ApplicationContext.Current.Settings.MaintenanceMode = MaintenanceMode.Enabled;
+					ApplicationContext.Current.Settings.MaintenanceMode = MaintenanceMode.InMaintenance;
 				}));
 			}
 		}
 
 		private static void StartConnectionLostMode()
 		{
-			if (ApplicationContext.Current.Settings.MaintenanceMode == MaintenanceMode.Enabled) return;
-			ApplicationContext.Current.Settings.MaintenanceMode = MaintenanceMode.Enabled;
+			if (ApplicationContext.Current.Settings.MaintenanceMode == MaintenanceMode.InMaintenance) return;
+			ApplicationContext.Current.Settings.MaintenanceMode = MaintenanceMode.InMaintenance;
 
 			Application.Current.Dispatcher.BeginInvoke((Action)(() =>
 			{
@@ -345,9 +347,9 @@ namespace SyriNex
 
 		private void StartConnectionEstablishedMode()
 		{
-			if (ApplicationContext.Current.Settings.MaintenanceMode == MaintenanceMode.Disabled) return;
+			if (ApplicationContext.Current.Settings.MaintenanceMode == MaintenanceMode.Normal) return;
 
-			ApplicationContext.Current.Settings.MaintenanceMode = MaintenanceMode.Disabled;
+			ApplicationContext.Current.Settings.MaintenanceMode = MaintenanceMode.Normal;
 
 			Application.Current.Dispatcher.BeginInvoke((Action)(() =>
 			{

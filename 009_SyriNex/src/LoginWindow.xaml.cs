@@ -17,8 +17,6 @@ using Model.Responses;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Linq;
-using SyriNex.ApplicationSettings;
-using SyriNex.Services;
 using General.Common;
 using SyriNex.Properties;
 
@@ -77,24 +75,24 @@ namespace SyriNex
 
             // PartnerDemo shows only the quick demo button. It hides the credential inputs and the
             // login button and shrinks the window to a height of 320.
-            QuickDemoLoginButton.Visibility = ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.Quick ||
-                                              ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.Both ||
-                                              ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.PartnerDemo
+            QuickDemoLoginButton.Visibility = ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.QuickDemo ||
+                                              ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.DemoAndQuickDemo ||
+                                              ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.QuickDemoOnly
                 ? Visibility.Visible
                 : Visibility.Collapsed;
-            DemoControlsBox.Visibility = ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.Standard ||
-                                         ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.Both
+            DemoControlsBox.Visibility = ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.Demo ||
+                                         ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.DemoAndQuickDemo
                 ? Visibility.Visible
                 : Visibility.Collapsed;
-            InputsGrid.Visibility = ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.PartnerDemo
+            InputsGrid.Visibility = ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.QuickDemoOnly
                 ? Visibility.Collapsed
                 : Visibility.Visible;
-            LoginButton.Visibility = ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.PartnerDemo
+            LoginButton.Visibility = ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.QuickDemoOnly
                 ? Visibility.Collapsed
                 : Visibility.Visible;
 
             SignUpLabels.Visibility = ApplicationContext.Current.Settings.ShowSignUpPageUrl;
-            if (ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.PartnerDemo)
+            if (ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.QuickDemoOnly)
             {
                 this.Height = 320;
             }
@@ -106,10 +104,10 @@ namespace SyriNex
         {
             this.ChartModeltList = new List<GraphModel>
             {
-                AppController.AppModel.Graphs[EWindowViewMode.Tile2],
-                AppController.AppModel.Graphs[EWindowViewMode.Tile3],
-                AppController.AppModel.Graphs[EWindowViewMode.Tile4],
-                AppController.AppModel.Graphs[EWindowViewMode.Tile5]
+                AppController.AppModel.Graphs[EWindowViewMode.LeftUpper],
+                AppController.AppModel.Graphs[EWindowViewMode.RightUpper],
+                AppController.AppModel.Graphs[EWindowViewMode.LeftLower],
+                AppController.AppModel.Graphs[EWindowViewMode.RightLower]
             };
         }
 
@@ -128,7 +126,7 @@ namespace SyriNex
             {
                 // The live or demo choice is read here on the UI thread, before the login moves to
                 // a background task.
-                DemoMode demoMode = RbLive.IsChecked.Value ? DemoMode.Off : DemoMode.Standard;
+                DemoMode demoMode = RbLive.IsChecked.Value ? DemoMode.None : DemoMode.Demo;
 
                 Task.Factory.StartNew(() => PerformLogin(demoMode));
             }
@@ -136,7 +134,7 @@ namespace SyriNex
 
         private void QuickDemoButton_Click(object sender, RoutedEventArgs e)
         {
-            Task.Factory.StartNew(() => PerformLogin(DemoMode.Quick));
+            Task.Factory.StartNew(() => PerformLogin(DemoMode.QuickDemo));
         }
 
         /// <summary>
@@ -189,6 +187,7 @@ namespace SyriNex
                         lblErrorMessage.Text = Utils.Localization.GetUIString("LoginErrorGeneral");
                         Log.DefaultLogger.LogError("GetOperatorConfigs null reference exception");
                     });
+                    return;
                 }
 
                 // This must come before the default connector is resolved on the next line,
@@ -199,7 +198,7 @@ namespace SyriNex
                 IServicesConnector currentConnector = IoC.Resolve<IServicesConnector>();
                 // Quick demo needs no credentials. Every other mode sends the LoginData built from
                 // the input fields.
-                Model.Responses.LoginResponse platformLoginResponse = demoMode == DemoMode.Quick ? currentConnector.QuickDemoLogin() : currentConnector.Login(login);
+                Model.Responses.LoginResponse platformLoginResponse = demoMode == DemoMode.QuickDemo ? currentConnector.QuickDemoLogin() : currentConnector.Login(login);
 
                 // Copies the platform's result onto lastLoginResponse, ErrorCode included. That is
                 // why the success check below reads lastLoginResponse rather than
@@ -243,15 +242,15 @@ namespace SyriNex
                         // Partner demo clears the go-live link and restricts the languages to
                         // "en-GB" before the configuration reaches the session and the main
                         // window.
-                        if (ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.PartnerDemo)
+                        if (ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.QuickDemoOnly)
                         {
                             lastLoginResponse.ProviderConfigurationData.GoLiveUrl = null;
                             lastLoginResponse.ProviderConfigurationData.Languages = new[] { "en-GB"};
                         }
 
                         // The last argument is true for every demo mode the window can pass in and
-                        // false only for DemoMode.Off, which is a live login.
-                        AppController.StartSession(userName, lastLoginResponse, demoMode == DemoMode.Standard || demoMode == DemoMode.Both || demoMode == DemoMode.Quick || demoMode == DemoMode.PartnerDemo);
+                        // false only for DemoMode.None, which is a live login.
+                        AppController.StartSession(userName, lastLoginResponse, demoMode == DemoMode.Demo || demoMode == DemoMode.DemoAndQuickDemo || demoMode == DemoMode.QuickDemo || demoMode == DemoMode.QuickDemoOnly);
 
                         // The chart models are read from AppController.AppModel only after
                         // StartSession, and they must be bound before SetConfigData is called.
@@ -269,7 +268,7 @@ namespace SyriNex
                             operatorName = lastLoginResponse.OperatorConfigs[12]
                         };
 
-                        OperatorSiteStateResponse resp = connectr.GetOperatorSiteState(obj);
+                        GetOperatorSiteStateResponse resp = connectr.GetOperatorSiteState(obj);
                         // When the operator's site is inactive, maintenance mode starts in place
                         // of the main window, and the login window stays as it is.
                         if (!resp.isActive)
@@ -300,13 +299,13 @@ namespace SyriNex
                         var errorCode = (EErrorLogin) lastLoginResponse.ErrorCode;
                         switch (errorCode)
                             {
-                                case EErrorLogin.IPblocked:
+                                case EErrorLogin.IPIsBlocked:
                                     lblErrorMessage.Text = Utils.Localization.GetUIString("LoginIPBlocked");
                                     break;
                                 case EErrorLogin.AccountIsLocked:
                                     lblErrorMessage.Text = Utils.Localization.GetUIString("LoginAccountIsLocked");
                                     break;
-                                case EErrorLogin.CombinationNotFoundSystem:
+                                case EErrorLogin.AccountNotFound:
                                     lblErrorMessage.Text = Utils.Localization.GetUIString("LoginUserPass");
                                     break;
                                 case EErrorLogin.GeneralError:
@@ -351,7 +350,7 @@ namespace SyriNex
         /// </summary>
         private void SetConnector(Model.Responses.LoginResponse configurations)
         {
-            if (configurations.ProviderMode == EProviderMode.ZalreLio)
+            if (configurations.ProviderMode == EProviderMode.Client)
             {
                 var mpConnector = IoC.GetContainer();
                 mpConnector.Register(

@@ -6,6 +6,7 @@ using Model.Responses;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading;
 using System.Windows;
 using SyriNex.BusinessLogic;
 
@@ -108,8 +109,6 @@ namespace SyriNex
         /// <returns>The buy resonse</returns>
         public BuyResponse Buy(BuyProperties buyProperties)
         {
-            // The 15 passed here never reaches Get's body; buys and sells also wait up to the
-            // client timeout of 100 seconds.
             return Get<BuyProperties, BuyResponse>("Trade/Buy", buyProperties, BuyResponse.GeneralError, 15);
         }
         
@@ -153,7 +152,7 @@ namespace SyriNex
             {
                 // Result blocks the calling thread until the reply arrives; on the UI thread the
                 // window freezes for up to the timeout.
-                var response = client.PostAsJsonAsync(endpoint, requestData).Result;
+                var response = client.PostAsJsonAsync(endpoint, requestData, new CancellationTokenSource(TimeSpan.FromSeconds(timeoutSeconds)).Token).Result;
                 if (response.IsSuccessStatusCode)
                 {
                     // A 2xx reply whose body is empty or cannot be deserialized throws, is caught

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Net.Http;
 using General.Common;
-using SyriNex.BusinessLogic.Exceptions;
 using CA.Framework.Trading;
 using EventAggregator;
 using EventAggregator.Events;
@@ -87,9 +86,9 @@ namespace SyriNex.BusinessLogic
 
       private void ClientUpdaterProviderOnUpdateOptionInstanceEvent(int optionInstanceId, Strike strike, EAction action)
       {
-         if (action == EAction.SetNext)
+         if (action == EAction.Update)
          {
-            // Strike TimePoint is read as DateTime ticks, and each SetNext strike resets the
+            // Strike TimePoint is read as DateTime ticks, and each updated strike resets the
             // offset to the server.
             var serverTime = new DateTime(strike.TimePoint);
             diffFromServerTime = serverTime - DateTime.Now;
@@ -112,7 +111,7 @@ namespace SyriNex.BusinessLogic
                // This blocks until the response arrives. The body must be Unix epoch milliseconds.
                var responseContent = client.GetStringAsync(serverUrl).Result;
                result = FromMilliseconds(long.Parse(responseContent));
-               if (ApplicationContext.Current.Settings.MaintenanceMode == Model.MaintenanceMode.Active)
+               if (ApplicationContext.Current.Settings.MaintenanceMode == Model.MaintenanceMode.InMaintenance)
                   AppController.StartNormalMode();
             }
          }
@@ -130,7 +129,7 @@ namespace SyriNex.BusinessLogic
             }
             else
             {
-               if (ApplicationContext.Current.Settings.MaintenanceMode == Model.MaintenanceMode.Inactive)
+               if (ApplicationContext.Current.Settings.MaintenanceMode == Model.MaintenanceMode.Normal)
                {
                   StartMaintenanceMode();
                }
@@ -145,7 +144,7 @@ namespace SyriNex.BusinessLogic
          // again.
          requestCounter = 0;
 
-         return ApplicationContext.Current.Settings.CurrentTimeMode == CurrentTimeMode.Local
+         return ApplicationContext.Current.Settings.CurrentTimeMode == CurrentTimeMode.ServerTimePlusLocalTimeZone
             ? TimeZone.CurrentTimeZone.ToLocalTime(result.Value)
             : result;
       }

@@ -1,14 +1,18 @@
 using CA.Framework.Trading;
+using EventAggregator;
+using EventAggregator.Commands;
+using EventAggregator.Events;
 using Model;
 using Model.ClientModels;
 using SyriNex.BusinessLogic.DataFlow.DataProvider;
 using SyriNex.BusinessLogic.DataFlow.Factory;
 using SyriNex.BusinessLogic.DataFlow.Repository;
 using SyriNex.BusinessLogic;
+using PELDEVIA.ZalteZa;
 
 namespace SyriNex.BusinessLogic.DataFlow
 {
-    public class DataService : IDataService
+    public class DataService : IDataService, ISubscriber<RetryConnectToLiteStreamerCommand>
     {
         private ProviderBinder<SoiModel> soiProviderBinder;
         private CandlesProviderBinder candlesProviderBinder;
@@ -29,6 +33,8 @@ namespace SyriNex.BusinessLogic.DataFlow
             this.configData = configData;
 
             clientUpdaterProvider = CA.Framework.IoC.Resolve<IClientUpdaterProviderServices>();
+            SubscribeConnectionStatus(true);
+            EventSystem.Current.SubsribeEvent(this);
             candlesProviderBinder = new CandlesProviderBinder(clientUpdaterProvider);
             candlesProviderBinder.BindFailed += OnCandlesBindFailed;
 
@@ -63,7 +69,20 @@ namespace SyriNex.BusinessLogic.DataFlow
         public void Disconnect()
         {
             if (clientUpdaterProvider != null)
+            {
+                // Closing on purpose is no lost connection.
+                SubscribeConnectionStatus(false);
                 clientUpdaterProvider.Shutdown();
+            }
+        }
+
+        /// <summary>
+        /// The lost connection is closed and opened again with the session's settings.
+        /// </summary>
+        public void OnEventHandler(RetryConnectToLiteStreamerCommand e)
+        {
+            clientUpdaterProvider.Shutdown();
+            Connect();
         }
 
         public IObservableRepository<SoiModel> GetSoiRepository(object requester, TradeBoxBasic tradeBox)
@@ -93,6 +112,36 @@ namespace SyriNex.BusinessLogic.DataFlow
         private void OnCandlesBindFailed(object sender, CandlesDataProvider provider)
         {
             soiProviderBinder.UnBind(provider.OptionInstanceId);
+        }
+
+        private void SubscribeConnectionStatus(bool subscribe)
+        {
+            var feed = clientUpdaterProvider as ZalteZa;
+            if (feed == null)
+                return;
+
+            feed.UpdateConnectionStatusEvent -= OnConnectionStatusChanged;
+            if (subscribe)
+                feed.UpdateConnectionStatusEvent += OnConnectionStatusChanged;
+        }
+
+        /// <summary>
+        /// The streaming connection's status reaches the program here: a session that streams (or
+        /// polls) is established, a closed or stalled one is lost.
+        /// </summary>
+        private void OnConnectionStatusChanged(EConnectionStatus status)
+        {
+            switch (status)
+            {
+                case EConnectionStatus.STREAMING:
+                case EConnectionStatus.POLLING:
+                    EventSystem.Current.PublishEvent(new ConnectionEstablishedEvent());
+                    break;
+                case EConnectionStatus.DISCONNECTED:
+                case EConnectionStatus.STALLED:
+                    EventSystem.Current.PublishEvent(new ConnectionLostEvent());
+                    break;
+            }
         }
     }
 }

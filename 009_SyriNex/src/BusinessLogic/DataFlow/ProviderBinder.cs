@@ -6,8 +6,6 @@ using CA.Framework.Trading;
 using SyriNex.BusinessLogic.DataFlow.DataProvider;
 using SyriNex.BusinessLogic.DataFlow.Factory;
 using SyriNex.BusinessLogic.DataFlow.Repository;
-using SyriNex.Framework.Common.ExtensionMethods;
-using SyriNex.Framework.Logging;
 using Model;
 
 namespace SyriNex.BusinessLogic.DataFlow

@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using GoogleAnalyticsTracker;
-using SyriNex.Framework.Common.ExtensionMethods;
-using SyriNex.Framework.Logging;
 using SyriNex.Properties;
 
 namespace SyriNex.BusinessLogic.Services
@@ -65,6 +63,37 @@ namespace SyriNex.BusinessLogic.Services
             // Runs even for an empty account, so it can clear the stored account. Tracking then
             // stays off from the next start.
             TryUpdateTrackingSettings(trackingAccount, trackingDomain);
+        }
+
+        /// <summary>
+        /// Google Analytics keeps no custom properties and needs no session start or stop: these
+        /// three do nothing.
+        /// </summary>
+        public void SetCustomPropertyToTrack(string operatorName)
+        {
+        }
+
+        public void StartTracking()
+        {
+        }
+
+        public void StopTracking()
+        {
+        }
+
+        public void TrackLoginWindowClick(string label)
+        {
+            TrackEvent(LoginCategory, "Click", label);
+        }
+
+        public void TrackTradeBoxClick(string label)
+        {
+            TrackEvent(TradeBoxCategory, "Click", label);
+        }
+
+        public void TrackGraphClick(string label)
+        {
+            TrackEvent(GraphCategory, "Click", label);
         }
 
         public void TrackSuccessfulLogin(string label)

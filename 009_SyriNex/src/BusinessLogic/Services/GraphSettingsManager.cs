@@ -1,19 +1,26 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using General.Common;
 using Microsoft.Practices.TransientFaultHandling;
 using Model;
+using Model.Responses;
 using Newtonsoft.Json;
 
 namespace SyriNex.BusinessLogic.Services
 {
-	public class GraphSettingsManager
+	public class GraphSettingsManager : IUserSettingsService
 	{
 		public static readonly string SettingsDirectory;
 		public static readonly string SettingsFilePath;
 
 		public GraphsSettings Settings { get; private set; }
+
+		public GraphsSettings Graph
+		{
+			get { return Settings; }
+		}
 
 		static GraphSettingsManager()
 		{
@@ -57,6 +64,29 @@ namespace SyriNex.BusinessLogic.Services
 			{
 				Log.DefaultLogger.LogError(e.Message, e);
 				Settings = new GraphsSettings();
+			}
+		}
+
+		/// <summary>
+		/// A position that has no asset yet takes the default one (with its trade box type); the
+		/// defaults for other view modes than the four positions are skipped.
+		/// </summary>
+		public void MergeForFirstRun(List<AssetsGraphLocation> defaultLocations)
+		{
+			if (defaultLocations == null)
+				return;
+
+			foreach (var location in defaultLocations)
+			{
+				if (!location.Location.IsFocusedOnACertainGraph())
+					continue;
+
+				var graphSettings = Settings.GetSettings(location.Location);
+				if (string.IsNullOrEmpty(graphSettings.AssetName))
+				{
+					graphSettings.AssetName = location.AssetName;
+					graphSettings.TradeBoxType = location.TradeBoxType;
+				}
 			}
 		}
 

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using System.Windows;
 using General.Common;
-using SyriNex.Framework.Common.ExtensionMethods;
 
 namespace SyriNex.BusinessLogic.Services
 {

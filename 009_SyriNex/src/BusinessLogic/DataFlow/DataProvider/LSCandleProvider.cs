@@ -147,7 +147,7 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
                 case EAction.Update:
                     OnStrikeAdd(strike);
                     break;
-                case EAction.SnapShot:
+                case EAction.Snapshot:
                     OnSnapshot();
                     break;
             }

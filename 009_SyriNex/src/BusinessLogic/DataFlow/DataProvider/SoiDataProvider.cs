@@ -6,8 +6,6 @@ using System.Windows.Threading;
 using CA.Framework.Trading;
 using General.Common;
 using SyriNex.BusinessLogic.DataFlow.Repository;
-using SyriNex.Framework.Common.ExtensionMethods;
-using SyriNex.Framework.Logging;
 using Model;
 using Model.ClientModels;
 

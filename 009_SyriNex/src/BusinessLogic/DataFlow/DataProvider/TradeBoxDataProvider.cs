@@ -97,14 +97,14 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
 
       // Delete all NHL Trade Boxes from "normal" hedge
       if (!ApplicationContext.Current.Settings.MultiOptionModeEnabled &&
-          (tradeBox.TradeBoxType != ETradeBoxType.HedgePair && tradeBox.TradeBoxType != ETradeBoxType.HedgePairClassic))
+          (tradeBox.TradeBoxType != ETradeBoxType.HighLow && tradeBox.TradeBoxType != ETradeBoxType.NewHighLow))
       {
         return false;
       }
 
       // Delete "normal" hedge trade boxes from NHL
-      if (ApplicationContext.Current.Settings.IsNhlModeEnabled && tradeBox.TradeBoxType == ETradeBoxType.HedgePair ||
-          !ApplicationContext.Current.Settings.IsNhlModeEnabled && tradeBox.TradeBoxType == ETradeBoxType.HedgePairClassic)
+      if (ApplicationContext.Current.Settings.IsNhlModeEnabled && tradeBox.TradeBoxType == ETradeBoxType.HighLow ||
+          !ApplicationContext.Current.Settings.IsNhlModeEnabled && tradeBox.TradeBoxType == ETradeBoxType.NewHighLow)
       {
         return false;
       }

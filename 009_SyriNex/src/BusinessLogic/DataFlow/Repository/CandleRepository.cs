@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SyriNex.BusinessLogic.Core;
-using SyriNex.BusinessLogic.Patterns;
 using Model;
 using General.Common;
 
@@ -66,7 +64,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
             {
                 if (strike == null)
                 {
-                    SyriNex.BusinessLogic.Core.Log.DefaultLogger.LogError("Null strike value on candles update");
+                    Log.DefaultLogger.LogError("Null strike value on candles update");
                     return;
                 }
 

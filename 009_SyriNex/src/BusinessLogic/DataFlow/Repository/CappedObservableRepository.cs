@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using SyriNex.BusinessLogic.Core;
-using SyriNex.BusinessLogic.Patterns;
 
 namespace SyriNex.BusinessLogic.DataFlow.Repository
 {
@@ -19,12 +17,11 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 
         public override void Add(T item)
         {
-            // This evicts before adding, so a single add leaves at most MaxItems items.
             DoActionInDispatcherThread(delegate
             {
-                FreeItems();
                 Items.Add(item);
                 RaiseOnItemAdded(item);
+                FreeItems();
             }, false);
         }
 
@@ -45,9 +42,8 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 
         protected virtual void FreeItems()
         {
-            // The loop runs while Count >= MaxItems, so after this call at most MaxItems - 1 items
-            // remain.
-            while (Items.Count >= MaxItems)
+            // After this call at most MaxItems items remain.
+            while (Items.Count > MaxItems)
             {
                 var removed = Items[0];
                 Items.RemoveAt(0);

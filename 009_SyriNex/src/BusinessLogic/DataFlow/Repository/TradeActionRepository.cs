@@ -3,9 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Model;
 using SyriNex.Utils;
-using SyriNex.BusinessLogic.Core;
-using SyriNex.BusinessLogic.Patterns;
-using SyriNex.UserInterface.Services;
 using System.ComponentModel;
 
 namespace SyriNex.BusinessLogic.DataFlow.Repository
@@ -86,7 +83,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 
                     // Totals are recomputed only when the new item is active with a non-negative
                     // IncomeAmount. Other additions leave the shown totals unchanged.
-                    if (item.Status == ETradeOpenStatus.AKTIV && item.IncomeAmount >= 0)
+                    if (item.Status == ETradeOpenStatus.Opened && item.IncomeAmount >= 0)
                     {
                         FloatingAmount = calculateOpenPL();
                         FloatingPl = calculateFloatingPL();
@@ -109,7 +106,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
             // Only the first matching item that is not ABGESCHLOSSEN or GELOESCHT is updated.
             // Finished trades are never changed here. This runs on the caller's thread, not
             // through the dispatcher.
-            var tradeAction = Items.FirstOrDefault(x => filterAction.Invoke(x) && x.Status != ETradeOpenStatus.ABGESCHLOSSEN && x.Status != ETradeOpenStatus.GELOESCHT);
+            var tradeAction = Items.FirstOrDefault(x => filterAction.Invoke(x) && x.Status != ETradeOpenStatus.Closed && x.Status != ETradeOpenStatus.Sold);
             if (tradeAction != null)
             {
                 UpdateItem(tradeAction, updateAction);
@@ -131,14 +128,14 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
                 // IncomeAmount >= 0. For example, Amount 100 and IncomeAmount 80 count as 180.
                 if (ApplicationContext.Current.Settings.OperatorId == OperatorIdentifier.GalvoFen || ApplicationContext.Current.Settings.OperatorId == OperatorIdentifier.GalvoFenDemo)
                 {
-                    if (tradeAction.Status == ETradeOpenStatus.AKTIV)
+                    if (tradeAction.Status == ETradeOpenStatus.Opened)
                     {
                         value += tradeAction.IncomeAmount;
                     }
                 }
                 else
                 {
-                    if (tradeAction.Status == ETradeOpenStatus.AKTIV && tradeAction.IncomeAmount >= 0)
+                    if (tradeAction.Status == ETradeOpenStatus.Opened && tradeAction.IncomeAmount >= 0)
                     {
                         value += tradeAction.Amount + tradeAction.IncomeAmount;
 
@@ -154,7 +151,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
             double value = 0;
             foreach (TradeActionBasic tradeAction in Items)
             {
-                if (tradeAction.Status == ETradeOpenStatus.AKTIV)
+                if (tradeAction.Status == ETradeOpenStatus.Opened)
                 {
                     // FloatingPl is a string parsed with the current culture. A value that does
                     // not parse throws a FormatException out of the recompute.
@@ -170,7 +167,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
             double value = 0;
             foreach (TradeActionBasic tradeAction in Items)
             {
-                if (tradeAction.Status == ETradeOpenStatus.AKTIV)
+                if (tradeAction.Status == ETradeOpenStatus.Opened)
                 {
                     value += tradeAction.Amount;
                 }
@@ -186,6 +183,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
                 List<TradeActionBasic> newlist = Items.Where(x => predicate(x)).ToList();
                 foreach (var tradeBox in newlist)
                 {
+                    Items.Remove(tradeBox);
                     RaiseOnItemRemoved(tradeBox);
                 }
                 FloatingAmount = calculateOpenPL();
@@ -211,7 +209,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 
             // The finished event fires only on a move from AKTIV to ABGESCHLOSSEN or GELOESCHT, so
             // it fires at most once per such transition.
-            if (oldStatus == ETradeOpenStatus.AKTIV && (item.Status == ETradeOpenStatus.ABGESCHLOSSEN || item.Status == ETradeOpenStatus.GELOESCHT))
+            if (oldStatus == ETradeOpenStatus.Opened && (item.Status == ETradeOpenStatus.Closed || item.Status == ETradeOpenStatus.Sold))
             {
                 RaiseOnTradeActionFinished(item);
             }

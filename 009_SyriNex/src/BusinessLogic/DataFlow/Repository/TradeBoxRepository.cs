@@ -9,7 +9,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 	using System.Windows.Data;
 
 	using SyriNex.BusinessLogic;
-	using SyriNex.Model;
+	using Model;
 
 	public class TradeBoxRepository : ObservableRepository<TradeBoxBasic>
 	{
@@ -80,17 +80,16 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 
 			this.DoActionInDispatcherThread(() =>
 			{
-				// An offer whose TradeBoxID is already listed is dropped. CheckIsFavourite and
-				// RaiseOnItemAdded below still run for the passed item.
+				// An offer whose TradeBoxID is already listed is dropped.
 				if (this.Items.FirstOrDefault(tb => tb.TradeBoxID == item.TradeBoxID) != null)
 					return;
 
 				this.Items.Add(item);
+
+				this.CheckIsFavourite(item);
+
+				this.RaiseOnItemAdded(item);
 			}, false);
-
-			this.CheckIsFavourite(item);
-
-			this.RaiseOnItemAdded(item);
 		}
 
 		public override void Update(Predicate<TradeBoxBasic> filterAction, Action<TradeBoxBasic> updateAction)
@@ -109,9 +108,9 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 		{
 			this.DoActionInDispatcherThread(() =>
 			{
-				// SingleOrDefault throws if more than one offer matches. If none matches, null is
-				// passed to Remove and to RaiseOnItemRemoved.
+				// SingleOrDefault throws if more than one offer matches; none matching removes nothing.
 				var item = this.Items.SingleOrDefault(x => predicate(x));
+				if (item == null) return;
 				this.Items.Remove(item);
 				this.RaiseOnItemRemoved(item);
 			}, false);
@@ -170,7 +169,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 		{
 			var now = AppController.GetCurrentTimeWithOffset();
 
-			var availableItems = this.Items.Where(x => x.OptionStatus == EOptionStatus.Issued && x.TradeBoxType == tradeBoxType && x.AssetName.Equals(assetName)).ToList();
+			var availableItems = this.Items.Where(x => x.OptionStatus == EOptionStatus.Opened && x.TradeBoxType == tradeBoxType && x.AssetName.Equals(assetName)).ToList();
 
 			var result = availableItems
 				.Where(x => x.ExpirationTime > now)
@@ -251,7 +250,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 			// Double one-touch offers sort by FixedDuration. All other types sort by
 			// ExpirationTime.
 			view.SortDescriptions
-				.Add(type == ETradeBoxType.OneTouchDouble
+				.Add(type == ETradeBoxType.OnDemand
 					? new SortDescription("FixedDuration", ListSortDirection.Ascending)
 					: new SortDescription("ExpirationTime", ListSortDirection.Ascending));
 			
@@ -272,16 +271,16 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 				list.Add(ETradeBoxType.Spread);
 
 			if (ApplicationContext.Current.Settings.OptionTabsList != null && ApplicationContext.Current.Settings.OptionTabsList.Contains("OD"))
-				list.Add(ETradeBoxType.OneTouchDouble);
+				list.Add(ETradeBoxType.OnDemand);
 
 			if (ApplicationContext.Current.Settings.OptionTabsList != null && ApplicationContext.Current.Settings.OptionTabsList.Contains("RANGE"))
-				list.Add(ETradeBoxType.InOut);
+				list.Add(ETradeBoxType.RangeHighLow);
 
 			if (ApplicationContext.Current.Settings.OptionTabsList != null && ApplicationContext.Current.Settings.OptionTabsList.Contains("OT"))
-				list.Add(ETradeBoxType.IfDone);
+				list.Add(ETradeBoxType.OneTouch);
 
 			if (ApplicationContext.Current.Settings.OptionTabsList != null && ApplicationContext.Current.Settings.OptionTabsList.Contains("SpreadOD"))
-				list.Add(ETradeBoxType.SpreadDouble);
+				list.Add(ETradeBoxType.SpreadOOD);
 
 			var collection = new CollectionViewSource { Source = list };
 			var view = collection.View;
@@ -302,16 +301,16 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 				list.Add(ETradeBoxType.Spread);
 
 			if (ApplicationContext.Current.Settings.OptionTabsList != null && ApplicationContext.Current.Settings.OptionTabsList.Contains("OD"))
-				list.Add(ETradeBoxType.OneTouchDouble);
+				list.Add(ETradeBoxType.OnDemand);
 
 			if (ApplicationContext.Current.Settings.OptionTabsList != null && ApplicationContext.Current.Settings.OptionTabsList.Contains("RANGE"))
-				list.Add(ETradeBoxType.InOut);
+				list.Add(ETradeBoxType.RangeHighLow);
 
 			if (ApplicationContext.Current.Settings.OptionTabsList != null && ApplicationContext.Current.Settings.OptionTabsList.Contains("OT"))
-				list.Add(ETradeBoxType.IfDone);
+				list.Add(ETradeBoxType.OneTouch);
 
 			if (ApplicationContext.Current.Settings.OptionTabsList != null && ApplicationContext.Current.Settings.OptionTabsList.Contains("SpreadOD"))
-				list.Add(ETradeBoxType.SpreadDouble);
+				list.Add(ETradeBoxType.SpreadOOD);
 
 			var collection = new CollectionViewSource { Source = list };
 			var view = collection.View;
@@ -356,8 +355,8 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 			// ones raises no notice. Moving from one of those four only counts as becoming
 			// available when the new status is Issued or Reserved. Expired to Closing, for
 			// example, raises nothing.
-			bool wasAvailable = oldOptionStatus == EOptionStatus.Issued || oldOptionStatus == EOptionStatus.Closing || oldOptionStatus == EOptionStatus.Reserved;
-			bool nowAvailable = item.OptionStatus != EOptionStatus.Expired && item.OptionStatus != EOptionStatus.Expiring && item.OptionStatus != EOptionStatus.BetweenIssueAndExpire && item.OptionStatus != EOptionStatus.Closed;
+			bool wasAvailable = oldOptionStatus == EOptionStatus.Opened || oldOptionStatus == EOptionStatus.Displayed;
+			bool nowAvailable = item.OptionStatus != EOptionStatus.Stopped && item.OptionStatus != EOptionStatus.Closed;
 			
 			if (wasAvailable && !nowAvailable)
 			{
@@ -365,8 +364,8 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 			}
 			else
 			{
-				bool wasNotAvailable = oldOptionStatus == EOptionStatus.Expired || oldOptionStatus == EOptionStatus.Expiring || oldOptionStatus == EOptionStatus.BetweenIssueAndExpire || oldOptionStatus == EOptionStatus.Closed;
-				bool nowIsAvailable = item.OptionStatus == EOptionStatus.Issued || item.OptionStatus == EOptionStatus.Reserved;
+				bool wasNotAvailable = oldOptionStatus == EOptionStatus.Stopped || oldOptionStatus == EOptionStatus.Closed;
+				bool nowIsAvailable = item.OptionStatus == EOptionStatus.Opened || item.OptionStatus == EOptionStatus.Displayed;
 
 				if (wasNotAvailable && nowIsAvailable)
 				{

@@ -30,7 +30,7 @@ namespace SyriNex.BusinessLogic.Services.Implementations
             this.Tracker = new GoogleAnalyticsService();
             this.TBTracker = new Services.Implementations.TrackerBirdService();
             this.Updater = new AppUpdaterService();
-            this.UserSettings = new LocalUserSettingsService();
+            this.UserSettings = new GraphSettingsManager();
             this.Media = new MediaService();
             this.Data = new DataFlow.DataService();
 
@@ -57,6 +57,8 @@ namespace SyriNex.BusinessLogic.Services.Implementations
                     this.TBTracker.SetCustomPropertyToTrack(ApplicationContext.Current.Settings.OperatorName);
                     this.TBTracker.StartTracking();
                 }, null);
+
+            CommonServices.DoSafe(() => this.Notifications.Start(), ex => Log.DefaultLogger.LogError("Failed to start notifications", ex));
 
             // History page size is passed for both size arguments.
             this.Data.InitializeSettings(

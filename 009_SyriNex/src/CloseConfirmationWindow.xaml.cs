@@ -1,0 +1,30 @@
+using System.Windows;
+using SyriNex.ViewModels;
+using WPFLocalizeExtension.Providers;
+
+namespace SyriNex
+{
+    /// <summary>
+    /// Asks whether to finish trading and close the program; the answer is in the DialogView's
+    /// ExitApplication once the window is closed (false when it is closed without an answer).
+    /// </summary>
+    public partial class CloseConfirmationWindow : Window
+    {
+        private readonly DialogView dialogView;
+
+        public CloseConfirmationWindow(DialogView dialogView)
+        {
+            InitializeComponent();
+            ResxLocalizationProvider.SetDefaultDictionary(this, string.Format("{0}StringResources", ApplicationContext.Current.Settings.Translations));
+
+            this.dialogView = dialogView;
+            DataContext = dialogView;
+            DontShowAgain.IsChecked = !dialogView.ShowInFuture;
+        }
+
+        private void DontShowAgain_OnClick(object sender, RoutedEventArgs e)
+        {
+            dialogView.ShowInFuture = DontShowAgain.IsChecked != true;
+        }
+    }
+}

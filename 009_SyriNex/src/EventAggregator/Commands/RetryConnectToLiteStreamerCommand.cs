@@ -1,0 +1,9 @@
+namespace EventAggregator.Commands
+{
+    /// <summary>
+    /// Asks for the streaming connection to the provider to be opened again.
+    /// </summary>
+    public class RetryConnectToLiteStreamerCommand
+    {
+    }
+}
