@@ -84,7 +84,7 @@ namespace SyriNex
                 & resultString != Utils.Localization.GetUIString("EOptionStatus_Unknown") 
                 & (tradeBox.TradeBoxType == ETradeBoxType.HighLow || (tradeBox.TradeBoxType == ETradeBoxType.Nhl && tradeBox.PercentagePayout > 0)))
             {
-                if (ApplicationContext.Current.Settings.PayoutDisplayMode == EPayoutDisplayMode.Multiplier)
+                if (ApplicationContext.Current.Settings.PayoutDisplayMode == EPayoutDisplayMode.FixedPoint)
                 {
                     // Multiplier mode shows 1 plus the percentage over 100, e.g. 85 gives 1.85,
                     // provided PercentagePayout is not an integer type.
