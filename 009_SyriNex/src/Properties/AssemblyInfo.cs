@@ -1,8 +1,6 @@
 using System.Reflection;
-using System.Windows;
 
 [assembly: AssemblyTitle("SyriNex")]
 [assembly: AssemblyProduct("SyriNex")]
 [assembly: AssemblyVersion("1.0.0.0")]
 [assembly: AssemblyFileVersion("1.0.0.0")]
-[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
