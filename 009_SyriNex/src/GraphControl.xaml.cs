@@ -6,16 +6,14 @@ namespace SyriNex
 	using ModulusFE.Indicators;
 	using ModulusFE.LineStudies;
 	using Model;
-	using Xceed.Wpf.Toolkit;
 	using SyriNex.BusinessLogic;
 	using SyriNex.BusinessLogic.DataFlow.Repository;
-	using SyriNex.BusinessLogic.DataFlow.StreamingData;
 	using SyriNex.BusinessLogic.Services;
 	using SyriNex.Controls;
 	using SyriNex.Controls.GraphHelpers;
     using SyriNex.Models;
-	using SyriNex.Models.TradeBoxModels;
 	using SyriNex.Utils;
+	using Localization = SyriNex.Utils.Localization;
     using WPFLocalizeExtension.Engine;
     using WPFLocalizeExtension.Providers;
     using IndicatorParameters = ModulusFE.StockChartX_IndicatorsParameters.IndicatorParameters;
@@ -236,12 +234,12 @@ namespace SyriNex
 				optionTypeColumn.Width = new GridLength(0);
 			}
 
-			tradeActions = AppController.Services.Data.GetTradeActionRepository();
+			tradeActions = (TradeActionRepository)AppController.Services.Data.GetTradeActionRepository();
 			tradeActions.OnItemAdded += (source, item) => AddTradeAction(item);
 			tradeActions.OnItemUpdated += (source, item) => UpdateTradeAction(item);
 			tradeActions.OnItemRemoved += (source, item) => DeleteTradeAction(item);
 
-			tradeBoxRepository = AppController.Services.Data.GetTradeBoxRepository();
+			tradeBoxRepository = (TradeBoxRepository)AppController.Services.Data.GetTradeBoxRepository();
 			tradeBoxRepository.OnInitialized += delegate(Object source, bool success)
 			{
 				// A box is already shown, so a repository re-initialization leaves the selection
@@ -274,7 +272,7 @@ namespace SyriNex
 							else
 							{
 								var tradeBoxTypesCollection = ApplicationContext.Current.Settings.IsNhlModeEnabled
-									? new List<ETradeBoxType> { ETradeBoxType.RangeShortTerm } : new List<ETradeBoxType> { ETradeBoxType.ShortTerm };
+									? new List<ETradeBoxType> { ETradeBoxType.NewHighLow } : new List<ETradeBoxType> { ETradeBoxType.HighLow };
 								cboOptionType.ItemsSource = tradeBoxTypesCollection;
 								cboOptionType.SelectedItem = tradeBoxTypesCollection[0];
 							}
@@ -370,9 +368,9 @@ namespace SyriNex
                 if (control == null)
                     return;
 
-                // The compact layout of the NHL control is used only in the QD64 view mode. Other
+                // The compact layout of the NHL control is used only in the AllFour view mode. Other
                 // modes use the detailed layout and a wider control.
-                if (AppController.AppModel.CurrentViewMode == EWindowViewMode.QD64)
+                if (AppController.AppModel.CurrentViewMode == EWindowViewMode.AllFour)
                 {
                     control.Width = 130; 
                     control.ShowCompactMode();
@@ -424,16 +422,16 @@ namespace SyriNex
                 if(!t.IsFaulted)
                 {
                     var taskState = (EErrorBuy)t.Result.ErrorCode;
-                    Dispatcher.BeginInvoke(new Action(() => FinishInvest(taskState == EErrorBuy.ErrNoError, TranslateBuyError(taskState))));
+                    Dispatcher.BeginInvoke(new Action(() => FinishInvest(taskState == EErrorBuy.NoError, TranslateBuyError(taskState))));
 
                     //show popup for trade action cancellation
-                    if(ApplicationContext.Current.Settings.IsCySecRegulated && taskState == EErrorBuy.ErrNoError)
+                    if(ApplicationContext.Current.Settings.IsCySecRegulated && taskState == EErrorBuy.NoError)
                     {
                         var tradeActionCancelationInfo = CA.Framework.IoC.Resolve<IServicesConnector>().GetTradeActionCancelationInformation(
                             new global::Model.Requests.GetTradeActionCancelationInformationRequest
                             {
                                 tradeActionID = t.Result.TradeActionID,
-                                sessionID = Models.ApplicationContext.Current.Session.UserIdentification.SessionID
+                                sessionID = ApplicationContext.Current.Session.UserIdentification.SessionID
                             });
                         // An ErrorCode of -1 from the lookup suppresses the popup, as does a trade
                         // that is not cancellable.
@@ -460,7 +458,7 @@ namespace SyriNex
             control.OnBuyClicked += NewHighLowOnBuy;
             control.OnOptionSelected += OnOptionSelected;
             control.RowSelected += NewHighLowOnRowSelected;
-            if (AppController.AppModel.CurrentViewMode == EWindowViewMode.QD64)
+            if (AppController.AppModel.CurrentViewMode == EWindowViewMode.AllFour)
             {
                 control.ShowCompactMode();
             }
@@ -478,7 +476,7 @@ namespace SyriNex
 				.DispatcherContinueWith(t =>
 				{
 					if (!t.IsFaulted)
-						FinishInvest(t.Result.ErrorCode == (int)EErrorBuy.ErrNoError, TranslateBuyError((EErrorBuy)t.Result.ErrorCode));
+						FinishInvest(t.Result.ErrorCode == (int)EErrorBuy.NoError, TranslateBuyError((EErrorBuy)t.Result.ErrorCode));
 				});
         }
 
@@ -496,8 +494,8 @@ namespace SyriNex
 
         private void NewHighLowOnRowSelected(object sender, EventArgs args)
         {
-            // Picking a row in the QD64 view asks the host to leave maximized mode.
-            if (AppController.AppModel.CurrentViewMode == EWindowViewMode.QD64)
+            // Picking a row in the AllFour view asks the host to show this graph alone.
+            if (AppController.AppModel.CurrentViewMode == EWindowViewMode.AllFour)
             {
                 if (this.OnMaximizeChange != null)
                     this.OnMaximizeChange(Model.GraphLocation, false);
@@ -524,25 +522,25 @@ namespace SyriNex
             {
                 switch (tradeBoxType)
                 {
-                    case ETradeBoxType.RangePreciseHighLow:
+                    case ETradeBoxType.OnDemand:
                         optionDecorator = new HLGraphOptionsDecorator(_stockChartX);
                         break;
-                    case ETradeBoxType.ShortTerm:
+                    case ETradeBoxType.HighLow:
                         optionDecorator = new HLGraphOptionsDecorator(_stockChartX);
                         break;
-                    case ETradeBoxType.RangeShortTerm:
+                    case ETradeBoxType.NewHighLow:
                         optionDecorator = new NHLGraphOptionDecorator(_stockChartX);
                         break;
                     case ETradeBoxType.OneTouch:
                         optionDecorator = new OTGraphOptionDecorator(_stockChartX);
                         break;
-                    case ETradeBoxType.RangeLongTerm:
+                    case ETradeBoxType.RangeHighLow:
                         optionDecorator = new RangeOptionDecorator(_stockChartX);
                         break;
-                    case ETradeBoxType.SpreadHighLow:
+                    case ETradeBoxType.Spread:
                         optionDecorator = new SpreadGraphOptionsDecorator(_stockChartX);
                         break;
-                    case ETradeBoxType.SpreadPreciseHighLow:
+                    case ETradeBoxType.SpreadOOD:
                         optionDecorator = new SpreadGraphOptionsDecorator(_stockChartX);;
                         break;
                     default:
@@ -560,9 +558,9 @@ namespace SyriNex
             // A null type keeps the current control. Returning early also avoids recreating a
             // control that already matches the type.
             if (tradeBoxType == null) return;
-            if (tradeBoxType == ETradeBoxType.ShortTerm && OptionInvestControl is HighLowControl)
+            if (tradeBoxType == ETradeBoxType.HighLow && OptionInvestControl is HighLowControl)
                 return;
-			if ((tradeBoxType == ETradeBoxType.RangeShortTerm) && (OptionInvestControl is NewHighLowControl))
+			if ((tradeBoxType == ETradeBoxType.NewHighLow) && (OptionInvestControl is NewHighLowControl))
 				return;
 
             // The old control's handlers are detached before it is removed, so buy clicks on the
@@ -587,17 +585,17 @@ namespace SyriNex
 
             switch (tradeBoxType)
             {
-                case ETradeBoxType.RangeShortTerm:
+                case ETradeBoxType.NewHighLow:
                     OptionInvestControl = CreateNewHighLowControl();
                     break;
-                case ETradeBoxType.ShortTerm:
-                case ETradeBoxType.RangeLongTerm:
+                case ETradeBoxType.HighLow:
+                case ETradeBoxType.RangeHighLow:
                 case ETradeBoxType.OneTouch:
-                case ETradeBoxType.RangePreciseHighLow:
+                case ETradeBoxType.OnDemand:
                     OptionInvestControl = CreateHighLowControl();
                     break;
-                case ETradeBoxType.SpreadHighLow:
-                case ETradeBoxType.SpreadPreciseHighLow:
+                case ETradeBoxType.Spread:
+                case ETradeBoxType.SpreadOOD:
                     OptionInvestControl = CreateSpreadControl();
                     break;
                 // Unknown types fall back to the HighLow control and are logged.
@@ -616,7 +614,7 @@ namespace SyriNex
 
             // Countdowns apply only to fixed absolute-time options. Any other box clears both
             // texts.
-            if (this.Model.TradeBox == null || this.Model.TradeBox.DurationType != EDurationType.FixedAbsoluteTime)
+            if (this.Model.TradeBox == null || this.Model.TradeBox.DurationType != EDurationType.FixedExpiration)
             {
                 txtExpirationTimer.Text = string.Empty;
 
@@ -629,9 +627,9 @@ namespace SyriNex
                 // The stop countdown shows only before stop while time remains, for example
                 // "(00:04:12)" inside the localized text. The format shows only hours, minutes and
                 // seconds, so any whole days are not displayed.
-                if (this.Model.TradeBox.OptionStatus == EOptionStatus.BeforeStop)
+                if (this.Model.TradeBox.OptionStatus == EOptionStatus.Opened)
                     txtStopTimer.Text = this.Model.TradeBox.StopTime > now
-                                               ? string.Format("(" + Localization.GetUIString("TradingStopsIn") + ")",
+                                               ? string.Format("(" + Localization.GetUIString("TradingStopsIn") + " {0})",
                                                                (this.Model.TradeBox.StopTime - now).ToString(
                                                                    @"hh\:mm\:ss"))
                                                : string.Empty;
@@ -639,7 +637,7 @@ namespace SyriNex
                 else
                     txtStopTimer.Text = string.Empty;
 
-                if (this.Model.TradeBox.OptionStatus == EOptionStatus.BeforeExpiration)
+                if (this.Model.TradeBox.OptionStatus == EOptionStatus.Stopped)
                     txtExpirationTimer.Text = this.Model.TradeBox.ExpirationTime > now
                                                   ? "(" + (this.Model.TradeBox.ExpirationTime - now).ToString(@"hh\:mm\:ss") + ")"
                                                   : string.Empty;
@@ -830,7 +828,7 @@ namespace SyriNex
                 cboCandleWidths.SelectedIndex = -1;
 
                 // Precise option types are measured by FixedDuration rather than Duration.
-                var optionDuration = Model.TradeBox.TradeBoxType == ETradeBoxType.RangePreciseHighLow || Model.TradeBox.TradeBoxType == ETradeBoxType.SpreadPreciseHighLow
+                var optionDuration = Model.TradeBox.TradeBoxType == ETradeBoxType.OnDemand || Model.TradeBox.TradeBoxType == ETradeBoxType.SpreadOOD
                     ? Model.TradeBox.FixedDuration
                     : Model.TradeBox.Duration;
 
@@ -913,7 +911,7 @@ namespace SyriNex
                 GraphOhlcSeries[3].TickBox = TickBoxPosition.Horizontal;
                 _stockChartX.ScalePrecision = 6;
 
-                SetCurrentOptionType(ApplicationContext.Current.Settings.IsNhlModeEnabled ? ETradeBoxType.RangeShortTerm : ETradeBoxType.ShortTerm);
+                SetCurrentOptionType(ApplicationContext.Current.Settings.IsNhlModeEnabled ? ETradeBoxType.NewHighLow : ETradeBoxType.HighLow);
 
                 // A single empty OHLC point at the current time gives the cleared chart one record
                 // to lay out against when no box is selected.
@@ -926,7 +924,7 @@ namespace SyriNex
                 // clear graph so no garbage candles will be shown
                 _stockChartX.Freeze();
                 _stockChartX.ClearAllSeries();
-                candlesRepository = AppController.Services.Data.GetCandleRepository(this, this.Model.TradeBox, this.Model.CandleWidth);
+                candlesRepository = (CandleRepository)AppController.Services.Data.GetCandleRepository(this, this.Model.TradeBox, this.Model.CandleWidth);
 
                 candlesRepository.OnItemAdded += CandlesRepositoryOnItemAdded;
                 candlesRepository.OnItemUpdated += CandlesRepositoryOnItemUpdated;
@@ -956,7 +954,7 @@ namespace SyriNex
                     SetGraphVisibleRange();
 
                     //Draw Start-Stop-Expiry Lines
-                    if (this.Model.TradeBox != null && this.Model.TradeBox.DurationType == EDurationType.FixedAbsoluteTime)
+                    if (this.Model.TradeBox != null && this.Model.TradeBox.DurationType == EDurationType.FixedExpiration)
                     {
                         DrawStartStopExpiry(this.Model.TradeBox.OpenTime, this.Model.TradeBox.StopTime, this.Model.TradeBox.ExpirationTime);
                     }
@@ -1028,7 +1026,7 @@ namespace SyriNex
                 SetCandlesMode();
 
             //Draw Start-Stop-Expiry Lines
-            if (this.Model.TradeBox != null && this.Model.TradeBox.DurationType == EDurationType.FixedAbsoluteTime)
+            if (this.Model.TradeBox != null && this.Model.TradeBox.DurationType == EDurationType.FixedExpiration)
             {
                 DrawStartStopExpiry(this.Model.TradeBox.OpenTime, this.Model.TradeBox.StopTime, this.Model.TradeBox.ExpirationTime);
             }
@@ -1663,7 +1661,7 @@ namespace SyriNex
                 else
                 {
                     var tradeBoxTypesCollection = ApplicationContext.Current.Settings.IsNhlModeEnabled
-                        ? new List<ETradeBoxType> { ETradeBoxType.RangeShortTerm } : new List<ETradeBoxType> { ETradeBoxType.ShortTerm };
+                        ? new List<ETradeBoxType> { ETradeBoxType.NewHighLow } : new List<ETradeBoxType> { ETradeBoxType.HighLow };
                     cboOptionType.ItemsSource = tradeBoxTypesCollection;
                     cboOptionType.SelectedItem = tradeBoxTypesCollection[0];
                 }
@@ -2266,15 +2264,15 @@ namespace SyriNex
 					// A marker is drawn once per trade action ID and only for successful actions.
 					// Duplicate add events are ignored.
 					if (!TradeActionDataMarkers.ContainsKey(tradeAction.TradeActionID)
-						&& tradeAction.Status == ETradeOpenStatus.Success)
+						&& tradeAction.Status == ETradeOpenStatus.Opened)
 					{
-						TradeActionDataMarkers.Add(tradeAction.TradeActionID, DrawTradeActionDM(tradeAction.TradingTime, Convert.ToSingle(tradeAction.TradingStrike, CultureInfo.InvariantCulture), tradeAction.InvestType == EInvestType.High, "BlueFontBrush"));
+						TradeActionDataMarkers.Add(tradeAction.TradeActionID, DrawTradeActionDM(tradeAction.TradingTime, Convert.ToSingle(tradeAction.TradingStrike, CultureInfo.InvariantCulture), tradeAction.InvestType == EInvestType.Up, "BlueFontBrush"));
 
 						// Range options have a second strike. A second marker pair is drawn with
 						// the opposite direction and added under the same ID.
-						if (tradeAction.OptionType == ETradeBoxType.RangeLongTerm)
+						if (tradeAction.OptionType == ETradeBoxType.RangeHighLow)
 						{
-							List<LineStudy> additionalRangeUserTexts = DrawTradeActionDM(tradeAction.TradingTime, Convert.ToSingle(tradeAction.AdditionalStrike, CultureInfo.InvariantCulture), !(tradeAction.InvestType == EInvestType.High));
+							List<LineStudy> additionalRangeUserTexts = DrawTradeActionDM(tradeAction.TradingTime, Convert.ToSingle(tradeAction.AdditionalStrike, CultureInfo.InvariantCulture), !(tradeAction.InvestType == EInvestType.Up));
 							foreach (LineStudy userText in additionalRangeUserTexts)
 							{
 								TradeActionDataMarkers[tradeAction.TradeActionID].Add(userText);
@@ -2301,7 +2299,7 @@ namespace SyriNex
 					{
 						// A trade that is no longer successful loses its markers, and its entry is
 						// removed so that it could be drawn again later.
-						if (tradeAction.Status != ETradeOpenStatus.Success)
+						if (tradeAction.Status != ETradeOpenStatus.Opened)
 						{
 							foreach(var dm in TradeActionDataMarkers[tradeAction.TradeActionID])
 								RemoveTradeActionDM(dm);
@@ -2342,7 +2340,7 @@ namespace SyriNex
             if (this.Model.TradeBox == null)
                 return;
 
-            var tradeActionUnclosedCollection = tradeActions.Items.Where(x => x.OptionInstanceID == this.Model.OptionInstanceId && x.Status == ETradeOpenStatus.Success).ToArray();
+            var tradeActionUnclosedCollection = tradeActions.Items.Where(x => x.OptionInstanceID == this.Model.OptionInstanceId && x.Status == ETradeOpenStatus.Opened).ToArray();
             // The payout is shown only when exactly one successful trade exists for this option
             // instance. With none or several, it is 0.
             this.Model.CurrentPayout = tradeActionUnclosedCollection.Length == 1 ? tradeActionUnclosedCollection[0].IncomeAmount : 0;
@@ -2476,64 +2474,64 @@ namespace SyriNex
             string ret;
 			switch (errorCode)
 			{
-                case EErrorBuy.ErrPlayerSuspended:
+                case EErrorBuy.AccPlayerIsSuspended:
                     ret = Localization.GetUIString("AccPlayerIsSuspended");
                     break;
-                case EErrorBuy.ErrExceedMaxLossPerDay:
+                case EErrorBuy.MaxLossPerDayExceeded:
                     ret = Localization.GetUIString("MaxLossPerDayExceeded");
                     break;
-                case EErrorBuy.ErrTradingNotAllowed:
+                case EErrorBuy.TradingNotAllowed:
                     ret = Localization.GetUIString("TradingNotAllowed");
                     break;
-                case EErrorBuy.ErrInvalidTradeActionID:
+                case EErrorBuy.InvalidTradeActionID:
                     ret = Localization.GetUIString("InvalidTradeActionID");
                     break;
-                case EErrorBuy.ErrMinMarginTimeToAllowTrade:
+                case EErrorBuy.MinMarginTimeToAllowTrade:
                     ret = Localization.GetUIString("MinMarginTimeToAllowTrade");
                     break;
-                case EErrorBuy.ErrMaxMarginToAllowTrade:
+                case EErrorBuy.ExceedMaxMarginToAllowTrade:
                     ret = Localization.GetUIString("ExceedMaxMarginToAllowTrade");
                     break;
-                case EErrorBuy.ErrMaxTraderExposure:
+                case EErrorBuy.ExceedMaxTraderExposure:
                     ret = Localization.GetUIString("ExceedMaxTraderExposure");
                     break;
-                case EErrorBuy.ErrInvalidStrike:
+                case EErrorBuy.InvalidTradingStrike:
                     ret = Localization.GetUIString("InvalidTradingStrike");
                     break;
-                case EErrorBuy.ErrMaxTradeVolume:
+                case EErrorBuy.ExceedMaxTradeVolume:
                     ret = Localization.GetUIString("ExceedMaxTradeVolume");
                     break;
-                case EErrorBuy.ErrInvestAmountTooLow:
+                case EErrorBuy.InvestAmountTooLow:
                     ret = Localization.GetUIString("InvestAmountTooLow");
                     break;
-                case EErrorBuy.ErrInvestAmountTooHigh:
+                case EErrorBuy.InvestAmountTooHigh:
                     ret = Localization.GetUIString("InvestAmountTooHigh");
                     break;
-                case EErrorBuy.ErrNotEnoughMoney:
+                case EErrorBuy.NotEnoughMoney:
                     ret = Localization.GetUIString("NotEnoughMoney");
                     break;
-                case EErrorBuy.ErrAddTradeActionFailed:
+                case EErrorBuy.AddTradeActionFailed:
                     ret = Localization.GetUIString("AddTradeActionFailed");
                     break;
-                case EErrorBuy.ErrExceedMaxLosses:
+                case EErrorBuy.ExceedMaxLosses:
                     ret = Localization.GetUIString("ExceedMaxLosses");
                     break;
-                case EErrorBuy.ErrExceedMaxProfits:
+                case EErrorBuy.ExceedMaxProfits:
                     ret = Localization.GetUIString("ExceedMaxProfits");
                     break;
-                case EErrorBuy.ErrInvestOutOfRange:
+                case EErrorBuy.InvestmentOutOfRange:
                     ret = Localization.GetUIString("InvestmentOutOfRange");
                     break;
-                case EErrorBuy.ErrExceedMaxTradeActions:
+                case EErrorBuy.ExceedMaxTradeActions:
                     ret = Localization.GetUIString("ExceedMaxTradeActions");
                     break;
-                case EErrorBuy.ErrInvalidOptionInstance:
+                case EErrorBuy.InvalidOptionInstance:
                     ret = Localization.GetUIString("InvalidOptionInstance");
                     break;
-                case EErrorBuy.InvalidSessionID:
+                case EErrorBuy.AutInvalidSessionID:
                     ret = Localization.GetUIString("AutInvalidSessionID");
                     break;
-                case EErrorBuy.ErrNoError:
+                case EErrorBuy.NoError:
                     ret = Localization.GetUIString("InvestWasSuccessful");
                     break;
                 default:

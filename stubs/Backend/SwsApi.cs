@@ -106,6 +106,9 @@ namespace SyriNex.Backend
                     CandleWidths = new Dictionary<int, string> { { 5, "5S" }, { 60, "1M" }, { 300, "5M" }, { 900, "15M" }, { 3600, "1H" }, { 14400, "4H" } },
                     DefaultCandleWidth = 60,
                     NumberOfCandlesOnGraph = 100,
+                    // The trade box tabs and categories the main window offers.
+                    OptionTabsList = new[] { "HL", "OD", "RANGE", "OT", "SPREAD", "SpreadOD" },
+                    MpOptionCategoriesList = new[] { "All", "Favorite", "Indices" },
                     Languages = new[] { "en-GB" },
                     MaxReconnectionAttempts = 3,
                     MaxTableSubscribesAttempts = 3,

@@ -30,5 +30,7 @@ namespace SyriNex.BusinessLogic
         SignalSubscriptionResponse GetUserSignalSubscriptions(GetSignalSubscriptionRequest requestData);
 
         GetTradeActionCancelationInformationResponse GetTradeActionCancelationInformation(GetTradeActionCancelationInformationRequest infoRequest);
+
+        CancelTradeActionResponse CancelTradeAction(CancelTradeActionRequest request);
     }
 }

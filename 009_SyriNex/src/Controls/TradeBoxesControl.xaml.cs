@@ -8,10 +8,9 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using SyriNex.BusinessLogic.DataFlow.Repository;
-using SyriNex.Model;
+using Model;
 using Trackerbird.Tracker;
 using System.Windows.Media;
-using Castle.Core.Internal;
 
 namespace SyriNex.Controls
 {
@@ -42,6 +41,7 @@ namespace SyriNex.Controls
             {
                 Log.DefaultLogger.LogError(string.Format("Missing resources for translations: {0}", currentTranslation));
             }
+            WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.PropertyChanged += Instance_PropertyChanged;
 
             // When multi-option mode is off, the tab strip is replaced by a single label row. Tabs
             // and lists are still bound below.
@@ -57,7 +57,7 @@ namespace SyriNex.Controls
                 LblLadder.Visibility = Visibility.Visible;
             }
             
-            tradeBoxRepository = AppController.Services.Data.GetTradeBoxRepository();
+            tradeBoxRepository = (TradeBoxRepository)AppController.Services.Data.GetTradeBoxRepository();
             // Availability changes re-filter only the affected box. Removal is handled separately.
             tradeBoxRepository.OnBecameAvailable += (sender, box) => RefreshItem(box);
             tradeBoxRepository.OnBecameUnavailable += (sender, box) => RefreshItem(box);
@@ -96,7 +96,7 @@ namespace SyriNex.Controls
             if(tradeBoxRepository.Items.Count == 0)
             {
                 ApplicationContext.Current.Settings.LiteStreamerIsOn = false;
-                AppController.StartMaintenanceMode();
+                AppController.StartMaintenanceMode(null, null);
             }
             
         }
@@ -205,7 +205,8 @@ namespace SyriNex.Controls
 
             // Combo entries whose category is missing from the settings list are collapsed, not
             // removed, so the SelectedIndex of 0 in the XAML still points to the first entry.
-            cboTypes.Items.Cast<object>().Where(item => !mpOptionCategoriesShouldBeDisplayed.Exists(x => (ETradeBoxCategory)x.DataContext == (ETradeBoxCategory)((ComboBoxItem)item).DataContext)).ForEach(item => ((ComboBoxItem)item).Visibility = Visibility.Collapsed);
+            foreach (var hiddenItem in cboTypes.Items.Cast<object>().Where(item => !mpOptionCategoriesShouldBeDisplayed.Exists(x => (ETradeBoxCategory)x.DataContext == (ETradeBoxCategory)((ComboBoxItem)item).DataContext)))
+                ((ComboBoxItem)hiddenItem).Visibility = Visibility.Collapsed;
         }
 
         /// <summary>
@@ -217,7 +218,7 @@ namespace SyriNex.Controls
         {
             TradeBoxBasic tradeBox = (TradeBoxBasic)tb;
 
-            return (tradeBox.TradeBoxType == ETradeBoxType.CfdHl || tradeBox.TradeBoxType == ETradeBoxType.CfdAddonMirrorHl) && tradeBox.IsAvailableNotClosed();
+            return (tradeBox.TradeBoxType == ETradeBoxType.HighLow || tradeBox.TradeBoxType == ETradeBoxType.NewHighLow) && tradeBox.IsAvailableNotClosed();
         }
 
         /// <summary>
@@ -229,7 +230,7 @@ namespace SyriNex.Controls
         {
             TradeBoxBasic tradeBox = (TradeBoxBasic)tb;
 
-            return tradeBox.TradeBoxType == ETradeBoxType.CfdRangeHl && tradeBox.IsAvailableNotClosed();
+            return tradeBox.TradeBoxType == ETradeBoxType.RangeHighLow && tradeBox.IsAvailableNotClosed();
         }
 
         /// <summary>
@@ -241,7 +242,7 @@ namespace SyriNex.Controls
         {
             TradeBoxBasic tradeBox = (TradeBoxBasic)tb;
 
-            return tradeBox.TradeBoxType == ETradeBoxType.CfdOnDemandHl && tradeBox.IsAvailableNotClosed();
+            return tradeBox.TradeBoxType == ETradeBoxType.OnDemand && tradeBox.IsAvailableNotClosed();
         }
 
         /// <summary>
@@ -273,7 +274,7 @@ namespace SyriNex.Controls
         {
             TradeBoxBasic tradeBox = (TradeBoxBasic)tb;
 
-            return tradeBox.TradeBoxType == ETradeBoxType.SpreadOnDemand && tradeBox.IsAvailableNotClosed();
+            return tradeBox.TradeBoxType == ETradeBoxType.SpreadOOD && tradeBox.IsAvailableNotClosed();
         }
         
         /// <summary>
@@ -489,7 +490,7 @@ namespace SyriNex.Controls
                 // Favourites is selected and the box is a favourite. This writes the box's
                 // Visibility property, which the item container style binds to, instead of
                 // changing the view filter.
-                tb.Visibility = currentCategory == ETradeBoxCategory.All || tb.Category == currentCategory || (currentCategory == ETradeBoxCategory.Favourites && tb.IsFavorite) ? Visibility.Visible : Visibility.Collapsed;
+                tb.Visibility = currentCategory == ETradeBoxCategory.All || tb.Category == currentCategory || (currentCategory == ETradeBoxCategory.Favorite && tb.IsFavorite) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
@@ -512,11 +513,11 @@ namespace SyriNex.Controls
             // into different lists here, one of them would never be re-filtered.
             switch (item.TradeBoxType)
             {
-                case ETradeBoxType.CfdHl:
-                case ETradeBoxType.CfdAddonMirrorHl:
+                case ETradeBoxType.HighLow:
+                case ETradeBoxType.NewHighLow:
                     view = hlListView.Items;                                        
                     break;
-                case ETradeBoxType.CfdRangeHl:
+                case ETradeBoxType.RangeHighLow:
                     view = rhlListView.Items;
                     break;
                 case ETradeBoxType.OneTouch:
@@ -525,10 +526,10 @@ namespace SyriNex.Controls
                 case ETradeBoxType.Spread:
                     view = spreadListView.Items;
                     break;
-                case ETradeBoxType.CfdOnDemandHl:
+                case ETradeBoxType.OnDemand:
                     view = ondListView.Items;
                     break;
-                case ETradeBoxType.SpreadOnDemand:
+                case ETradeBoxType.SpreadOOD:
                     view = spreadOnDemandListView.Items;
                     break;
             }

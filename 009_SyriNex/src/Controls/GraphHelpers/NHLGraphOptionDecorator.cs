@@ -74,9 +74,19 @@ namespace SyriNex.Controls.GraphHelpers
         }
 
         /// <summary>
-        /// Removes only the side line; the strike line stays on the chart.
+        /// Removes the side line and the strike line.
         /// </summary>
         public void Clear()
+        {
+            RemoveSideLine();
+            if (strikeLineStudy != null)
+            {
+                Chart.RemoveObject(strikeLineStudy);
+                strikeLineStudy = null;
+            }
+        }
+
+        private void RemoveSideLine()
         {
             if (nhlLineStudy != null)
             {
@@ -89,7 +99,7 @@ namespace SyriNex.Controls.GraphHelpers
         {
             // Removing the previous side line first means only one stays on the chart when the
             // side changes.
-            Clear();
+            RemoveSideLine();
 
             // A new GUID gives each line study a unique name on the chart.
             nhlLineStudy = Chart.CreateLineStudy(LineStudy.StudyTypeEnum.StaticLine, Guid.NewGuid().ToString(), lineBrush);

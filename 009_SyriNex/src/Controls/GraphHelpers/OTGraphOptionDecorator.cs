@@ -65,7 +65,7 @@ namespace SyriNex.Controls.GraphHelpers
                 tradebox = value;
                 // The boundary lines and the status listener exist only while drasarix is
                 // Active. Parse throws on a boundary string that is not a number.
-                if (tradebox.OptionStatus == EOptionStatus.Active)
+                if (tradebox.OptionStatus == EOptionStatus.Opened)
                 {
                     TradeBox.PropertyChanged += TradeBoxOnPropertyChanged;
                     topLine = CreateLine(double.Parse(TradeBox.BoundaryAbove, CultureInfo.InvariantCulture), lineBrush);
@@ -139,7 +139,7 @@ namespace SyriNex.Controls.GraphHelpers
             {
                 // Leaving Active removes only the boundaries and stops listening. The strike line
                 // stays.
-                if (TradeBox.OptionStatus != EOptionStatus.Active)
+                if (TradeBox.OptionStatus != EOptionStatus.Opened)
                 {
                     if (topLine != null)
                         Chart.RemoveObject(topLine);

@@ -1,0 +1,224 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using Model;
+using Model.ClientModels;
+
+namespace SyriNex.Controls
+{
+    /// <summary>
+    /// Raised when the user asks to buy: the sub-option, the side, the amount and the lots.
+    /// </summary>
+    public delegate void NewHighLowBuyHandler(object sender, int soiId, EInvestType investType, double amount, int lotAmount);
+
+    /// <summary>
+    /// The invest control of the ladder (New High/Low) trade boxes: the box's sub-options, each a
+    /// strike with a call and a put price, the number of lots and the buy button. One side of one
+    /// sub-option is chosen at a time; the amount bought is its price times the lots and must lie
+    /// within the session's smallest and largest amount. The compact mode leaves out the ratios and
+    /// the totals.
+    /// </summary>
+    public partial class NewHighLowControl : UserControl, IOptionInvestControl
+    {
+        private TradeBoxBasic tradeBox;
+        private SoiModel selectedSoi;
+        private int minAmount;
+        private int maxAmount;
+        private bool isBuying;
+
+        public NewHighLowControl()
+        {
+            InitializeComponent();
+            LotsBox.Text = "1";
+        }
+
+        public event NewHighLowBuyHandler OnBuyClicked;
+
+        public event OptionSelectedHandler OnOptionSelected;
+
+        /// <summary>
+        /// Raised when the user picks a sub-option.
+        /// </summary>
+        public event EventHandler RowSelected;
+
+        /// <summary>
+        /// The box's sub-options come from the data service, which follows them while the box is
+        /// shown.
+        /// </summary>
+        public TradeBoxBasic TradeBox
+        {
+            set
+            {
+                Select(null, false);
+                tradeBox = value;
+                SoiList.ItemsSource = value == null ? null : AppController.Services.Data.GetSoiRepository(this, value).Items;
+                UpdateTotals();
+            }
+        }
+
+        public void ClearData()
+        {
+            isBuying = false;
+            Select(null, false);
+            MessageText.Text = string.Empty;
+        }
+
+        public void SetInvestmentValues(int minInvestmentValue, int maxInvestmentValue, int investInterval)
+        {
+            minAmount = minInvestmentValue;
+            maxAmount = maxInvestmentValue;
+        }
+
+        public void FinishInvest(bool isSuccess, string message)
+        {
+            isBuying = false;
+            ShowMessage(message, isSuccess);
+            UpdateTotals();
+        }
+
+        public void ShowCompactMode()
+        {
+            ShowDetails(false);
+        }
+
+        public void ShowDetailedMode()
+        {
+            ShowDetails(true);
+        }
+
+        private void ShowDetails(bool visible)
+        {
+            CallRatioColumn.Width = visible ? double.NaN : 0;
+            PutRatioColumn.Width = visible ? double.NaN : 0;
+            DetailsBox.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        private void CallButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            Select((SoiModel)((FrameworkElement)sender).DataContext, true);
+        }
+
+        private void PutButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            Select((SoiModel)((FrameworkElement)sender).DataContext, false);
+        }
+
+        /// <summary>
+        /// Makes the side of the sub-option the only one chosen (null chooses none) and hands its
+        /// strike to the chart.
+        /// </summary>
+        private void Select(SoiModel soi, bool isCall)
+        {
+            if (selectedSoi != null && selectedSoi != soi)
+            {
+                selectedSoi.HighSelected = false;
+                selectedSoi.LowSelected = false;
+            }
+
+            selectedSoi = soi;
+            if (soi != null)
+            {
+                soi.HighSelected = isCall;
+                soi.LowSelected = !isCall;
+                SoiList.SelectedItem = soi;
+                MessageText.Text = string.Empty;
+
+                var handler = OnOptionSelected;
+                if (handler != null)
+                {
+                    handler(this, soi.Strike, isCall);
+                }
+            }
+
+            UpdateTotals();
+        }
+
+        private void SoiList_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var handler = RowSelected;
+            if (SoiList.SelectedItem != null && handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+
+        private void LotsBox_OnTextChanged(object sender, TextChangedEventArgs e)
+        {
+            UpdateTotals();
+        }
+
+        private void BuyButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            if (tradeBox == null || isBuying)
+            {
+                return;
+            }
+
+            if (!IsSideChosen())
+            {
+                ShowMessage(Utils.Localization.GetUIString("PleaseChooseCallOrPut"), false);
+                return;
+            }
+
+            int lots;
+            if (!TryGetLots(out lots))
+            {
+                ShowMessage(Utils.Localization.GetUIString("PleaseChooseAmount"), false);
+                return;
+            }
+
+            var amount = selectedSoi.SelectedPrice * lots;
+            if (amount < minAmount || amount > maxAmount)
+            {
+                ShowMessage(Utils.Localization.GetUIString("InvestmentOutOfRange"), false);
+                return;
+            }
+
+            isBuying = true;
+            MessageText.Text = string.Empty;
+            UpdateTotals();
+            var handler = OnBuyClicked;
+            if (handler != null)
+            {
+                handler(this, selectedSoi.SoiId, selectedSoi.HighSelected ? EInvestType.Up : EInvestType.Down, amount, lots);
+            }
+        }
+
+        private bool IsSideChosen()
+        {
+            return selectedSoi != null && (selectedSoi.HighSelected || selectedSoi.LowSelected);
+        }
+
+        private bool TryGetLots(out int lots)
+        {
+            return int.TryParse(LotsBox.Text, NumberStyles.Integer, CultureInfo.CurrentCulture, out lots) && lots > 0;
+        }
+
+        /// <summary>
+        /// The premium (the chosen side's price times the lots) and the payout (the session's lot
+        /// amount times the lots) of the chosen side; the buy button waits while a buy does.
+        /// </summary>
+        private void UpdateTotals()
+        {
+            int lots;
+            PremiumText.Text = string.Empty;
+            PayoutText.Text = string.Empty;
+            if (TryGetLots(out lots) && IsSideChosen())
+            {
+                var details = ApplicationContext.Current.Session.UserDetails;
+                PremiumText.Text = details.CurrencySymbol + " " + (selectedSoi.SelectedPrice * lots).ToString("N0", CultureInfo.CurrentCulture);
+                PayoutText.Text = details.CurrencySymbol + " " + (details.LotAmount * lots).ToString("N0", CultureInfo.CurrentCulture);
+            }
+
+            BuyButton.IsEnabled = tradeBox != null && !isBuying;
+        }
+
+        private void ShowMessage(string message, bool isSuccess)
+        {
+            MessageText.Foreground = isSuccess ? Brushes.Green : Brushes.Red;
+            MessageText.Text = message;
+        }
+    }
+}
