@@ -23,7 +23,7 @@ namespace SyriNex
         /// </summary>
         private static string FormatExpirationTime(TradeBoxBasic tradeBox)
         {
-            if (tradeBox.DurationType == EDurationType.Date)
+            if (tradeBox.DurationType == EDurationType.FixedExpiration)
             {
                 switch (tradeBox.OptionStatus)
                 {
@@ -38,7 +38,7 @@ namespace SyriNex
                         return tradeBox.ExpirationTime.ToString("HH:mm");
                 }
             }
-            if (tradeBox.DurationType == EDurationType.TimeSpan)
+            if (tradeBox.DurationType == EDurationType.FixedDuration)
             {
                 switch (tradeBox.OptionStatus)
                 {

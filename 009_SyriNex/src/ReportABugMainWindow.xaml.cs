@@ -19,20 +19,11 @@ namespace SyriNex
     /// <summary>
     ///     Interaction logic for ReportABugMainWindow.xaml
     /// </summary>
-    public class ReportABugMainWindow : Window, IComponentConnector
+    public partial class ReportABugMainWindow : Window
     {
         private string userMessage;
         private string issueCategory;
         private string generalDescription;
-        internal System.Windows.Controls.ComboBox IssueCategory;
-        internal System.Windows.Controls.TextBox IssueDescriptionContainer;
-        internal System.Windows.Controls.Button AttachAFile;
-        internal System.Windows.Media.BezierSegment Bsegment1;
-        internal System.Windows.Controls.TextBlock AttachAFileLabel;
-        internal System.Windows.Shapes.Line MouseOverLine;
-        internal System.Windows.Controls.StackPanel AttachedFilesContainer;
-        internal System.Windows.Controls.TextBlock MaxAlloewFilesLabel;
-        private bool _contentLoaded;
         private List<string> attachedFilesPath = new List<string>();
 
         /// <summary>
@@ -163,64 +154,5 @@ namespace SyriNex
 
 
 
-        #region IComponentConnector Members
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            var resourceLocater = new Uri("/SyriNex;component/reportabugmainwindow.xaml", UriKind.Relative);
-
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        #endregion
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    ((Button)target).Click += CloseButtonClickEvent;
-                    return;
-                case 2:
-                    IssueCategory = (System.Windows.Controls.ComboBox)target;
-                    return;
-                case 3:
-                    IssueDescriptionContainer = (System.Windows.Controls.TextBox)target;
-                    return;
-                case 4:
-                    AttachAFile = (System.Windows.Controls.Button)target;
-                    AttachAFile.Click += AttachAFileButtonClickEvent;
-                    return;
-                case 5:
-                    Bsegment1 = (System.Windows.Media.BezierSegment)target;
-                    return;
-                case 6:
-                    AttachAFileLabel = (System.Windows.Controls.TextBlock)target;
-                    return;
-                case 7:
-                    MouseOverLine = (System.Windows.Shapes.Line)target;
-                    return;
-                case 8:
-                    AttachedFilesContainer = (System.Windows.Controls.StackPanel)target;
-                    return;
-                case 9:
-                    MaxAlloewFilesLabel = (System.Windows.Controls.TextBlock)target;
-                    return;
-                case 10:
-                    ((Button)target).Click += SendButtonClickEvent;
-                    return;
-            }
-            _contentLoaded = true;
-        }
     }
 }

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using CA.Framework;
-using LSC.Framework;
 using SyriNex.BusinessLogic;
 using WPFLocalizeExtension.Providers;
 using System.Windows.Media;
@@ -114,6 +113,8 @@ namespace SyriNex
         {
             // Continue only re-runs the send step, and it runs on the UI thread. filesSent is set
             // by SendCollectedData and keeps the window open on failure.
+            // Like a retry, the step leaves FailedMethods before it runs, so a failure lists it once.
+            FailedMethods -= new NoArgsMethod(SendCollectedData);
             SendCollectedData();
             if (!filesSent)
                 return;
@@ -241,7 +242,7 @@ namespace SyriNex
                 .Cast<ManagementObject>().First()["Name"].ToString(),
             "CPU cores: " + Environment.ProcessorCount.ToString(),
             "RAM: " + (Int64.Parse(new ManagementObjectSearcher("SELECT * FROM Win32_PhysicalMemory").Get()
-          .Cast<ManagementObject>().First()["Capacity"].ToString()) / 1024 / 512).ToString(),
+          .Cast<ManagementObject>().First()["Capacity"].ToString()) / 1024 / 1024).ToString(),
             "Platform: "+ (Environment.Is64BitOperatingSystem ? "x64" : "x32"),
             "Installed.Net versions: " + Environment.NewLine + getDotNetVersions()
         };
@@ -272,11 +273,12 @@ namespace SyriNex
             {
                 ShowLoadingIcon(ConectivityCheckStatusImage);
                 SetInProcessTextColor(RunningConectivityText);
-                // The server URL is stripped down to a host name before resolving. All three hosts
-                // must resolve for the step to succeed.
+                // The server URL is stripped down to a host name before resolving. The external
+                // server is set only in CySec mode. Every host named must resolve for the step to
+                // succeed.
                 string DNS = "DNS :" + Environment.NewLine + Environment.NewLine +
                     ResolveDNS("api.platform-services.example") +
-                    ResolveDNS(ApplicationContext.Current.Settings.ExternalServerUrl.Replace("http://", "").Replace("/Client.svc/", "").Replace("/client.svc/", "")) +
+                    (ApplicationContext.Current.Settings.UseExternalServer ? ResolveDNS(ApplicationContext.Current.Settings.ExternalServerUrl.Replace("http://", "").Replace("/Client.svc/", "").Replace("/client.svc/", "")) : string.Empty) +
                     ResolveDNS("historicdata.chart-data.example");
                 addDataToTextFile(DNS);
                 ShowSuccessIcon(ConectivityCheckStatusImage);

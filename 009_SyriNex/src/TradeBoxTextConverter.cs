@@ -27,7 +27,7 @@ namespace SyriNex
         public static string FormatText(TradeBoxBasic tradeBox)
         {
             var resultString = string.Empty;
-            if (tradeBox.DurationType == EDurationType.Date)
+            if (tradeBox.DurationType == EDurationType.FixedExpiration)
             {
                 switch (tradeBox.OptionStatus)
                 {
@@ -53,7 +53,7 @@ namespace SyriNex
                         break;
                 }
             }
-            else if (tradeBox.DurationType == EDurationType.TimeSpan)
+            else if (tradeBox.DurationType == EDurationType.FixedDuration)
             {
                 // For TimeSpan boxes the status text is added after the duration, unless the
                 // status replaces it entirely.
@@ -82,13 +82,12 @@ namespace SyriNex
             if (resultString != Utils.Localization.GetUIString("EOptionStatus_Cancelled") 
                 & resultString != Utils.Localization.GetUIString("EOptionStatus_Suspended") 
                 & resultString != Utils.Localization.GetUIString("EOptionStatus_Unknown") 
-                & (tradeBox.TradeBoxType == ETradeBoxType.HighLow || (tradeBox.TradeBoxType == ETradeBoxType.Nhl && tradeBox.PercentagePayout > 0)))
+                & (tradeBox.TradeBoxType == ETradeBoxType.HighLow || (tradeBox.TradeBoxType == ETradeBoxType.NewHighLow && tradeBox.PercentagePayout > 0)))
             {
                 if (ApplicationContext.Current.Settings.PayoutDisplayMode == EPayoutDisplayMode.FixedPoint)
                 {
-                    // Multiplier mode shows 1 plus the percentage over 100, e.g. 85 gives 1.85,
-                    // provided PercentagePayout is not an integer type.
-                    resultString = resultString + " - " + (1 + tradeBox.PercentagePayout / 100);
+                    // Multiplier mode shows 1 plus the percentage over 100, e.g. 85 gives 1.85.
+                    resultString = resultString + " - " + (1 + tradeBox.PercentagePayout / 100.0);
                 }
                 else
                 {

@@ -147,10 +147,8 @@ namespace SyriNex.Controls
 
             foreach (var signalProvider in SignalProviders.Where(x => x.HasSubscription))
             {
-                // SubscriptionExpirationDate holds local time (set via ToLocalTime) but is
-                // compared with UtcNow here, so the comparison is shifted by the machine's UTC
-                // offset.
-                signalProvider.IsExpiring = signalProvider.SubscriptionExpirationDate <= DateTime.UtcNow.AddDays(ApplicationContext.Current.Settings.SignalSubscriptionExpirationDays);
+                // SubscriptionExpirationDate holds local time (set via ToLocalTime).
+                signalProvider.IsExpiring = signalProvider.SubscriptionExpirationDate <= DateTime.Now.AddDays(ApplicationContext.Current.Settings.SignalSubscriptionExpirationDays);
             }
 
             warningImage.Visibility = SignalProviders.Any(x => x.IsExpiring) ? Visibility.Visible : Visibility.Collapsed;
@@ -167,7 +165,7 @@ namespace SyriNex.Controls
                     var signalModel = new SignalModel
                     {
                         AssetName = signal.AssetName,
-                        Type = signal.Type == TrendSignalType.Up ? EInvestType.CallType : EInvestType.PutType,
+                        Type = signal.Type == TrendSignalType.Up ? EInvestType.Up : EInvestType.Down,
                         Length = FormatSignalLength(signal.SignalLength),
                         Expiration = signal.ExpirationTime,
                         ProviderName = ApplicationContext.Current.Settings.SignalProviders.First(x => x.Id == args.SignalProvider.ProviderId).Name,

@@ -22,7 +22,7 @@ namespace SyriNex.Converters
             if (values[0] != null)
             {
                 string optionStatus = values[0].ToString();
-                if (!optionStatus.Equals(EOptionStatus.Live.ToString()))
+                if (!optionStatus.Equals(EOptionStatus.Opened.ToString()))
                 {
                     return false;
                 }

@@ -36,7 +36,7 @@ namespace SyriNex.Converters
             }
             // A status that is missing or of another type counts as not Live.
             var tradeStatus = values[3] as EOptionStatus?;
-            if (!(tradeStatus != null && tradeStatus.Value == EOptionStatus.Live))
+            if (!(tradeStatus != null && tradeStatus.Value == EOptionStatus.Opened))
             {
                 return false;
             }
