@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using Model;
+using SyriNex.Controls;
 using SyriNex.Models;
 using SyriNex.Properties;
 using SyriNex.ViewModels;
@@ -12,8 +17,9 @@ namespace SyriNex
 {
     /// <summary>
     /// The trading window of a session: the graphs in ChartsGrid, the trade boxes in
-    /// TradeBoxesPanel and the plug-in views in LeftSidePanel. Closing it ends the session and the
-    /// program.
+    /// TradeBoxesPanel and the plug-in views in LeftSidePanel; the open trades, which can be sold,
+    /// and the signals at the bottom; a bug report from the menu. Closing it ends the session and
+    /// the program.
     /// </summary>
     public partial class MainWindow : Window
     {
@@ -43,6 +49,67 @@ namespace SyriNex
         public void SetConfigData(ProviderConfigurationData configData)
         {
             ConfigData = configData;
+        }
+
+        /// <summary>
+        /// The window shows after login, when the session's data and signal providers are there.
+        /// </summary>
+        private void MainWindow_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            foreach (var column in ApplicationContext.Current.Settings.TradeActionTableColumnsToDisplay)
+            {
+                OpenTradesGrid.Columns.Add(new DataGridTextColumn { Header = Utils.Localization.GetUIString(column), Binding = new Binding(column) });
+            }
+
+            var openTrades = new ListCollectionView(AppController.Services.Data.GetTradeActionRepository().Items)
+            {
+                Filter = tradeAction => ((TradeActionBasic)tradeAction).Status == ETradeOpenStatus.Opened,
+                IsLiveFiltering = true
+            };
+            openTrades.LiveFilteringProperties.Add("Status");
+            OpenTradesGrid.ItemsSource = openTrades;
+
+            var signals = new SignalsControl();
+            signals.OnButtonSelectPressed += LoadSignalAsset;
+            SignalsPanel.Content = signals;
+        }
+
+        /// <summary>
+        /// Default mode confirms a sell in its popup; in one-click mode the popup sells at once.
+        /// </summary>
+        private void SellButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            var sellPopup = new SellPopupWindow((TradeActionBasic)((FrameworkElement)sender).DataContext) { Owner = this };
+            sellPopup.Show();
+
+            if (ApplicationContext.Current.Settings.SellMode == SellMode.OneClick)
+            {
+                sellPopup.SellButton.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+            }
+        }
+
+        /// <summary>
+        /// Shows the signal's asset in a graph: the open trade box of that asset whose expiry is
+        /// nearest the signal's. False when the asset has none.
+        /// </summary>
+        private bool LoadSignalAsset(string assetName, DateTime expirationTime)
+        {
+            var tradeBox = AppController.Services.Data.GetTradeBoxRepository().Items
+                .Where(x => x.AssetName == assetName && x.OptionStatus == EOptionStatus.Opened)
+                .OrderBy(x => Math.Abs((x.ExpirationTime - expirationTime).Ticks))
+                .FirstOrDefault();
+            if (tradeBox == null)
+            {
+                return false;
+            }
+
+            AppController.LoadOptionIntance(tradeBox.OptionInstanceID);
+            return true;
+        }
+
+        private void ReportIssue_OnClick(object sender, RoutedEventArgs e)
+        {
+            new ReportABugMainWindow().Show();
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 // Part of the stand-in trading back end (stubs/Backend). The HTTP side: an HttpListener on
 // http://127.0.0.1:{port}/ that hands each call to the SWS API (at the root), the provider API (under
-// provider/ and marketing/), the candle history (Candles/Get) or the server clock (time), and writes
-// the reply as JSON. Start and Stop let tests run it inside their own process.
+// provider/ and marketing/), the candle history (Candles/Get), the signal feed (Signals/Get) or the
+// server clock (time), and writes the reply as JSON. Start and Stop let tests run it inside their own process.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -9,6 +9,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
+using Model;
 using Newtonsoft.Json;
 
 namespace SyriNex.Backend
@@ -50,6 +51,7 @@ namespace SyriNex.Backend
             new SwsApi(Desk).AddRoutes(routes);
             new ProviderApi(Desk).AddRoutes(routes);
             routes["Candles/Get"] = GetCandles;
+            routes["Signals/Get"] = GetSignals;
             routes["time"] = call => (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
             listener.Prefixes.Add(BaseUrl);
         }
@@ -194,6 +196,33 @@ namespace SyriNex.Backend
             // fields' names.
             var settings = new JsonSerializerSettings { ContractResolver = new Newtonsoft.Json.Serialization.DefaultContractResolver { IgnoreSerializableAttribute = false } };
             return JsonConvert.SerializeObject(candles, settings);
+        }
+
+        /// <summary>
+        /// GET Signals/Get?since= (UTC ticks): the trend signals issued after since, oldest first,
+        /// of those still running. At each minute's start, every asset whose last one-minute candle
+        /// turned against the one before gets a signal in the new direction, lasting as long as a
+        /// trade (TradingDesk.ExpiryMinutes).
+        /// </summary>
+        private object GetSignals(Call call)
+        {
+            int length = TradingDesk.ExpiryMinutes * 60;
+            var now = DateTime.UtcNow;
+            long since = Math.Max(long.Parse(call.Query["since"]), now.AddSeconds(-length).Ticks);
+            var signals = new List<TrendSignal>();
+            for (var at = new DateTime(since - since % TimeSpan.TicksPerMinute, DateTimeKind.Utc).AddMinutes(1); at <= now; at = at.AddMinutes(1))
+            {
+                foreach (var asset in Desk.Assets)
+                {
+                    var candles = CandleSource.Compute(asset, 60, at.AddMinutes(-2), at, 2);
+                    bool up = candles[1].Close > candles[1].Open;
+                    if (up != candles[0].Close > candles[0].Open)
+                    {
+                        signals.Add(new TrendSignal { AssetName = asset, Type = up ? TrendSignalType.Up : TrendSignalType.Down, ExpirationTime = at.AddSeconds(length), SignalLength = length });
+                    }
+                }
+            }
+            return signals;
         }
     }
 }

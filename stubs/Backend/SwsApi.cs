@@ -250,7 +250,14 @@ namespace SyriNex.Backend
                     ProviderId = request.ProviderID,
                     CreationDate = desk.Started,
                     ExpirationDate = desk.Started.AddDays(SignalSubscriptionDays),
-                    SignalProvider = new SignalProviderData { Id = SignalProviderId, Name = SignalProviderName, Configs = new Dictionary<string, string>(), Maps = new Dictionary<string, string>() }
+                    SignalProvider = new SignalProviderData
+                    {
+                        Id = SignalProviderId,
+                        Name = SignalProviderName,
+                        // The client's provider of this feed (stubs/SignalFeed) and where it asks.
+                        Configs = new Dictionary<string, string> { { "ProviderType", "SignalFeed.BackendSignalProvider, SignalFeed" }, { "Url", call.BaseUrl + "Signals/Get" } },
+                        Maps = new Dictionary<string, string>()
+                    }
                 });
             }
             return new SignalSubscriptionResponse { Subscriptions = subscriptions.Where(s => request.SubscriptionToGet == null || s.SubscriptionId == request.SubscriptionToGet).ToList() };

@@ -26,12 +26,7 @@ namespace SyriNex.Tests.Provider
 
         public ZalteZaTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server = new BackendServer(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "backend.json"));
-            server.Start();
+            server = TestBackend.Start();
 
             using (var client = new HttpClient { BaseAddress = new Uri(server.BaseUrl) })
             {

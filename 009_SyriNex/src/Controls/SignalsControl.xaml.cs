@@ -9,6 +9,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
 
+using CA.Framework;
 using CA.Framework.Signals;
 
 using General.Common;
@@ -31,6 +32,7 @@ namespace SyriNex.Controls
         public readonly ObservableCollection<SignalProviderModel> SignalProviders;
         public readonly ObservableCollection<SignalModel> Signals = new ObservableCollection<SignalModel>();
         readonly DispatcherTimer signalListUpdateTimer = new DispatcherTimer(DispatcherPriority.DataBind);
+        readonly ISignalProviderService signalsClient;
 
         public SignalsControl()
         {
@@ -70,6 +72,11 @@ namespace SyriNex.Controls
                 );
 
             SignalProviders = new ObservableCollection<SignalProviderModel>(r);
+
+            // The session's signal providers; the subscriptions' first load starts them.
+            signalsClient = IoC.Resolve<ISignalProviderService>();
+            signalsClient.NewSignalsReceived += SignalsClientOnNewSignalsReceived;
+            signalsClient.SignalProviderException += SignalsClientOnSignalProviderException;
         }
 
         private void SignalsControl_OnInitialized(object sender, EventArgs e)
@@ -96,6 +103,7 @@ namespace SyriNex.Controls
             // failed one, so updates never run before the initial state is applied.
             AppController.Services.Notifications.OnSignalSubscriptionChange += OnSignalSubscriptionChangeNotification;
 
+            var runningSubscriptions = new List<SignalProviderInitData>();
             if (signalSubscriptionResponse != null && signalSubscriptionResponse.Subscriptions != null)
             {
                 foreach (var subscription in signalSubscriptionResponse.Subscriptions)
@@ -106,9 +114,17 @@ namespace SyriNex.Controls
                     {
                         signalProvider.HasSubscription = true;
                         signalProvider.SubscriptionExpirationDate = subscription.ExpirationDate.ToLocalTime();
+                        if (subscription.ExpirationDate > DateTime.UtcNow)
+                        {
+                            runningSubscriptions.Add(ToInitData(subscription));
+                        }
                     }
                 }
             }
+
+            // Signals flow only for the providers of subscriptions that have not expired.
+            signalsClient.Initialize(runningSubscriptions);
+            signalsClient.Start();
 
             // This continuation runs off the UI thread; the DispatcherTimer must be started
             // through the Dispatcher so its ticks fire on the UI thread.
@@ -129,8 +145,33 @@ namespace SyriNex.Controls
                     // whose subscription lapsed stops being checked for IsExpiring on later ticks.
                     signalProvider.HasSubscription = subscription.ExpirationDate > DateTime.UtcNow;
                     signalProvider.SubscriptionExpirationDate = subscription.ExpirationDate.ToLocalTime();
+
+                    signalsClient.Update(ToInitData(subscription));
+                    if (signalProvider.HasSubscription)
+                    {
+                        signalsClient.Start(subscription.SignalProvider.Id);
+                    }
+                    else
+                    {
+                        signalsClient.Stop(subscription.SignalProvider.Id);
+                    }
                 }
             }
+        }
+
+        /// <summary>
+        /// The settings of a subscription's signal provider, as the signal providers take them.
+        /// </summary>
+        static SignalProviderInitData ToInitData(UserSignalSubscriptionData subscription)
+        {
+            return new SignalProviderInitData
+            {
+                Id = subscription.SignalProvider.Id,
+                SubscriptionId = subscription.SubscriptionId,
+                ExpirationDate = subscription.ExpirationDate,
+                Configs = subscription.SignalProvider.Configs,
+                Maps = subscription.SignalProvider.Maps
+            };
         }
 
         void SignalListUpdateTimerOnTick(object sender, EventArgs eventArgs)

@@ -5,6 +5,7 @@ namespace SyriNex.BusinessLogic.Windsor
 
     using CA.Framework.History;
     using CA.Framework.Logging;
+    using CA.Framework.Signals;
     using CA.Framework.Trading;
 
     using RALTAFEN.ClientHistoryProvider;
@@ -36,6 +37,7 @@ namespace SyriNex.BusinessLogic.Windsor
             container.Register(Component.For<IClientHistoryProvider>().ImplementedBy<MPClientHistoryProvider>());
             container.Register(Component.For<IClientUpdaterProviderServices>().ImplementedBy<ZalteZa>());
             container.Register(Component.For<IServicesProvider>().ImplementedBy<AppServicesProvider>());
+            container.Register(Component.For<ISignalProviderService>().ImplementedBy<SignalProviderService>());
             container.Register(Component.For<AppController>().ImplementedBy<AppController>());
 
             // The factory reads the server URL when the connector is first resolved, so settings

@@ -76,6 +76,7 @@ namespace SyriNex.BusinessLogic.Services.Implementations
             // plug-ins stop before data disconnects.
             CommonServices.DoSafe(() => this.Plugins.Shutdown(), ex => Log.DefaultLogger.LogError("Failed to shutdown plug-ins", ex));
             CommonServices.DoSafe(() => this.Notifications.Stop(), ex => Log.DefaultLogger.LogError("Failed to stop notifications", ex));
+            CommonServices.DoSafe(() => CA.Framework.IoC.Resolve<CA.Framework.Signals.ISignalProviderService>().Stop(), ex => Log.DefaultLogger.LogError("Failed to stop the signal providers", ex));
             CommonServices.DoSafe(() => this.Data.Disconnect(), ex => Log.DefaultLogger.LogError("Failed to disconnect data services", ex));
             CommonServices.DoSafe(() => this.UserSettings.Save(), ex => Log.DefaultLogger.LogError("Failed to save user settings", ex));
             CommonServices.DoSafe(() => this.TBTracker.StopTracking(), ex => Log.DefaultLogger.LogError("Failed to stop TrackerBird tracking", ex));
