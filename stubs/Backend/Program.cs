@@ -1,8 +1,8 @@
 // Stand-in for the trading back end, which cannot be had here: one console program that answers, on
 // http://127.0.0.1:{port}/, the calls the client makes to its back end (the SWS API at the root, the
-// provider API under provider/ and marketing/, candle history at Candles/Get and the server clock
-// at time), keeping accounts, sessions and trades in memory. The accounts come from backend.json
-// beside the program (or the file given as the second argument).
+// provider API under provider/ and marketing/, candle history at Candles/Get, trend signals at
+// Signals/Get and the server clock at time), keeping accounts, sessions and trades in memory. The
+// accounts come from backend.json beside the program (or the file given as the second argument).
 //   mono SyriNex.Backend.exe 8085 [backend.json]
 using System;
 using System.IO;
