@@ -84,7 +84,7 @@ namespace SyriNex.Plugins.News
             LocalizeDictionary.Instance.PropertyChanged +=
                 (sender, args) =>
                 {
-                    if (args.PropertyName == "Culture")
+                    if (args.PropertyName == "Culture" && _configRssUrl != null)
                     {
                         // Re-runs the culture lookup on the stored config string. This handler is
                         // attached only in the parameterless constructor.

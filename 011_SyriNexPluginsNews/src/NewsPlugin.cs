@@ -15,7 +15,7 @@ namespace SyriNex.Plugins.News
     ///     Version: A version number.
     ///     
     /// </summary>
-    [AddIn("com.obvanex.plugins.news", Description = "Yahoo financial news plugin", Publisher = "SyriNex", Version = "1.0")]
+    [AddIn("com.10trader.plugins.news", Description = "Yahoo financial news plugin", Publisher = "SyriNex", Version = "1.0")]
     public class NewsPlugin : PluginBase
     {
         ///<summary>

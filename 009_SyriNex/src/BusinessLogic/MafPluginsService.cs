@@ -138,9 +138,8 @@ namespace SyriNex.BusinessLogic
                 var appDomain = sender as AppDomain;
                 if (appDomain == null) return;
 
-                // Controller is null for a container that failed between Activate and
-                // GetAddInController, and such a container would make this lookup throw.
-                var container = pluginContainers.FirstOrDefault(x => x.Controller.AppDomain == appDomain);
+                // Controller is null for a container not (or not fully) activated; it is skipped.
+                var container = pluginContainers.FirstOrDefault(x => x.Controller != null && x.Controller.AppDomain == appDomain);
                 if (container != null)
                 {
                     var ex = (Exception)args.ExceptionObject;
