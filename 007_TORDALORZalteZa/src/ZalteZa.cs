@@ -121,7 +121,7 @@ namespace TORDALOR.ZalteZa
             if (response == null || response.hasErrors)
             {
                 // A null response passes an empty error list, so the mapped code comes out as
-                // ErrorNotSet.
+                // GeneralError.
                 return new Model.Responses.LoginResponse { ErrorMessage = string.Empty, ErrorCode = HandleLoginError(response != null ? response.errors : new ErrorMessage[] { }) };
             }
 
@@ -206,7 +206,7 @@ namespace TORDALOR.ZalteZa
             var response = Get<Model.Requests.CancelTradeActionRequest, Model.Responses.CancelTradeActionResponse>("CancelTradeAction", request);
             if (response == null || response.hasErrors)
             {
-                Logger.Warn("Get operator site state failed");
+                Logger.Warn("Cancel trade action failed");
                 return new Model.Responses.CancelTradeActionResponse { ErrorMessage = string.Empty, ErrorCode = HandleCancelTradeActionError(response != null ? response.errors : new ErrorMessage[] { }) };
             }
             return new Model.Responses.CancelTradeActionResponse();
@@ -502,9 +502,9 @@ namespace TORDALOR.ZalteZa
             {
                 return new Model.Responses.GetTokenResponse(-1, string.Empty);
             }
-            // Any non-null errors array counts as a failure, and the first error's description is
+            // A non-empty errors array counts as a failure, and the first error's description is
             // passed on.
-            if (response.errors != null)
+            if (response.hasErrors)
             {
                 return new Model.Responses.GetTokenResponse(-1, response.errors.FirstOrDefault().description);
             }
@@ -633,7 +633,7 @@ namespace TORDALOR.ZalteZa
         }
         /// <summary>
         /// The first recognised code wins, because later errors are only checked while the code is
-        /// still ErrorNotSet. Unrecognised codes and an empty list both give ErrorNotSet. The full
+        /// still GeneralError. Unrecognised codes and an empty list both give GeneralError. The full
         /// error list is always logged, even when it is empty.
         /// </summary>
         private int HandleLoginError(IEnumerable<ErrorMessage> errors)
