@@ -64,6 +64,8 @@ namespace SyriNex
 
 			ServicePointManager.DefaultConnectionLimit = 10;
 			Services = IoC.Resolve<IServicesProvider>();
+			// The login sends the names of the installed plug-ins, so they are found first.
+			Services.Plugins.InitializePluginsStore();
 			AppModel = new AppModel();
 
 			// The container's instance subscribes to the connection events.
@@ -86,6 +88,7 @@ namespace SyriNex
 
 			AppModel.StartSession(loginData);
 			Services.StartServices(loginData);
+			Services.Plugins.LoadPlugins(ApplicationContext.Current.Settings.PluginsConfiguration);
 
 			timeSyncronizer = new TimeSyncronizer(AppModel, IoC.Resolve<IClientUpdaterProviderServices>());
 		}

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Controls;
 using Model;
 using SyriNex.Models;
 using SyriNex.Properties;
 using SyriNex.ViewModels;
+using WPFLocalizeExtension.Engine;
 using WPFLocalizeExtension.Providers;
 
 namespace SyriNex
@@ -43,6 +45,33 @@ namespace SyriNex
         public void SetConfigData(ProviderConfigurationData configData)
         {
             ConfigData = configData;
+        }
+
+        /// <summary>
+        /// Shows the left-side view of each plug-in the session loaded, and passes culture changes
+        /// on to the plug-ins.
+        /// </summary>
+        private void MainWindow_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            foreach (var plugin in AppController.Services.Plugins.GetPlugins())
+            {
+                var view = plugin.GetLeftSideView();
+                if (view != null)
+                {
+                    LeftSidePanel.Items.Add(new TabItem { Header = plugin.GetCustomData("DisplayName"), Content = view });
+                }
+            }
+
+            LocalizeDictionary.Instance.PropertyChanged += (s, args) =>
+            {
+                if (args.PropertyName == "Culture")
+                {
+                    foreach (var plugin in AppController.Services.Plugins.GetPlugins())
+                    {
+                        plugin.ChangeCulture(LocalizeDictionary.Instance.Culture.Name);
+                    }
+                }
+            };
         }
 
         /// <summary>

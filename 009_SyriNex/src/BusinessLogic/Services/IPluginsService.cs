@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SyriNex.PluginHost.View;
 
 namespace SyriNex.BusinessLogic.Services
 {
@@ -7,6 +8,12 @@ namespace SyriNex.BusinessLogic.Services
     /// </summary>
     public interface IPluginsService
     {
+        void InitializePluginsStore();
+
+        void LoadPlugins(IEnumerable<Model.PluginData> pluginsData);
+
+        IEnumerable<IPluginView> GetPlugins();
+
         IEnumerable<string> GetPluginNamesList();
 
         void Shutdown();
