@@ -11,6 +11,7 @@ using SyriNex.Controls;
 using SyriNex.Models;
 using SyriNex.Properties;
 using SyriNex.ViewModels;
+using WPFLocalizeExtension.Engine;
 using WPFLocalizeExtension.Providers;
 
 namespace SyriNex
@@ -52,10 +53,31 @@ namespace SyriNex
         }
 
         /// <summary>
-        /// The window shows after login, when the session's data and signal providers are there.
+        /// Shows the left-side view of each plug-in the session loaded, and passes culture changes
+        /// on to the plug-ins. Lists the session's open trades and hosts its signals.
         /// </summary>
         private void MainWindow_OnLoaded(object sender, RoutedEventArgs e)
         {
+            foreach (var plugin in AppController.Services.Plugins.GetPlugins())
+            {
+                var view = plugin.GetLeftSideView();
+                if (view != null)
+                {
+                    LeftSidePanel.Items.Add(new TabItem { Header = plugin.GetCustomData("DisplayName"), Content = view });
+                }
+            }
+
+            LocalizeDictionary.Instance.PropertyChanged += (s, args) =>
+            {
+                if (args.PropertyName == "Culture")
+                {
+                    foreach (var plugin in AppController.Services.Plugins.GetPlugins())
+                    {
+                        plugin.ChangeCulture(LocalizeDictionary.Instance.Culture.Name);
+                    }
+                }
+            };
+
             foreach (var column in ApplicationContext.Current.Settings.TradeActionTableColumnsToDisplay)
             {
                 OpenTradesGrid.Columns.Add(new DataGridTextColumn { Header = Utils.Localization.GetUIString(column), Binding = new Binding(column) });
