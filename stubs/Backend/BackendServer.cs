@@ -1,14 +1,17 @@
 // Part of the stand-in trading back end (stubs/Backend). The HTTP side: an HttpListener on
 // http://127.0.0.1:{port}/ that hands each call to the SWS API (at the root), the provider API (under
-// provider/ and marketing/), the candle history (Candles/Get), the signal feed (Signals/Get) or the
-// server clock (time), and writes the reply as JSON. Start and Stop let tests run it inside their own process.
+// provider/ and marketing/), the candle history (Candles/Get), the signal feed (Signals/Get), the
+// news feed (News/Rss) or the server clock (time), and writes the reply as JSON (the news as RSS). Start and Stop let tests run it inside their own process.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using Model;
 using Newtonsoft.Json;
 
@@ -52,6 +55,7 @@ namespace SyriNex.Backend
             new ProviderApi(Desk).AddRoutes(routes);
             routes["Candles/Get"] = GetCandles;
             routes["Signals/Get"] = GetSignals;
+            routes["News/Rss"] = GetNews;
             routes["time"] = call => (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
             listener.Prefixes.Add(BaseUrl);
         }
@@ -223,6 +227,30 @@ namespace SyriNex.Backend
                 }
             }
             return signals;
+        }
+
+        /// <summary>
+        /// GET News/Rss: an RSS 2.0 feed with a headline per asset on its move in the current hour,
+        /// read from its one-hour candle; each item links to that hour's five-minute candles.
+        /// </summary>
+        private object GetNews(Call call)
+        {
+            var now = DateTime.UtcNow;
+            var channel = new XElement("channel",
+                new XElement("title", "Market moves"),
+                new XElement("link", call.BaseUrl),
+                new XElement("description", "The assets' moves in the current hour"));
+            foreach (var asset in Desk.Assets)
+            {
+                var hour = CandleSource.Compute(asset, 3600, now, now.AddSeconds(1), 1).Last();
+                double change = (hour.Close - hour.Open) / hour.Open * 100;
+                channel.Add(new XElement("item",
+                    new XElement("title", string.Format(CultureInfo.InvariantCulture, "{0} {1} {2:0.00}% to {3}", asset, change < 0 ? "down" : "up", Math.Abs(change), hour.Close)),
+                    new XElement("description", string.Format(CultureInfo.InvariantCulture, "Since {0:HH:mm} UTC: open {1}, high {2}, low {3}, last {4}.", hour.StartTimestampUtc, hour.Open, hour.High, hour.Low, hour.Close)),
+                    new XElement("link", string.Format(CultureInfo.InvariantCulture, "{0}Candles/Get?assetName={1}&timeFrame=1&timeFrameDuration=5&startDateTicks={2}&endDateTicks={3}&numOfCandlesLimit=12", call.BaseUrl, asset, hour.StartTimestampUtc.Ticks, now.Ticks)),
+                    new XElement("pubDate", now.ToString("r", CultureInfo.InvariantCulture))));
+            }
+            return new XDocument(new XElement("rss", new XAttribute("version", "2.0"), channel)).ToString();
         }
     }
 }

@@ -91,6 +91,7 @@ namespace SyriNex.Backend
                 OperatorExternalId = TradingDesk.OperatorId,
                 ProviderMode = EProviderMode.Client,
                 MarketingAPIUrl = url + "marketing/",
+                RssUrl = url + "News/Rss",
                 GetBalanceIntervalSeconds = 10,
                 // The provider's connector answers no marketing calls, so the client asks none.
                 GetVipIntervalSeconds = 0,
