@@ -66,8 +66,8 @@ namespace SyriNex.BusinessLogic.Services
         }
 
         /// <summary>
-        /// Google Analytics keeps no custom properties and needs no session start or stop: these
-        /// three do nothing.
+        /// The rest of ITrackingService is TrackerBird's (the program calls these on TBTracker
+        /// only): here they do nothing.
         /// </summary>
         public void SetCustomPropertyToTrack(string operatorName)
         {
@@ -83,17 +83,14 @@ namespace SyriNex.BusinessLogic.Services
 
         public void TrackLoginWindowClick(string label)
         {
-            TrackEvent(LoginCategory, "Click", label);
         }
 
         public void TrackTradeBoxClick(string label)
         {
-            TrackEvent(TradeBoxCategory, "Click", label);
         }
 
         public void TrackGraphClick(string label)
         {
-            TrackEvent(GraphCategory, "Click", label);
         }
 
         public void TrackSuccessfulLogin(string label)
