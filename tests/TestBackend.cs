@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using Model;
+using Model.Responses;
 using SyriNex.Backend;
 
 namespace SyriNex.Tests
@@ -21,6 +24,18 @@ namespace SyriNex.Tests
             var server = new BackendServer(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "backend.json"));
             server.Start();
             return server;
+        }
+
+        /// <summary>
+        /// The operator configs the program fetches at login (User/GetOperatorConfigs).
+        /// </summary>
+        public static LoginResponse OperatorConfigs(BackendServer server)
+        {
+            using (var client = new HttpClient { BaseAddress = new Uri(server.BaseUrl) })
+            {
+                return client.PostAsJsonAsync("User/GetOperatorConfigs", new LoginData(Guid.NewGuid(), "trader", "trader123", "1.0")).Result
+                    .Content.ReadAsAsync<LoginResponse>().Result;
+            }
         }
     }
 }

@@ -1,7 +1,7 @@
 // Part of the stand-in trading back end (stubs/Backend). The HTTP side: an HttpListener on
 // http://127.0.0.1:{port}/ that hands each call to the SWS API (at the root), the provider API (under
 // provider/ and marketing/), the candle history (Candles/Get), the signal feed (Signals/Get), the
-// news feed (News/Rss) or the server clock (time), and writes the reply as JSON (the news as RSS). Start and Stop let tests run it inside their own process.
+// news feed (News/Rss), the push feed (push/) or the server clock (time), and writes the reply as JSON (the news as RSS). Start and Stop let tests run it inside their own process.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -53,6 +53,7 @@ namespace SyriNex.Backend
             Desk = new TradingDesk(dataFile);
             new SwsApi(Desk).AddRoutes(routes);
             new ProviderApi(Desk).AddRoutes(routes);
+            new PushFeed(Desk).AddRoutes(routes);
             routes["Candles/Get"] = GetCandles;
             routes["Signals/Get"] = GetSignals;
             routes["News/Rss"] = GetNews;

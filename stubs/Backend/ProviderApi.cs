@@ -82,7 +82,7 @@ namespace SyriNex.Backend
         private object Buy(Session session, BuyRequest request)
         {
             ErrorCode error;
-            var trade = desk.Buy(session, request.optionInstanceID, (Model.EMPTradeActionType)request.tradeActionType, request.amount, request.strike, request.additionalStrike, request.lotSize, request.lotAmount, out error);
+            var trade = desk.Buy(session, request.optionInstanceID, request.subOptionInstanceID == 0 ? (int?)null : request.subOptionInstanceID, (Model.EMPTradeActionType)request.tradeActionType, request.amount, request.strike, request.additionalStrike, request.lotSize, request.lotAmount, out error);
             return trade == null ? Failure(error) : Reply(new Model.BuyResponse { TradeActionID = trade.TradeActionID });
         }
 

@@ -114,7 +114,18 @@ namespace SyriNex.Backend
                     MaxReconnectionAttempts = 3,
                     MaxTableSubscribesAttempts = 3,
                     DelayBetweenReconnectionsMillis = 1000,
-                    ZalreLioLightStreamerUrl = url
+                    ZalreLioLightStreamerUrl = url,
+                    // The live feed of this stand-in (PushFeed), in the field order 003 reads.
+                    ZalreLioLightStreamerAdapter = PushFeed.TradesAdapter,
+                    ZalreLioLightStreamerQuotesAdapter = PushFeed.QuotesAdapter,
+                    ZalreLioTradeBoxPages = new Dictionary<string, string> { { PushFeed.TradeBoxPage, ETradeBoxCategory.All.ToString() } },
+                    ZalreLioTradeBoxFields = PushFeed.TradeBoxFields,
+                    ZalreLioTradeActionsFields = PushFeed.TradeActionsFields,
+                    ZalreLioTradeActionsGroupPrefix = PushFeed.TradeActionsGroupPrefix,
+                    ZalreLioOptionInstanceSchema = PushFeed.OptionInstanceFields,
+                    ZalreLioSoiSchema = PushFeed.SoiFields,
+                    ZalreLioSoiDSSchema = PushFeed.SoiFields,
+                    UseMultiOptionMode = true
                 },
                 HistoryPageSize = 100,
                 PluginsConfiguration = new List<PluginData>(),
@@ -187,7 +198,7 @@ namespace SyriNex.Backend
                 return new BuyResponse((int)EErrorBuy.AutInvalidSessionID, "Invalid session");
             }
             ErrorCode error;
-            var trade = desk.Buy(session, buy.OptionID, TradeTypeOf(buy), buy.Amount, buy.Strike, buy.AdditionalStrike, buy.LotSize, buy.LotAmount ?? 0, out error);
+            var trade = desk.Buy(session, buy.OptionID, buy.SuboptionId, TradeTypeOf(buy), buy.Amount, buy.Strike, buy.AdditionalStrike, buy.LotSize, buy.LotAmount ?? 0, out error);
             return trade == null ? new BuyResponse(BuyError(error), error.ToString()) : new BuyResponse { TradeActionID = trade.TradeActionID };
         }
 

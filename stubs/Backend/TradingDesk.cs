@@ -72,6 +72,17 @@ namespace SyriNex.Backend
         public decimal? CloseStrike { get; set; }
         public decimal? ExpirationValue { get; set; }
         public decimal? TraderIncome { get; set; }
+        /// <summary>
+        /// What the trade pays back when won: its amount plus the instance's return rate of it, or
+        /// for a ladder level the lot size per lot.
+        /// </summary>
+        public decimal Payout { get; set; }
+        public int ReturnRate { get; set; }
+        public int? SubOptionID { get; set; }
+        /// <summary>
+        /// The instance's stop time: the trade may be sold until then.
+        /// </summary>
+        public DateTime StopTime { get; set; }
 
         public DateTime CancellableUntil
         {
@@ -82,6 +93,11 @@ namespace SyriNex.Backend
         {
             get { return Math.Round(Amount * TradingDesk.CancellationFeeRate, 2); }
         }
+
+        public Trade Copy()
+        {
+            return (Trade)MemberwiseClone();
+        }
     }
 
     public class TradingDesk
@@ -91,14 +107,13 @@ namespace SyriNex.Backend
         public const int InvestmentInterval = 5;
         public const string LotSize = "10,20";
         /// <summary>
-        /// A won option pays back its amount plus this share of it.
+        /// A won high-low option pays back its amount plus this share of it.
         /// </summary>
         public const decimal PayoutRate = 0.8m;
         public const decimal CancellationFeeRate = 0.1m;
         public const int CancellableSeconds = 60;
         /// <summary>
-        /// Options expire on the next whole multiple of these minutes that lies at least a minute
-        /// after the buy.
+        /// Options expire on the whole multiples of these minutes.
         /// </summary>
         public const int ExpiryMinutes = 5;
         public const decimal DemoBalance = 10000m;
@@ -121,6 +136,7 @@ namespace SyriNex.Backend
                 accounts[i].TraderID = 1001 + i;
             }
             Started = DateTime.UtcNow;
+            Board = new OptionBoard(Assets);
         }
 
         public string OperatorName { get; }
@@ -131,6 +147,7 @@ namespace SyriNex.Backend
         public string MarketingSecretKey { get; } = Guid.NewGuid().ToString("N");
         public List<string> Assets { get; }
         public DateTime Started { get; }
+        public OptionBoard Board { get; }
         public int AcceptedUpdateSuggestions { get; private set; }
         public int ReportedIssues { get; private set; }
 
@@ -215,40 +232,59 @@ namespace SyriNex.Backend
             }
         }
 
-        public Trade Buy(Session session, int optionInstanceID, EMPTradeActionType tradeType, decimal amount, decimal strike, decimal additionalStrike, double lotSize, decimal lotAmount, out ErrorCode error)
+        /// <summary>
+        /// Buys into an option instance the board listed, open for buying; a ladder buy names one of
+        /// the instance's levels (subOptionID) and lotAmount lots of lotSize.
+        /// </summary>
+        public Trade Buy(Session session, int optionInstanceID, int? subOptionID, EMPTradeActionType tradeType, decimal amount, decimal strike, decimal additionalStrike, double lotSize, decimal lotAmount, out ErrorCode error)
         {
             lock (sync)
             {
+                // Whole seconds, as the report's time filters are written, so a trade is in a
+                // report asked for in the second it was made.
+                var now = DateTime.UtcNow;
+                now = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond));
                 var account = session.Account;
-                error = optionInstanceID <= 0 || tradeType == EMPTradeActionType.Unknown ? ErrorCode.TAInvalidOptionInstance
+                var option = Board.Find(optionInstanceID);
+                int level = subOptionID == null || option == null ? -1 : subOptionID.Value - option.SubOptionID(0);
+                error = option == null || tradeType == EMPTradeActionType.Unknown || (subOptionID != null && (level < 0 || level >= option.Levels.Length)) ? ErrorCode.TAInvalidOptionInstance
+                      : now >= option.StopTime ? ErrorCode.TATradingNotAllowed
+                      : subOptionID != null ? (lotAmount < 1 ? ErrorCode.TAInvestAmountTooLow : ErrorCode.NoError)
                       : amount < MinInvestment ? ErrorCode.TAInvestAmountTooLow
                       : amount > MaxInvestment ? ErrorCode.TAInvestAmountTooHigh
-                      : amount > account.Balance ? ErrorCode.TANotEnoughMoney
                       : ErrorCode.NoError;
+                if (error == ErrorCode.NoError && amount > account.Balance)
+                {
+                    error = ErrorCode.TANotEnoughMoney;
+                }
                 if (error != ErrorCode.NoError)
                 {
                     return null;
                 }
 
-                // Whole seconds, as the report's time filters are written, so a trade is in a
-                // report asked for in the second it was made.
-                var now = DateTime.UtcNow;
-                now = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond));
-                var asset = Assets[optionInstanceID % Assets.Count];
+                // A spread's call wins above its upper boundary, its put below the lower one.
+                var halfSpread = OptionBoard.HalfSpread((double)strike);
                 var trade = new Trade
                 {
                     TradeActionID = nextTradeActionID++,
                     OptionInstanceID = optionInstanceID,
-                    AssetName = asset,
+                    AssetName = option.AssetName,
                     TradeType = tradeType,
                     Amount = amount,
-                    Strike = strike,
+                    Strike = subOptionID != null ? option.Levels[level]
+                           : tradeType == EMPTradeActionType.FixedPayoutCall ? strike + halfSpread
+                           : tradeType == EMPTradeActionType.FixedPayoutPut ? strike - halfSpread
+                           : strike,
                     AdditionalStrike = additionalStrike,
                     LotSize = lotSize,
                     LotAmount = lotAmount,
-                    MarketRate = (decimal)CandleSource.PriceAt(asset, now),
+                    MarketRate = (decimal)CandleSource.PriceAt(option.AssetName, now),
                     TradingTime = now,
-                    ExpirationTime = ExpiryOf(now),
+                    ExpirationTime = option.ExpirationTime,
+                    StopTime = option.StopTime,
+                    ReturnRate = option.ReturnRate,
+                    SubOptionID = subOptionID,
+                    Payout = subOptionID != null ? (decimal)lotSize * lotAmount : amount * (100 + option.ReturnRate) / 100,
                     Status = EMPTradeActionStatus.Opened
                 };
                 account.Balance -= amount;
@@ -273,7 +309,7 @@ namespace SyriNex.Backend
                 {
                     return ErrorCode.TATradingNotAllowed;
                 }
-                if (sellPrice < 0 || sellPrice > trade.Amount * (1 + PayoutRate))
+                if (sellPrice < 0 || sellPrice > trade.Payout)
                 {
                     return ErrorCode.TASellPriceIsInvalid;
                 }
@@ -319,6 +355,35 @@ namespace SyriNex.Backend
                 Close(session.Account, trade, EMPTradeActionStatus.Canceled, DateTime.UtcNow, trade.Amount - trade.CancellationFee);
                 return ErrorCode.NoError;
             }
+        }
+
+        /// <summary>
+        /// Copies of the trades of the trader with this id, settled up to now; null for an unknown
+        /// trader.
+        /// </summary>
+        public List<Trade> TradesOf(int traderID)
+        {
+            lock (sync)
+            {
+                var account = accounts.FirstOrDefault(a => a.TraderID == traderID);
+                if (account == null)
+                {
+                    return null;
+                }
+                SettleExpired(account);
+                return account.Trades.Select(t => t.Copy()).ToList();
+            }
+        }
+
+        /// <summary>
+        /// What an open trade is bought back for at utc: nine tenths of its payout times its chance
+        /// of being won, by the rules of SettleExpired for ups and downs.
+        /// </summary>
+        public static decimal SellPrice(Trade trade, DateTime utc)
+        {
+            double above = OptionBoard.ChanceAbove(trade.AssetName, trade.Strike, trade.ExpirationTime, utc);
+            bool up = trade.TradeType == EMPTradeActionType.Call || trade.TradeType == EMPTradeActionType.FixedPayoutCall || trade.TradeType == EMPTradeActionType.FixedStrikeCall;
+            return Math.Round(trade.Payout * (decimal)(0.9 * (up ? above : 1 - above)), 2);
         }
 
         /// <summary>
@@ -373,17 +438,10 @@ namespace SyriNex.Backend
             }
         }
 
-        private static DateTime ExpiryOf(DateTime tradingTime)
-        {
-            long step = TimeSpan.TicksPerMinute * ExpiryMinutes;
-            long earliest = tradingTime.AddMinutes(1).Ticks;
-            return new DateTime(earliest - earliest % step + step, DateTimeKind.Utc);
-        }
-
         /// <summary>
-        /// Settles the trades whose expiry has passed: a won trade pays back its amount plus the
-        /// payout, a lost one nothing. Ups win above the strike, downs below it, a touch option when
-        /// the price reached its strike, a range when it closes between its two strikes.
+        /// Settles the trades whose expiry has passed: a won trade pays back its payout, a lost one
+        /// nothing. Ups win above the strike, downs below it, a touch option when the price reached
+        /// its strike, a range when it closes between its two strikes.
         /// </summary>
         private void SettleExpired(Account account)
         {
@@ -413,7 +471,7 @@ namespace SyriNex.Backend
                         break;
                 }
                 trade.ExpirationValue = close;
-                Close(account, trade, EMPTradeActionStatus.Closed, trade.ExpirationTime, won ? trade.Amount * (1 + PayoutRate) : 0);
+                Close(account, trade, EMPTradeActionStatus.Closed, trade.ExpirationTime, won ? trade.Payout : 0);
             }
         }
 

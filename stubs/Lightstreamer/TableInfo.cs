@@ -13,7 +13,10 @@ namespace Lightstreamer.DotNet.Client
             if (items == null || items.Length == 0 || fields == null || fields.Length == 0)
                 throw new SubscrException("A table needs items and fields");
             this.items = items;
+            Fields = fields;
         }
+
+        public string[] Fields { get; private set; }
 
         public string DataAdapter { get; set; }
 
@@ -49,6 +52,10 @@ namespace Lightstreamer.DotNet.Client
 
     public class SubscribedTableKey
     {
+        /// <summary>
+        /// The push server's number of the table.
+        /// </summary>
+        public int Table { get; set; }
     }
 
     public class SubscrException : Exception

@@ -1,9 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
 using Model;
 using Model.Requests;
 using Model.Responses;
@@ -27,13 +23,7 @@ namespace SyriNex.Tests.Provider
         public ZalteZaTests()
         {
             server = TestBackend.Start();
-
-            using (var client = new HttpClient { BaseAddress = new Uri(server.BaseUrl) })
-            {
-                var configs = client.PostAsJsonAsync("User/GetOperatorConfigs", new LoginData(Guid.NewGuid(), "trader", "trader123", "1.0")).Result
-                    .Content.ReadAsAsync<LoginResponse>().Result;
-                provider = new ZalteZa(configs);
-            }
+            provider = new ZalteZa(TestBackend.OperatorConfigs(server));
         }
 
         public void Dispose()
@@ -47,9 +37,17 @@ namespace SyriNex.Tests.Provider
             return new UserIdentification(login.SessionID, Guid.Empty, login.TraderID, "trader");
         }
 
-        private BuyResponse Buy(UserIdentification user, decimal amount, EInvestType investType = EInvestType.Up)
+        /// <summary>
+        /// A high-low instance the back end lists now, open for buying for a minute at least.
+        /// </summary>
+        private OfferedOption Open()
         {
-            return provider.Buy(new BuyProperties { User = user, OptionID = 1, OptionType = (int)EMPOptionType.Regular, InvestType = investType, Amount = amount, Strike = 1.2345m });
+            return server.Desk.Board.Listed(DateTime.UtcNow).First(o => o.OptionType == OptionBoard.HighLow && o.StopTime > DateTime.UtcNow.AddMinutes(1));
+        }
+
+        private BuyResponse Buy(UserIdentification user, decimal amount, EInvestType investType = EInvestType.Up, int? optionID = null)
+        {
+            return provider.Buy(new BuyProperties { User = user, OptionID = optionID ?? Open().ID, OptionType = (int)EMPOptionType.Regular, InvestType = investType, Amount = amount, Strike = 1.2345m });
         }
 
         private decimal Balance(UserIdentification user)
@@ -110,10 +108,22 @@ namespace SyriNex.Tests.Provider
         }
 
         [Fact]
+        public void BuyNamesAListedInstanceOpenForBuying()
+        {
+            var user = LogIn();
+            var stopped = server.Desk.Board.Listed(DateTime.UtcNow.AddMinutes(-20)).First();
+
+            Assert.Equal((int)EErrorBuy.InvalidOptionInstance, Buy(user, 100, optionID: 100000).ErrorCode);
+            Assert.Equal((int)EErrorBuy.TradingNotAllowed, Buy(user, 100, optionID: stopped.ID).ErrorCode);
+            Assert.Equal(2500m, Balance(user));
+        }
+
+        [Fact]
         public void ReportListsTheSessionsTradesNewestFirst()
         {
             var user = LogIn();
-            var first = Buy(user, 100);
+            var option = Open();
+            var first = Buy(user, 100, optionID: option.ID);
             var second = Buy(user, 50, EInvestType.Down);
 
             var report = provider.GetReport(new ReportProperties { User = user });
@@ -121,7 +131,7 @@ namespace SyriNex.Tests.Provider
             Assert.Equal(0, report.ErrorCode);
             Assert.Equal(new[] { second.TradeActionID.ToString(), first.TradeActionID.ToString() }, report.Rows.Select(r => r.TradeActionID));
             var row = report.Rows.Single(r => r.TradeActionID == first.TradeActionID.ToString());
-            Assert.Equal("GBPUSD", row.AssetName);
+            Assert.Equal(option.AssetName, row.AssetName);
             Assert.Equal(EMPTradeActionType.Call, row.TradeType);
             Assert.Equal(EMPTradeActionStatus.Opened, row.Status);
             Assert.Equal(100m, row.MoneyInvestment);
