@@ -46,7 +46,7 @@ namespace PELDEVIA.ZalteZa
                     {
                         // IncomeAmount is net of the stake: traderIncome 150 with moneyInvestment
                         // 100 gives 50. Missing lot values become 0. Expiration stays as received
-                        // in UTC mode and is otherwise converted to local time.
+                        // in ServerTime mode and is otherwise converted to local time.
                         var atMinSyncTradeAction = new TradeActionBasic
                         {
                             OptionInstanceID = ta.optionInstanceID,
@@ -65,7 +65,7 @@ namespace PELDEVIA.ZalteZa
                         };
 
                         // Status matching is exact and case-sensitive. Any other value, including
-                        // null, is treated as Trading.
+                        // null, is treated as Opened.
                         if (ta.status == "Closed")
                         {
                             atMinSyncTradeAction.Status = ETradeOpenStatus.Closed;
@@ -83,13 +83,13 @@ namespace PELDEVIA.ZalteZa
                         atMinSyncTradeAction.ClosingStrike = ta.strike;
                         atMinSyncTradeAction.AdditionalStrike = ta.additionalStrike;
                         atMinSyncTradeAction.TradingStrike = ta.tradingStrike;
-                        // TradingTime follows the same UTC or local rule as ExpirationTime, so
+                        // TradingTime follows the same ServerTime or local rule as ExpirationTime, so
                         // both times shown for one trade agree.
                         atMinSyncTradeAction.TradingTime = ApplicationContext.Current.Settings.CurrentTimeMode == Model.CurrentTimeMode.ServerTime ? ta.tradingTime : TimeZone.CurrentTimeZone.ToLocalTime(ta.tradingTime);
                         atMinSyncTradeAction.ReturnRate = ta.returnRate;
 
 
-                        // Every action other than UPDATE is forwarded as ADD.
+                        // Every action other than UPDATE is forwarded as Add.
                         eAction = Model.EAction.Add;
                         switch (action)
                         {
@@ -137,7 +137,7 @@ namespace PELDEVIA.ZalteZa
                     return Model.EInvestType.Down;
                 case TradeAction.TradeActionType.Range:
                     // Range direction comes from the two strikes: additionalStrike 1.35 over
-                    // strike 1.30 gives RisingRate, and equal strikes give FallingRate.
+                    // strike 1.30 gives Up, and equal strikes give Down.
                     // double.Parse throws on null or non-numeric text.
                     if (double.Parse(tradeAction.additionalStrike, System.Globalization.CultureInfo.InvariantCulture) > double.Parse(tradeAction.strike, System.Globalization.CultureInfo.InvariantCulture))
                         return Model.EInvestType.Up;

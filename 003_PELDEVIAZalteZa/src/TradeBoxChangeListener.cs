@@ -4,7 +4,7 @@ namespace PELDEVIA.ZalteZa
 
     /// <summary>
     /// Converts feed trade box changes into TradeBoxBasic models and forwards them to the provider
-    /// as insert, update, remove or clear.
+    /// as Add, Update, Delete or Snapshot.
     /// </summary>
     public class TradeBoxChangeListener : IOnChangeAllTBListener
     {
@@ -21,7 +21,7 @@ namespace PELDEVIA.ZalteZa
         /// <summary>
         /// This method should contain all trade box update logic
         /// </summary>
-        /// <param name="box">DevConnectServices.TradeBox</param>
+        /// <param name="box">TradeBox</param>
         /// <param name="action">Action</param>
         public void OnTradeBoxChange(TradeBox box, string itemName, LSAction action)
         {
@@ -42,7 +42,7 @@ namespace PELDEVIA.ZalteZa
                 }
 
                 // No return follows. The box is still converted below and passed on a second time
-                // with Remove, unless its option type is unrecognised.
+                // with Delete, unless its option type is unrecognised.
                 if (action == LSAction.DELETE)
                 {
                     Provider.UpdateTradeBoxes(new TradeBoxBasic { TradeBoxID = box.tradeBoxID }, EAction.Delete);
@@ -108,7 +108,7 @@ namespace PELDEVIA.ZalteZa
                 }
 
                 // This overrides the type chosen above. FixedPayoutHL becomes
-                // FixedPayoutFixedExpiry and every other type becomes FixedExpiry. TimeSpan.Parse
+                // SpreadOOD and every other type becomes OnDemand. TimeSpan.Parse
                 // throws on a null or malformed FixedDurationTime, which drops the whole change.
                 // For example, "00:05:00" gives five minutes.
                 if (box.ExpirationType == "FixedDuration") //fixed time
@@ -157,7 +157,7 @@ namespace PELDEVIA.ZalteZa
                 
                 // Enum.Parse is case-sensitive. A configured page value that is not an
                 // ETradeBoxCategory member name throws, and the change is lost. A null or unknown
-                // item name keeps UnspecifiedCategory.
+                // item name keeps None.
                 if ((itemName != null) && ZalreLioController.ConfigData.ZalreLioTradeBoxPages.ContainsKey(itemName))
                 {
                     tradeBox.Category =
@@ -167,7 +167,7 @@ namespace PELDEVIA.ZalteZa
                 }
 
 
-                // Any other trend value keeps the Neutral set in the initializer.
+                // Any other trend value keeps the None set in the initializer.
                 switch (box.trend)
                 {
                     case TradeBox.StrikeTrend.NONE:

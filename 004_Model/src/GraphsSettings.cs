@@ -16,7 +16,7 @@ namespace Model
             this.RightUpperGraph = new GraphSettings();
             this.LeftLowerGraph = new GraphSettings();
             this.RightLowerGraph = new GraphSettings();
-            // Falls back to All when the DefaultGraphsViewMode setting is missing or does not
+            // Falls back to AllFour when the DefaultGraphsViewMode setting is missing or does not
             // parse as an EWindowViewMode name.
             EWindowViewMode graphsMode;
             this.GraphsMode = Enum.TryParse(ConfigurationManager.AppSettings.Get("DefaultGraphsViewMode"), out graphsMode) ? graphsMode : EWindowViewMode.AllFour;
@@ -37,7 +37,7 @@ namespace Model
         public Guid ProductId { get; set; }
 
         /// <summary>
-        /// Maps a single window position to its settings object; All or any other non-position
+        /// Maps a single window position to its settings object; AllFour or any other non-position
         /// value throws NotSupportedException.
         /// </summary>
         public GraphSettings GetSettings(EWindowViewMode window)

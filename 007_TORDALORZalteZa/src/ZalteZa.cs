@@ -266,7 +266,7 @@ namespace TORDALOR.ZalteZa
             };
 
             // A sub-option takes precedence over drasarix type, so its 9/8 trade action types
-            // apply whatever optionType holds. The Call branch picks the first number of each pair
+            // apply whatever optionType holds. The Up branch picks the first number of each pair
             // and every other invest type the second. If no branch matches, tradeActionType keeps
             // its default value.
             if(buyProperties.SuboptionId != null)
