@@ -19,7 +19,7 @@ namespace SyriNex
         }
 
         /// <summary>
-        /// Only Date and TimeSpan boxes produce text, and every other duration type yields empty.
+        /// Only FixedExpiration and FixedDuration boxes produce text; any other value yields empty.
         /// </summary>
         private static string FormatExpirationTime(TradeBoxBasic tradeBox)
         {
@@ -49,7 +49,7 @@ namespace SyriNex
                     case EOptionStatus.Unknown:
                         return "EOptionStatus_Unknown";
                     default:
-                        // TimeSpan boxes must have a FixedDuration, or reading Value throws.
+                        // FixedDuration boxes must have a FixedDuration, or reading Value throws.
                         return GetTimeSpanText(tradeBox.FixedDuration.Value);
                 }
             }

@@ -612,7 +612,7 @@ namespace SyriNex
             if (this.Model == null)
                 return;
 
-            // Countdowns apply only to fixed absolute-time options. Any other box clears both
+            // Countdowns apply only to FixedExpiration options. Any other box clears both
             // texts.
             if (this.Model.TradeBox == null || this.Model.TradeBox.DurationType != EDurationType.FixedExpiration)
             {
@@ -827,7 +827,7 @@ namespace SyriNex
                 // stays the same.
                 cboCandleWidths.SelectedIndex = -1;
 
-                // Precise option types are measured by FixedDuration rather than Duration.
+                // On-demand option types are measured by FixedDuration rather than Duration.
                 var optionDuration = Model.TradeBox.TradeBoxType == ETradeBoxType.OnDemand || Model.TradeBox.TradeBoxType == ETradeBoxType.SpreadOOD
                     ? Model.TradeBox.FixedDuration
                     : Model.TradeBox.Duration;
@@ -2261,7 +2261,7 @@ namespace SyriNex
 				{
 					UpdateCurrentPayout();
 
-					// A marker is drawn once per trade action ID and only for successful actions.
+					// A marker is drawn once per trade action ID and only for Opened actions.
 					// Duplicate add events are ignored.
 					if (!TradeActionDataMarkers.ContainsKey(tradeAction.TradeActionID)
 						&& tradeAction.Status == ETradeOpenStatus.Opened)
@@ -2297,7 +2297,7 @@ namespace SyriNex
 
 					if (TradeActionDataMarkers.ContainsKey(tradeAction.TradeActionID))
 					{
-						// A trade that is no longer successful loses its markers, and its entry is
+						// A trade that is no longer Opened loses its markers, and its entry is
 						// removed so that it could be drawn again later.
 						if (tradeAction.Status != ETradeOpenStatus.Opened)
 						{
@@ -2341,7 +2341,7 @@ namespace SyriNex
                 return;
 
             var tradeActionUnclosedCollection = tradeActions.Items.Where(x => x.OptionInstanceID == this.Model.OptionInstanceId && x.Status == ETradeOpenStatus.Opened).ToArray();
-            // The payout is shown only when exactly one successful trade exists for this option
+            // The payout is shown only when exactly one Opened trade exists for this option
             // instance. With none or several, it is 0.
             this.Model.CurrentPayout = tradeActionUnclosedCollection.Length == 1 ? tradeActionUnclosedCollection[0].IncomeAmount : 0;
 		}

@@ -73,7 +73,7 @@ namespace SyriNex
 
             WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
 
-            // PartnerDemo shows only the quick demo button. It hides the credential inputs and the
+            // QuickDemoOnly shows only the quick demo button. It hides the credential inputs and the
             // login button and shrinks the window to a height of 320.
             QuickDemoLoginButton.Visibility = ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.QuickDemo ||
                                               ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.DemoAndQuickDemo ||
@@ -239,7 +239,7 @@ namespace SyriNex
                             }
                         }
 
-                        // Partner demo clears the go-live link and restricts the languages to
+                        // QuickDemoOnly clears the go-live link and restricts the languages to
                         // "en-GB" before the configuration reaches the session and the main
                         // window.
                         if (ApplicationContext.Current.Settings.DemoModeToUse == DemoMode.QuickDemoOnly)
@@ -343,7 +343,7 @@ namespace SyriNex
         }
 
         /// <summary>
-        /// Only ZalreLio providers get a new connector. Each call registers it under a fresh
+        /// Only the Client provider mode gets a new connector. Each call registers it under a fresh
         /// GUID name and marks it as the default, so later unnamed resolves return an MPConnector
         /// built from these configurations. Other provider modes leave the registrations as they
         /// are.

@@ -55,7 +55,7 @@ namespace SyriNex
             }
             else if (tradeBox.DurationType == EDurationType.FixedDuration)
             {
-                // For TimeSpan boxes the status text is added after the duration, unless the
+                // For FixedDuration boxes the status text is added after the duration, unless the
                 // status replaces it entirely.
                 resultString = GetTimeSpanText(tradeBox.FixedDuration.Value);
                 switch (tradeBox.OptionStatus)
@@ -78,7 +78,7 @@ namespace SyriNex
                 }
             }
             // The payout is skipped when the label is exactly one of the status texts. HighLow
-            // always shows it, while Nhl shows it only for a positive payout.
+            // always shows it, while NewHighLow shows it only for a positive payout.
             if (resultString != Utils.Localization.GetUIString("EOptionStatus_Cancelled") 
                 & resultString != Utils.Localization.GetUIString("EOptionStatus_Suspended") 
                 & resultString != Utils.Localization.GetUIString("EOptionStatus_Unknown") 
@@ -86,7 +86,7 @@ namespace SyriNex
             {
                 if (ApplicationContext.Current.Settings.PayoutDisplayMode == EPayoutDisplayMode.FixedPoint)
                 {
-                    // Multiplier mode shows 1 plus the percentage over 100, e.g. 85 gives 1.85.
+                    // FixedPoint mode shows 1 plus the percentage over 100, e.g. 85 gives 1.85.
                     resultString = resultString + " - " + (1 + tradeBox.PercentagePayout / 100.0);
                 }
                 else

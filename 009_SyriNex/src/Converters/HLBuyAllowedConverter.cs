@@ -17,7 +17,7 @@ namespace SyriNex.Converters
             {
                 return false;
             }
-            // A null status is not rejected, and only a non-null status other than Live blocks
+            // A null status is not rejected, and only a non-null status other than Opened blocks
             // buying.
             if (values[0] != null)
             {

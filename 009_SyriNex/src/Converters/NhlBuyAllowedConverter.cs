@@ -10,7 +10,7 @@ namespace SyriNex.Converters
     public class NhlBuyAllowedConverter : IMultiValueConverter
     {
         /// <summary>
-        /// The buy button needs a model, a parsed non-busy flag, a positive quantity, a Live status
+        /// The buy button needs a model, a parsed non-busy flag, a positive quantity, an Opened status
         /// and one side selected.
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
@@ -34,7 +34,7 @@ namespace SyriNex.Converters
             {
                 return false;
             }
-            // A status that is missing or of another type counts as not Live.
+            // A status that is missing or of another type counts as not Opened.
             var tradeStatus = values[3] as EOptionStatus?;
             if (!(tradeStatus != null && tradeStatus.Value == EOptionStatus.Opened))
             {

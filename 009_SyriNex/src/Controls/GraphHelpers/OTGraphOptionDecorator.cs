@@ -64,7 +64,7 @@ namespace SyriNex.Controls.GraphHelpers
                 // rather than the new one.
                 tradebox = value;
                 // The boundary lines and the status listener exist only while drasarix is
-                // Active. Parse throws on a boundary string that is not a number.
+                // Opened. Parse throws on a boundary string that is not a number.
                 if (tradebox.OptionStatus == EOptionStatus.Opened)
                 {
                     TradeBox.PropertyChanged += TradeBoxOnPropertyChanged;
@@ -84,7 +84,7 @@ namespace SyriNex.Controls.GraphHelpers
 
         public void OnCallSelected(double strike)
         {
-            // The boundary lines exist only for an Active option, so otherwise a selection changes
+            // The boundary lines exist only for an Opened option, so otherwise a selection changes
             // nothing.
             if (topLine == null || bottomLine == null) return;
             topLine.Stroke = lineBrush;
@@ -128,7 +128,7 @@ namespace SyriNex.Controls.GraphHelpers
             if (TradeBox != null)
             {
                 // For a standard event, removing a handler that was never attached does nothing,
-                // so this also runs for trade boxes that were not Active.
+                // so this also runs for trade boxes that were not Opened.
                 TradeBox.PropertyChanged -= TradeBoxOnPropertyChanged;
             }
         }
@@ -137,7 +137,7 @@ namespace SyriNex.Controls.GraphHelpers
         {
             if (propertyChangedEventArgs.PropertyName.Equals("OptionStatus"))
             {
-                // Leaving Active removes only the boundaries and stops listening. The strike line
+                // Leaving Opened removes only the boundaries and stops listening. The strike line
                 // stays.
                 if (TradeBox.OptionStatus != EOptionStatus.Opened)
                 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace SyriNex.BusinessLogic.DataFlow.Repository
 {
     /// <summary>
-    /// A repository that drops its oldest items from the front once the count reaches MaxItems.
+    /// A repository that drops its oldest items from the front once the count passes MaxItems.
     /// Index 0 is always the oldest entry.
     /// </summary>
     public class CappedObservableRepository<T> : ObservableRepository<T> where T : class

@@ -103,7 +103,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 
         public override void Update(Predicate<TradeActionBasic> filterAction, Action<TradeActionBasic> updateAction)
         {
-            // Only the first matching item that is not ABGESCHLOSSEN or GELOESCHT is updated.
+            // Only the first matching item that is not Closed or Sold is updated.
             // Finished trades are never changed here. This runs on the caller's thread, not
             // through the dispatcher.
             var tradeAction = Items.FirstOrDefault(x => filterAction.Invoke(x) && x.Status != ETradeOpenStatus.Closed && x.Status != ETradeOpenStatus.Sold);
@@ -207,7 +207,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
             updateAction(item);
             RaiseOnItemUpdated(item);
 
-            // The finished event fires only on a move from AKTIV to ABGESCHLOSSEN or GELOESCHT, so
+            // The finished event fires only on a move from Opened to Closed or Sold, so
             // it fires at most once per such transition.
             if (oldStatus == ETradeOpenStatus.Opened && (item.Status == ETradeOpenStatus.Closed || item.Status == ETradeOpenStatus.Sold))
             {

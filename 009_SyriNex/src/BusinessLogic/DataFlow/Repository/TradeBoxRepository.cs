@@ -159,7 +159,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 
 		/// <summary>
 		/// Picks an offer in four passes, each tried only if the one before finds nothing. First,
-		/// the Issued offer for this asset and type that expires soonest, among those not yet
+		/// the Opened offer for this asset and type that expires soonest, among those not yet
 		/// expired and not in excludeOptionInstances. Second, the same without the exclusion.
 		/// Third, any available offer for the asset, by IsAvailable, that is not excluded, in list
 		/// order. Last, another asset's offer, so the result can name an asset other than
@@ -247,7 +247,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 				return tb.TradeBoxType == type && tb.AssetName.Equals(assetName) && tb.IsAvailableNotClosed(); 
 			};
 
-			// Double one-touch offers sort by FixedDuration. All other types sort by
+			// On-demand offers sort by FixedDuration. All other types sort by
 			// ExpirationTime.
 			view.SortDescriptions
 				.Add(type == ETradeBoxType.OnDemand
@@ -351,9 +351,9 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 			this.RaiseOnItemUpdated(item);
 
 			// The two checks use different status sets, so the two notices are not mirror images.
-			// Moving from Issued, Closing or Reserved to any status outside the four unavailable
-			// ones raises no notice. Moving from one of those four only counts as becoming
-			// available when the new status is Issued or Reserved. Expired to Closing, for
+			// Moving from Opened or Displayed to any status outside the two unavailable ones
+			// (Stopped, Closed) raises no notice. Moving from one of those two only counts as becoming
+			// available when the new status is Opened or Displayed. Closed to Suspended, for
 			// example, raises nothing.
 			bool wasAvailable = oldOptionStatus == EOptionStatus.Opened || oldOptionStatus == EOptionStatus.Displayed;
 			bool nowAvailable = item.OptionStatus != EOptionStatus.Stopped && item.OptionStatus != EOptionStatus.Closed;
