@@ -36,23 +36,11 @@ namespace SyriNex
         }
 
         /// <summary>
-        /// The session's graphs, in tile order.
-        /// </summary>
-        public List<GraphModel> ChartModels { get; private set; }
-
-        /// <summary>
-        /// The provider's configuration of the session (candle widths and the like).
-        /// </summary>
-        public ProviderConfigurationData ConfigData { get; private set; }
-
-        /// <summary>
         /// Called once the session has started: one GraphControl per graph, placed at its
         /// position in a two by two ChartsGrid, and the trade boxes in TradeBoxesPanel.
         /// </summary>
         public void BindChartsModel(List<GraphModel> chartModels)
         {
-            ChartModels = chartModels;
-
             ChartsGrid.Children.Clear();
             ChartsGrid.RowDefinitions.Clear();
             ChartsGrid.ColumnDefinitions.Clear();
@@ -81,7 +69,6 @@ namespace SyriNex
 
         public void SetConfigData(ProviderConfigurationData configData)
         {
-            ConfigData = configData;
             foreach (var graph in ChartsGrid.Children.OfType<GraphControl>())
             {
                 graph.InitCandlesProperties(configData.IsCandlesHistoryFetchEnabled, configData.CandleWidths, configData.DefaultCandleWidth, configData.NumberOfCandlesOnGraph);

@@ -15,7 +15,7 @@ namespace CA.Framework.Signals
     /// </summary>
     public sealed class SignalProviderService : ISignalProviderService
     {
-        public const string ProviderTypeConfigKey = "ProviderType";
+        private const string ProviderTypeConfigKey = "ProviderType";
 
         private readonly object sync = new object();
         private readonly Dictionary<Guid, ISignalProvider> providers = new Dictionary<Guid, ISignalProvider>();
