@@ -1,4 +1,4 @@
-// Stand-in for the trading back end, which cannot be had here: one console program that answers, on
+// Stand-in for the trading back end: one console program that answers, on
 // http://127.0.0.1:{port}/, the calls the client makes to its back end (the SWS API at the root, the
 // provider API under provider/ and marketing/, candle history at Candles/Get, trend signals at
 // Signals/Get and the server clock at time), keeping accounts, sessions and trades in memory. The

@@ -1,4 +1,4 @@
-// Stand-in for the GoogleAnalyticsTracker library. Analytics are not rebuilt here: a tracker
+// Stand-in for the GoogleAnalyticsTracker library. It sends no analytics: a tracker
 // accepts events and sends nothing anywhere.
 using System;
 using System.Threading.Tasks;

@@ -1,4 +1,4 @@
-// Stand-in for the legacy Lightstreamer .NET client library, which no registry here serves. It
+// Stand-in for the legacy Lightstreamer .NET client library. It
 // connects to NO push server: OpenConnection checks the connection data and reports the session as
 // started, SubscribeTable accepts and keeps tables while the connection is open, and no update is
 // ever delivered, because there is no server to send one.

@@ -1,4 +1,4 @@
-// Stand-in for the Loggly client library, which no registry here serves. It holds only the members
+// Stand-in for the Loggly client library. It holds only the members
 // that CA's RemoteLogger calls and posts each event as JSON to "{url}inputs/{key}", the key carrying
 // its "/tag/..." suffix as RemoteLogger builds it.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for ModulusFE StockChartX (the commercial chart library is not available here): the
+// Stand-in for ModulusFE StockChartX, the commercial chart library: the
 // panels, series and settings objects the chart hands out. They hold what is set on them; the
 // chart draws from them.
 using System.Collections.Generic;

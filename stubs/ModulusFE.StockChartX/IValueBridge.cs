@@ -1,4 +1,4 @@
-// Stand-in for ModulusFE StockChartX (the commercial chart library is not available here): the
+// Stand-in for ModulusFE StockChartX, the commercial chart library: the
 // bridge through which a line study shows a value text beside its line.
 using System;
 

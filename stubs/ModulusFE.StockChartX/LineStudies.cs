@@ -1,4 +1,4 @@
-// Stand-in for ModulusFE StockChartX (the commercial chart library is not available here): the
+// Stand-in for ModulusFE StockChartX, the commercial chart library: the
 // line studies the chart keeps and draws as plain lines. A study's points are (record index,
 // value) pairs set by SetXYValues(x1, y1, x2, y2): a horizontal line lies at y2, a vertical line
 // at record x2, a trend line runs from (x1, y1) to (x2, y2), a user text stands at (x1, y1).

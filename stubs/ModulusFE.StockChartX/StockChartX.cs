@@ -1,4 +1,4 @@
-// Stand-in for ModulusFE StockChartX, the commercial chart library, which is not available here.
+// Stand-in for ModulusFE StockChartX, the commercial chart library.
 // The chart keeps the records (one per timestamp), the OHLC series, panels, indicators and line
 // studies that the program hands it, answers what the program reads back from them, and draws
 // plainly: panel 0 shows the close prices as a line (high-low bars in OHLC mode) and the line

@@ -1,6 +1,6 @@
-// Stand-in for the outside signal feed of the provider "SyriNex Signals", whose service and protocol
-// cannot be had here: while started, it asks the stand-in back end (stubs/Backend) every few seconds
-// for the trend signals issued since the newest one it has passed on, and hands them to its observers.
+// Stand-in for the outside signal feed of the provider "SyriNex Signals": while started, it asks the
+// stand-in back end (stubs/Backend) every few seconds for the trend signals issued since the newest
+// one it has passed on, and hands them to its observers.
 using System;
 using System.Collections.Generic;
 using System.Linq;

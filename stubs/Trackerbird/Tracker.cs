@@ -1,4 +1,4 @@
-// Stand-in for the Trackerbird usage-tracking library. Analytics are not rebuilt here: nothing
+// Stand-in for the Trackerbird usage-tracking library. It sends no analytics: nothing
 // is configured, written or sent.
 namespace Trackerbird.Tracker
 {

@@ -1,4 +1,4 @@
-// Stand-in for the Transient Fault Handling block, which no registry here serves. It holds only the
+// Stand-in for the Transient Fault Handling block. It holds only the
 // members the project calls: a policy runs an action, and while the strategy T calls the error
 // transient it waits the next incremental delay and runs the action again, up to the retry count.
 using System;
