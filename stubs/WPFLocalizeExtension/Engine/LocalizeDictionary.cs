@@ -71,11 +71,6 @@ namespace WPFLocalizeExtension.Engine
             obj.SetValue(DesignCultureProperty, value);
         }
 
-        public static string GetDesignCulture(DependencyObject obj)
-        {
-            return (string)obj.GetValue(DesignCultureProperty);
-        }
-
         /// <summary>
         /// The value of the key in the dictionary of the named assembly for the culture, or null
         /// when the assembly, the dictionary or the key is missing.

@@ -18,10 +18,6 @@ namespace WPFLocalizeExtension.Extensions
     [MarkupExtensionReturnType(typeof(object))]
     public class LocExtension : MarkupExtension
     {
-        public LocExtension()
-        {
-        }
-
         public LocExtension(string key)
         {
             Key = key;
