@@ -150,7 +150,6 @@ namespace SyriNex.Backend
             {
                 return new SendUserReportedIssueResponse(-1, "userName is required");
             }
-            desk.ReportIssue();
             Console.WriteLine("Issue reported by {0} ({1}) with {2} file(s)", request.userName, request.operatorName, request.files == null ? 0 : request.files.Count);
             return new SendUserReportedIssueResponse { succes = true };
         }
@@ -269,11 +268,10 @@ namespace SyriNex.Backend
 
         /// <summary>
         /// POST UpdateSuggestion/AcceptUpdateSuggestion?operatorId=&amp;productId= with no body;
-        /// counted, answered with an empty 200.
+        /// answered with an empty 200.
         /// </summary>
         private object AcceptUpdateSuggestion(Call call)
         {
-            desk.AcceptUpdateSuggestion();
             Console.WriteLine("Update suggestion accepted for operator {0}, product {1}", call.Query["operatorId"], call.Query["productId"]);
             return null;
         }

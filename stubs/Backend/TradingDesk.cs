@@ -131,8 +131,6 @@ namespace SyriNex.Backend
         public string MarketingSecretKey { get; } = Guid.NewGuid().ToString("N");
         public List<string> Assets { get; }
         public DateTime Started { get; }
-        public int AcceptedUpdateSuggestions { get; private set; }
-        public int ReportedIssues { get; private set; }
 
         public Account FindAccount(string userName)
         {
@@ -355,22 +353,6 @@ namespace SyriNex.Backend
             tierStart = tiers[tier];
             tierEnd = tiers[tier + 1];
             return names[tier];
-        }
-
-        public void AcceptUpdateSuggestion()
-        {
-            lock (sync)
-            {
-                AcceptedUpdateSuggestions++;
-            }
-        }
-
-        public void ReportIssue()
-        {
-            lock (sync)
-            {
-                ReportedIssues++;
-            }
         }
 
         private static DateTime ExpiryOf(DateTime tradingTime)
