@@ -148,8 +148,6 @@ namespace SyriNex.Backend
         public List<string> Assets { get; }
         public DateTime Started { get; }
         public OptionBoard Board { get; }
-        public int AcceptedUpdateSuggestions { get; private set; }
-        public int ReportedIssues { get; private set; }
 
         public Account FindAccount(string userName)
         {
@@ -420,22 +418,6 @@ namespace SyriNex.Backend
             tierStart = tiers[tier];
             tierEnd = tiers[tier + 1];
             return names[tier];
-        }
-
-        public void AcceptUpdateSuggestion()
-        {
-            lock (sync)
-            {
-                AcceptedUpdateSuggestions++;
-            }
-        }
-
-        public void ReportIssue()
-        {
-            lock (sync)
-            {
-                ReportedIssues++;
-            }
         }
 
         /// <summary>
