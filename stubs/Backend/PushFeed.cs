@@ -6,7 +6,7 @@
 // UPDATE when one of its values changes, then DELETE when it is gone. A table's first poll sends all
 // its rows as the snapshot. The items:
 //   tradeboxes              the instances of the OptionBoard                    (QUOTES adapter)
-//   ois_{id}                the strike of an instance's asset, each second      (QUOTES)
+//   ois_{id}                the strike of an instance's asset, at each poll     (QUOTES)
 //   soi_{id}, soids_{id}    a ladder instance's levels with their prices        (QUOTES)
 //   ta_{traderID}           the trader's trades                                 (TRADES)
 using System;
@@ -226,14 +226,13 @@ namespace SyriNex.Backend
             }
             if (Suffix(item, "ois_", out id) && desk.Board.Find(id) != null)
             {
-                var second = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond));
                 return new List<Dictionary<string, string>>
                 {
                     new Dictionary<string, string>
                     {
                         { "KEY", "0" },
-                        { "TIMESTAMP", ((long)(second - Epoch).TotalMilliseconds).ToString(CultureInfo.InvariantCulture) },
-                        { "STRIKE", Price(CandleSource.PriceAt(desk.Board.Find(id).AssetName, second)) }
+                        { "TIMESTAMP", Number((long)(now - Epoch).TotalMilliseconds) },
+                        { "STRIKE", Price(CandleSource.PriceAt(desk.Board.Find(id).AssetName, now)) }
                     }
                 };
             }
