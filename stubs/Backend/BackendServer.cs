@@ -1,7 +1,8 @@
 // Part of the stand-in trading back end (stubs/Backend). The HTTP side: an HttpListener on
 // http://127.0.0.1:{port}/ that hands each call to the SWS API (at the root), the provider API (under
 // provider/ and marketing/), the candle history (Candles/Get), the signal feed (Signals/Get), the
-// news feed (News/Rss) or the server clock (time), and writes the reply as JSON (the news as RSS). Start and Stop let tests run it inside their own process.
+// news feed (News/Rss) or the server clock (time), and writes the reply as JSON (the news as RSS, a
+// Content as it is). Start and Stop let tests run it inside their own process.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -39,6 +40,21 @@ namespace SyriNex.Backend
             }
             return value;
         }
+    }
+
+    /// <summary>
+    /// A reply that is not JSON: its bytes as they are sent, with their content type.
+    /// </summary>
+    public class Content
+    {
+        public Content(string type, byte[] bytes)
+        {
+            Type = type;
+            Bytes = bytes;
+        }
+
+        public string Type { get; }
+        public byte[] Bytes { get; }
     }
 
     public sealed class BackendServer : IDisposable
@@ -160,10 +176,10 @@ namespace SyriNex.Backend
             var reply = handler(new Call { Body = body, Query = request.QueryString, BaseUrl = "http://" + request.Url.Authority + "/" });
             if (reply != null)
             {
-                var bytes = Encoding.UTF8.GetBytes(reply as string ?? JsonConvert.SerializeObject(reply));
-                response.ContentType = "application/json; charset=utf-8";
-                response.ContentLength64 = bytes.Length;
-                response.OutputStream.Write(bytes, 0, bytes.Length);
+                var content = reply as Content ?? new Content("application/json; charset=utf-8", Encoding.UTF8.GetBytes(reply as string ?? JsonConvert.SerializeObject(reply)));
+                response.ContentType = content.Type;
+                response.ContentLength64 = content.Bytes.Length;
+                response.OutputStream.Write(content.Bytes, 0, content.Bytes.Length);
             }
         }
 

@@ -1,9 +1,11 @@
 // Part of the stand-in trading back end (stubs/Backend). The SWS API that the desktop client's
 // SWSConnector posts to under its ServerUrl (and AppUpdaterService's update acceptance): each call
 // takes and answers the Model types the client sends and reads. User/GetOperatorConfigs hands out
-// configs that send the client to the provider API, candle history and clock of this same stand-in.
+// configs that send the client to the provider API, candle history and clock of this same stand-in,
+// and to its go-live page (GoLive) and update file (Updates/...).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -19,6 +21,10 @@ namespace SyriNex.Backend
     {
         public const string SignalProviderName = "SyriNex Signals";
         public const int SignalSubscriptionDays = 30;
+        /// <summary>
+        /// The installer of backend.json's LatestVersion, served from the stand-in's own folder.
+        /// </summary>
+        public const string UpdateFile = "SyriNexSetup.msi";
 
         private readonly TradingDesk desk;
 
@@ -49,6 +55,9 @@ namespace SyriNex.Backend
             routes["IsOperatorSiteActive"] = call => new GetOperatorSiteStateResponse { isActive = desk.IsOperator(call.Read<GetOperatorSiteStateRequest>().operatorName) };
             routes["Signals/GetUserSignalSubscriptions"] = GetUserSignalSubscriptions;
             routes["UpdateSuggestion/AcceptUpdateSuggestion"] = AcceptUpdateSuggestion;
+            routes["Updates/" + UpdateFile] = call => new Content("application/octet-stream", File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, UpdateFile)));
+            routes["GoLive"] = call => new Content("text/html; charset=utf-8", Encoding.UTF8.GetBytes(
+                "<html><head><title>Go live</title></head><body><h1>Go live with " + desk.OperatorName + "</h1><p>Choose Live in the login window and log in with your account.</p></body></html>"));
         }
 
         /// <summary>
@@ -85,7 +94,7 @@ namespace SyriNex.Backend
         {
             var login = call.Read<LoginData>();
             var url = call.BaseUrl;
-            return new LoginResponse(0, string.Empty)
+            return WithOffers(login, url, new LoginResponse(0, string.Empty)
             {
                 ProviderId = login.ProviderID ?? Guid.Empty,
                 OperatorExternalId = TradingDesk.OperatorId,
@@ -140,7 +149,27 @@ namespace SyriNex.Backend
                     { (int)EOperatorConfigKeys.ZalreLioQuickDemoLoginCurrency, "USD" }
                 },
                 TimeSyncURL = url + "time"
-            };
+            });
+        }
+
+        /// <summary>
+        /// The offers in the configs: a demo or quick-demo login (any DemoMode but None) gets the
+        /// go-live invitation's interval and page; a client older than backend.json's
+        /// LatestVersion gets the update.
+        /// </summary>
+        private LoginResponse WithOffers(LoginData login, string url, LoginResponse configs)
+        {
+            if (login.DemoMode != DemoMode.None)
+            {
+                configs.ProviderConfigurationData.DemoPopupInterval = desk.DemoPopupInterval;
+                configs.ProviderConfigurationData.GoLiveUrl = url + "GoLive";
+            }
+            Version latest, current;
+            if (Version.TryParse(desk.LatestVersion, out latest) && Version.TryParse(login.AppVersion, out current) && latest > current)
+            {
+                configs.UpdateInfo = new ApplicationUpdateInfo { LatestVersion = desk.LatestVersion, UpdateFileUrl = url + "Updates/" + UpdateFile };
+            }
+            return configs;
         }
 
         private object SendUserReportedIssue(Call call)

@@ -23,6 +23,16 @@ namespace SyriNex.Backend
         /// </summary>
         public List<string> Assets { get; set; }
         public List<Account> Accounts { get; set; }
+        /// <summary>
+        /// The program's newest version: the configs offer the update to a login from an older
+        /// one, and none when this is missing.
+        /// </summary>
+        public string LatestVersion { get; set; }
+        /// <summary>
+        /// The configs' DemoPopupInterval for a demo or quick-demo login: the minutes between the
+        /// client's go-live invitations (0 sends none).
+        /// </summary>
+        public int DemoPopupInterval { get; set; }
     }
 
     public class Account
@@ -116,6 +126,8 @@ namespace SyriNex.Backend
             OperatorName = data.OperatorName;
             Assets = data.Assets;
             accounts = data.Accounts;
+            LatestVersion = data.LatestVersion;
+            DemoPopupInterval = data.DemoPopupInterval;
             for (int i = 0; i < accounts.Count; i++)
             {
                 accounts[i].TraderID = 1001 + i;
@@ -124,6 +136,8 @@ namespace SyriNex.Backend
         }
 
         public string OperatorName { get; }
+        public string LatestVersion { get; }
+        public int DemoPopupInterval { get; }
         /// <summary>
         /// The keys handed out with the operator configs, new for each run of the stand-in.
         /// </summary>
