@@ -1,8 +1,9 @@
 // Part of the stand-in trading back end (stubs/Backend). The HTTP side: an HttpListener on
 // http://127.0.0.1:{port}/ that hands each call to the SWS API (at the root), the provider API (under
 // provider/ and marketing/), the candle history (Candles/Get), the signal feed (Signals/Get), the
-// news feed (News/Rss) or the server clock (time), and writes the reply as JSON (the news as RSS, a
-// Content as it is). Start and Stop let tests run it inside their own process.
+// news feed (News/Rss), the server clock (time) or the remote log (logs/..., the client's
+// ExternalLogUrl), and writes the reply as JSON (the news as RSS, a Content as it is). Start and
+// Stop let tests run it inside their own process.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -69,6 +70,8 @@ namespace SyriNex.Backend
             Desk = new TradingDesk(dataFile);
             new SwsApi(Desk).AddRoutes(routes);
             new ProviderApi(Desk).AddRoutes(routes);
+            // The remote logger's events (stubs/Loggly posts each to {ExternalLogUrl}{key}/tag/{operator}/).
+            routes["logs/*"] = call => { Console.WriteLine("Remote log {0}", call.Body); return null; };
             routes["Candles/Get"] = GetCandles;
             routes["Signals/Get"] = GetSignals;
             routes["News/Rss"] = GetNews;
@@ -163,7 +166,9 @@ namespace SyriNex.Backend
         private void Reply(HttpListenerRequest request, HttpListenerResponse response)
         {
             Func<Call, object> handler;
-            if (!routes.TryGetValue(request.Url.AbsolutePath.Trim('/'), out handler))
+            var path = request.Url.AbsolutePath.Trim('/');
+            // A route ending in "/*" takes every path below its first segment.
+            if (!routes.TryGetValue(path, out handler) && !routes.TryGetValue(path.Split('/')[0] + "/*", out handler))
             {
                 response.StatusCode = 404;
                 return;

@@ -1,6 +1,6 @@
 // Stand-in for the Loggly client library, which no registry here serves. It holds only the members
-// that CA's RemoteLogger calls and posts each event as JSON to "{url}inputs/{key}", the key carrying
-// its "/tag/..." suffix as RemoteLogger builds it.
+// that CA's RemoteLogger calls and posts each event as JSON to "{url}{key}", the address RemoteLogger
+// builds from ExternalLogUrl and a key that carries its "/tag/..." suffix.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -47,7 +47,7 @@ namespace Loggly
             }
 
             var body = JsonConvert.SerializeObject(entry);
-            var address = url + "inputs/" + inputKey;
+            var address = url + inputKey;
             Task.Run(() =>
             {
                 try
