@@ -1,6 +1,5 @@
 using System.Windows;
 using SyriNex.ViewModels;
-using WPFLocalizeExtension.Providers;
 
 namespace SyriNex
 {
@@ -15,7 +14,7 @@ namespace SyriNex
         public CloseConfirmationWindow(DialogView dialogView)
         {
             InitializeComponent();
-            ResxLocalizationProvider.SetDefaultDictionary(this, string.Format("{0}StringResources", ApplicationContext.Current.Settings.Translations));
+            Utils.Localization.SetDefaultDictionary(this);
 
             this.dialogView = dialogView;
             DataContext = dialogView;

@@ -13,7 +13,6 @@ using SyriNex.Models;
 using SyriNex.Properties;
 using SyriNex.ViewModels;
 using WPFLocalizeExtension.Engine;
-using WPFLocalizeExtension.Providers;
 
 namespace SyriNex
 {
@@ -32,7 +31,7 @@ namespace SyriNex
             InitializeComponent();
 
             Title = ApplicationContext.Current.Settings.WindowsTitle;
-            ResxLocalizationProvider.SetDefaultDictionary(this, string.Format("{0}StringResources", ApplicationContext.Current.Settings.Translations));
+            Utils.Localization.SetDefaultDictionary(this);
         }
 
         /// <summary>

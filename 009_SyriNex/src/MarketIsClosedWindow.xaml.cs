@@ -12,6 +12,7 @@ namespace SyriNex
         {
             InitializeComponent();
             Title = ApplicationContext.Current.Settings.WindowsTitle;
+            Utils.Localization.SetDefaultDictionary(this);
         }
 
         private void Window_OnClosed(object sender, EventArgs e)

@@ -1,6 +1,5 @@
 using System.Windows;
 using SyriNex.ViewModels;
-using WPFLocalizeExtension.Providers;
 
 namespace SyriNex
 {
@@ -13,7 +12,7 @@ namespace SyriNex
         public NoConnectionWindow()
         {
             InitializeComponent();
-            ResxLocalizationProvider.SetDefaultDictionary(this, string.Format("{0}StringResources", ApplicationContext.Current.Settings.Translations));
+            Utils.Localization.SetDefaultDictionary(this);
 
             DataContext = new ConnectionLostViewModel();
         }

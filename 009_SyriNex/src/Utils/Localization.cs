@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using WPFLocalizeExtension.Extensions;
+using WPFLocalizeExtension.Providers;
 
 namespace SyriNex.Utils
 {
@@ -25,6 +26,24 @@ namespace SyriNex.Utils
             {
                 Log.DefaultLogger.Warn(String.Format("Cannot find '{0}' translations for string '{1}'", WPFLocalizeExtension.Engine.LocalizeDictionary.CurrentCulture, key));
                 return key;
+            }
+        }
+
+        /// <summary>
+        /// Sets the window's default dictionary to the Translations setting followed by
+        /// "StringResources". If it cannot be set, the error is only logged and the window still
+        /// opens.
+        /// </summary>
+        public static void SetDefaultDictionary(DependencyObject window)
+        {
+            string translationsName = ApplicationContext.Current.Settings.Translations;
+            try
+            {
+                ResxLocalizationProvider.SetDefaultDictionary(window, string.Format("{0}StringResources", translationsName));
+            }
+            catch (Exception)
+            {
+                Log.DefaultLogger.LogError(string.Format("Missing resources for translations: {0}", translationsName));
             }
         }
 
