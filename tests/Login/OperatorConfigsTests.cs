@@ -1,0 +1,70 @@
+using System;
+using System.Net;
+using CA.Framework;
+using CA.Framework.Logging;
+using Castle.MicroKernel.Registration;
+using Castle.Windsor;
+using Model;
+using Model.Responses;
+using SyriNex.Backend;
+using SyriNex.Tests.PELDEVIA;
+using Xunit;
+
+namespace SyriNex.Tests.Login
+{
+    /// <summary>
+    /// The offers the login window reads from the operator's configs, fetched by the program's own
+    /// connector from the stand-in back end: the update for an older client, the go-live
+    /// invitation for a demo login.
+    /// </summary>
+    public sealed class OperatorConfigsTests : IDisposable
+    {
+        private readonly BackendServer server = TestBackend.Start();
+        private readonly SWSConnector connector;
+
+        public OperatorConfigsTests()
+        {
+            if (IoC.GetContainer() == null || !IoC.GetContainer().Kernel.HasComponent(typeof(ILoggerProvider)))
+                IoC.RegisterContainer(new WindsorContainer().Register(Component.For<ILoggerProvider>().ImplementedBy<ZalteZaFeedTests.LocalLoggerProvider>()));
+            connector = new SWSConnector(server.BaseUrl);
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+        }
+
+        private LoginResponse Configs(string appVersion, DemoMode demoMode)
+        {
+            return connector.GetOperatorConfigs(new LoginData(Guid.Empty, "trader", "trader123", appVersion) { DemoMode = demoMode });
+        }
+
+        [Fact]
+        public void AnOlderClientIsOfferedTheUpdateWhoseFileDownloadsAndTheLatestOneNone()
+        {
+            var older = Configs("0.9.0.0", DemoMode.None);
+
+            Assert.Equal("1.0.0.0", older.UpdateInfo.LatestVersion);
+            using (var client = new WebClient())
+            {
+                Assert.NotNull(client.DownloadData(older.UpdateInfo.UpdateFileUrl));
+            }
+            Assert.Null(Configs("1.0.0.0", DemoMode.None).UpdateInfo);
+        }
+
+        [Fact]
+        public void ADemoLoginIsInvitedToGoLiveAtAPageThatAnswersAndALiveOneIsNot()
+        {
+            var demo = Configs("1.0.0.0", DemoMode.Demo).ProviderConfigurationData;
+            var live = Configs("1.0.0.0", DemoMode.None).ProviderConfigurationData;
+
+            Assert.True(demo.DemoPopupInterval > 0);
+            using (var client = new WebClient())
+            {
+                Assert.Contains("Go live", client.DownloadString(demo.GoLiveUrl));
+            }
+            Assert.Equal(0, live.DemoPopupInterval);
+            Assert.Null(live.GoLiveUrl);
+        }
+    }
+}
