@@ -1,7 +1,9 @@
 // Part of the stand-in trading back end (stubs/Backend). The HTTP side: an HttpListener on
 // http://127.0.0.1:{port}/ that hands each call to the SWS API (at the root), the provider API (under
 // provider/ and marketing/), the candle history (Candles/Get), the signal feed (Signals/Get), the
-// news feed (News/Rss), the push feed (push/) or the server clock (time), and writes the reply as JSON (the news as RSS). Start and Stop let tests run it inside their own process.
+// news feed (News/Rss), the push feed (push/), the server clock (time) or the remote log (logs/...,
+// the client's ExternalLogUrl), and writes the reply as JSON (the news as RSS, a Content as it is).
+// Start and Stop let tests run it inside their own process.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -41,6 +43,21 @@ namespace SyriNex.Backend
         }
     }
 
+    /// <summary>
+    /// A reply that is not JSON: its bytes as they are sent, with their content type.
+    /// </summary>
+    public class Content
+    {
+        public Content(string type, byte[] bytes)
+        {
+            Type = type;
+            Bytes = bytes;
+        }
+
+        public string Type { get; }
+        public byte[] Bytes { get; }
+    }
+
     public sealed class BackendServer : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
@@ -54,6 +71,8 @@ namespace SyriNex.Backend
             new SwsApi(Desk).AddRoutes(routes);
             new ProviderApi(Desk).AddRoutes(routes);
             new PushFeed(Desk).AddRoutes(routes);
+            // The remote logger's events (stubs/Loggly posts each to {ExternalLogUrl}{key}/tag/{operator}/).
+            routes["logs/*"] = call => { Console.WriteLine("Remote log {0}", call.Body); return null; };
             routes["Candles/Get"] = GetCandles;
             routes["Signals/Get"] = GetSignals;
             routes["News/Rss"] = GetNews;
@@ -148,7 +167,9 @@ namespace SyriNex.Backend
         private void Reply(HttpListenerRequest request, HttpListenerResponse response)
         {
             Func<Call, object> handler;
-            if (!routes.TryGetValue(request.Url.AbsolutePath.Trim('/'), out handler))
+            var path = request.Url.AbsolutePath.Trim('/');
+            // A route ending in "/*" takes every path below its first segment.
+            if (!routes.TryGetValue(path, out handler) && !routes.TryGetValue(path.Split('/')[0] + "/*", out handler))
             {
                 response.StatusCode = 404;
                 return;
@@ -161,10 +182,10 @@ namespace SyriNex.Backend
             var reply = handler(new Call { Body = body, Query = request.QueryString, BaseUrl = "http://" + request.Url.Authority + "/" });
             if (reply != null)
             {
-                var bytes = Encoding.UTF8.GetBytes(reply as string ?? JsonConvert.SerializeObject(reply));
-                response.ContentType = "application/json; charset=utf-8";
-                response.ContentLength64 = bytes.Length;
-                response.OutputStream.Write(bytes, 0, bytes.Length);
+                var content = reply as Content ?? new Content("application/json; charset=utf-8", Encoding.UTF8.GetBytes(reply as string ?? JsonConvert.SerializeObject(reply)));
+                response.ContentType = content.Type;
+                response.ContentLength64 = content.Bytes.Length;
+                response.OutputStream.Write(content.Bytes, 0, content.Bytes.Length);
             }
         }
 
