@@ -369,11 +369,13 @@ namespace SyriNex
 
 		public void OnEventHandler(ConnectionLostEvent e)
 		{
+			AppModel.IsConnected = false;
 			StartConnectionLostMode();
 		}
 
 		public void OnEventHandler(ConnectionEstablishedEvent e)
 		{
+			AppModel.IsConnected = true;
 			StartConnectionEstablishedMode();
 		}
 

@@ -114,7 +114,15 @@ namespace SyriNex
         /// <summary>
         /// Tells us when drasarix instance is fully loaded into the graph
         /// </summary>
-        public bool IsOptionInstanceLoaded { get; private set; }
+        public bool IsOptionInstanceLoaded
+        {
+            get { return (bool)GetValue(IsOptionInstanceLoadedKey.DependencyProperty); }
+            private set { SetValue(IsOptionInstanceLoadedKey, value); }
+        }
+
+        // A dependency property, so that the invest control's buy rule follows it.
+        private static readonly DependencyPropertyKey IsOptionInstanceLoadedKey = DependencyProperty.RegisterReadOnly(
+            "IsOptionInstanceLoaded", typeof(bool), typeof(GraphControl), new PropertyMetadata(false));
 
         #endregion
 

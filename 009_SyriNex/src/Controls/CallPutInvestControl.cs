@@ -4,9 +4,11 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Model;
+using SyriNex.Converters;
 using WPFLocalizeExtension.Engine;
 
 namespace SyriNex.Controls
@@ -20,7 +22,8 @@ namespace SyriNex.Controls
     /// The invest control of the trade boxes bought as a call or a put for an amount
     /// (HighLowControl, SpreadControl): the amount, which the user steps or types within the
     /// session's smallest and largest amount and on its steps, a call and a put button, and the
-    /// invest button. After a buy is asked for, the invest button waits for FinishInvest.
+    /// invest button. HLBuyAllowedConverter enables Invest; after a buy is asked for, it waits for
+    /// FinishInvest.
     /// </summary>
     public abstract class CallPutInvestControl : UserControl, IOptionInvestControl
     {
@@ -28,7 +31,9 @@ namespace SyriNex.Controls
         private readonly TextBox amountBox = new TextBox { TextAlignment = TextAlignment.Right, VerticalContentAlignment = VerticalAlignment.Center };
         private readonly ToggleButton callButton = new ToggleButton { Margin = new Thickness(0, 4, 2, 0) };
         private readonly ToggleButton putButton = new ToggleButton { Margin = new Thickness(2, 4, 0, 0) };
-        private readonly Button investButton = new Button { Margin = new Thickness(0, 4, 0, 0), IsEnabled = false };
+        private readonly Button investButton = new Button { Margin = new Thickness(0, 4, 0, 0) };
+        // Holds the invest button, and disables it while a buy waits for its outcome.
+        private readonly Border investBox = new Border();
         private readonly TextBlock messageText = new TextBlock { TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 4, 0, 0) };
 
         private TradeBoxBasic tradeBox;
@@ -67,12 +72,27 @@ namespace SyriNex.Controls
             callButton.Click += (sender, args) => SelectSide(EInvestType.Up);
             putButton.Click += (sender, args) => SelectSide(EInvestType.Down);
             investButton.Click += (sender, args) => Invest();
+            investBox.Child = investButton;
+
+            // The graph's trade box (its model is the DataContext the graph hands down) must be
+            // open and the amount positive; then the feed's connection or the graph's loaded box
+            // allows the buy, which a demo session does not wait for.
+            var buyAllowed = new MultiBinding
+            {
+                Converter = new HLBuyAllowedConverter(),
+                ConverterParameter = ApplicationContext.Current.Session.IsDemo.ToString()
+            };
+            buyAllowed.Bindings.Add(new Binding("TradeBox.OptionStatus"));
+            buyAllowed.Bindings.Add(new Binding("Text") { Source = amountBox });
+            buyAllowed.Bindings.Add(new Binding("IsConnected") { Source = AppController.AppModel });
+            buyAllowed.Bindings.Add(new Binding("IsOptionInstanceLoaded") { RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(GraphControl), 1) });
+            investButton.SetBinding(IsEnabledProperty, buyAllowed);
 
             var panel = new StackPanel();
             panel.Children.Add(amountLabel);
             panel.Children.Add(amountRow);
             panel.Children.Add(sides);
-            panel.Children.Add(investButton);
+            panel.Children.Add(investBox);
             panel.Children.Add(messageText);
             Content = panel;
 
@@ -90,7 +110,6 @@ namespace SyriNex.Controls
             set
             {
                 tradeBox = value;
-                investButton.IsEnabled = tradeBox != null && !isInvesting;
             }
         }
 
@@ -101,7 +120,7 @@ namespace SyriNex.Controls
             callButton.IsChecked = false;
             putButton.IsChecked = false;
             messageText.Text = string.Empty;
-            investButton.IsEnabled = tradeBox != null;
+            investBox.IsEnabled = true;
         }
 
         public void SetInvestmentValues(int minInvestmentValue, int maxInvestmentValue, int investInterval)
@@ -115,7 +134,7 @@ namespace SyriNex.Controls
         public void FinishInvest(bool isSuccess, string message)
         {
             isInvesting = false;
-            investButton.IsEnabled = tradeBox != null;
+            investBox.IsEnabled = true;
             ShowMessage(message, isSuccess);
         }
 
@@ -168,7 +187,7 @@ namespace SyriNex.Controls
             }
 
             isInvesting = true;
-            investButton.IsEnabled = false;
+            investBox.IsEnabled = false;
             messageText.Text = string.Empty;
             var handler = OnButtonInvestPressed;
             if (handler != null)

@@ -17,8 +17,9 @@ namespace SyriNex.Controls
     /// The invest control of the ladder (New High/Low) trade boxes: the box's sub-options, each a
     /// strike with a call and a put price, the number of lots and the buy button. One side of one
     /// sub-option is chosen at a time; the amount bought is its price times the lots and must lie
-    /// within the session's smallest and largest amount. The compact mode leaves out the ratios and
-    /// the totals.
+    /// within the session's smallest and largest amount. The buy button and the totals (premium and
+    /// payout) follow the project's NHL converters. The compact mode leaves out the ratios and the
+    /// totals.
     /// </summary>
     public partial class NewHighLowControl : UserControl, IOptionInvestControl
     {
@@ -26,7 +27,9 @@ namespace SyriNex.Controls
         private SoiModel selectedSoi;
         private int minAmount;
         private int maxAmount;
-        private bool isBuying;
+
+        private static readonly DependencyPropertyKey IsBuyingKey = DependencyProperty.RegisterReadOnly(
+            "IsBuying", typeof(bool), typeof(NewHighLowControl), new PropertyMetadata(false));
 
         public NewHighLowControl()
         {
@@ -44,6 +47,15 @@ namespace SyriNex.Controls
         public event EventHandler RowSelected;
 
         /// <summary>
+        /// True while the buy the control asked for waits for its outcome.
+        /// </summary>
+        public bool IsBuying
+        {
+            get { return (bool)GetValue(IsBuyingKey.DependencyProperty); }
+            private set { SetValue(IsBuyingKey, value); }
+        }
+
+        /// <summary>
         /// The box's sub-options come from the data service, which follows them while the box is
         /// shown.
         /// </summary>
@@ -54,13 +66,12 @@ namespace SyriNex.Controls
                 Select(null, false);
                 tradeBox = value;
                 SoiList.ItemsSource = value == null ? null : AppController.Services.Data.GetSoiRepository(this, value).Items;
-                UpdateTotals();
             }
         }
 
         public void ClearData()
         {
-            isBuying = false;
+            IsBuying = false;
             Select(null, false);
             MessageText.Text = string.Empty;
         }
@@ -73,9 +84,8 @@ namespace SyriNex.Controls
 
         public void FinishInvest(bool isSuccess, string message)
         {
-            isBuying = false;
+            IsBuying = false;
             ShowMessage(message, isSuccess);
-            UpdateTotals();
         }
 
         public void ShowCompactMode()
@@ -131,8 +141,6 @@ namespace SyriNex.Controls
                     handler(this, soi.Strike, isCall);
                 }
             }
-
-            UpdateTotals();
         }
 
         private void SoiList_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -144,14 +152,9 @@ namespace SyriNex.Controls
             }
         }
 
-        private void LotsBox_OnTextChanged(object sender, TextChangedEventArgs e)
-        {
-            UpdateTotals();
-        }
-
         private void BuyButton_OnClick(object sender, RoutedEventArgs e)
         {
-            if (tradeBox == null || isBuying)
+            if (tradeBox == null || IsBuying)
             {
                 return;
             }
@@ -176,9 +179,8 @@ namespace SyriNex.Controls
                 return;
             }
 
-            isBuying = true;
+            IsBuying = true;
             MessageText.Text = string.Empty;
-            UpdateTotals();
             var handler = OnBuyClicked;
             if (handler != null)
             {
@@ -194,25 +196,6 @@ namespace SyriNex.Controls
         private bool TryGetLots(out int lots)
         {
             return int.TryParse(LotsBox.Text, NumberStyles.Integer, CultureInfo.CurrentCulture, out lots) && lots > 0;
-        }
-
-        /// <summary>
-        /// The premium (the chosen side's price times the lots) and the payout (the session's lot
-        /// amount times the lots) of the chosen side; the buy button waits while a buy does.
-        /// </summary>
-        private void UpdateTotals()
-        {
-            int lots;
-            PremiumText.Text = string.Empty;
-            PayoutText.Text = string.Empty;
-            if (TryGetLots(out lots) && IsSideChosen())
-            {
-                var details = ApplicationContext.Current.Session.UserDetails;
-                PremiumText.Text = details.CurrencySymbol + " " + (selectedSoi.SelectedPrice * lots).ToString("N0", CultureInfo.CurrentCulture);
-                PayoutText.Text = details.CurrencySymbol + " " + (details.LotAmount * lots).ToString("N0", CultureInfo.CurrentCulture);
-            }
-
-            BuyButton.IsEnabled = tradeBox != null && !isBuying;
         }
 
         private void ShowMessage(string message, bool isSuccess)

@@ -11,8 +11,8 @@ using Model.Responses;
 namespace SyriNex.Models
 {
     /// <summary>
-    /// The state of the main window: the four graphs, which of them are shown, the server clock
-    /// and the language; in a demo session it also invites the user to go live now and then.
+    /// The state of the main window: the four graphs, which of them are shown, the server clock,
+    /// the live feed's connection and the language; in a demo session it also invites the user to go live now and then.
     /// </summary>
     public class AppModel : INotifyPropertyChanged
     {
@@ -25,6 +25,7 @@ namespace SyriNex.Models
         };
 
         private string currentTime;
+        private bool isConnected;
         private EWindowViewMode currentViewMode;
         private DispatcherTimer goLiveTimer;
         private GoLiveWindow goLiveWindow;
@@ -57,6 +58,19 @@ namespace SyriNex.Models
             {
                 currentTime = value;
                 RaisePropertyChanged("CurrentTime");
+            }
+        }
+
+        /// <summary>
+        /// Whether the live feed is connected, as its last connection event told.
+        /// </summary>
+        public bool IsConnected
+        {
+            get { return isConnected; }
+            set
+            {
+                isConnected = value;
+                RaisePropertyChanged("IsConnected");
             }
         }
 
