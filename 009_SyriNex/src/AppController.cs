@@ -100,7 +100,9 @@ namespace SyriNex
 		{
 			try
 			{
-				return AppModel.CurrentTime == null ? ApplicationContext.Current.Settings.CurrentTime : DateTime.Parse(AppModel.CurrentTime);
+				// The clock itself: its "HH:mm:ss" text would take the machine's date, a day off
+				// whenever the server's day is not the machine's.
+				return ApplicationContext.Current.Settings.CurrentTime;
 			}
 			catch (Exception e)
 			{

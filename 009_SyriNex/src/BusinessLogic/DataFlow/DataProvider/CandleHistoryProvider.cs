@@ -29,6 +29,10 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
             raltafen.TimeoutSeconds = ApplicationContext.Current.Settings.ConfiguredTimeouts;
 
             var endDate = AppController.GetCurrentTimeWithOffset();
+            // In server time the clock reads UTC, which the history provider must not take for the
+            // machine's local time when it sends UTC ticks.
+            if (ApplicationContext.Current.Settings.CurrentTimeMode == CurrentTimeMode.ServerTime)
+                endDate = DateTime.SpecifyKind(endDate, DateTimeKind.Utc);
             bool error;
             string errorMsg;
             var ret = raltafen.GetCandles(AssetName, candleWidth, endDate.AddSeconds(-1 * candleWidth * pageSize), endDate,
