@@ -334,6 +334,13 @@ namespace SyriNex
 					}
 				}));
 			};
+			// A box shown after its trading stopped raises no notice when it closes: the graph
+			// gives it up when the feed deletes it.
+			tradeBoxRepository.OnItemRemoved += (sender, box) =>
+			{
+				if (this.Model.OptionInstanceId == box.OptionInstanceID)
+					this.Model.TradeBox = tradeBoxRepository.GetPreferredTradeBox(box.TradeBoxType, box.AssetName, AppController.AppModel.UsedOptionInstances);
+			};
 			tradeBoxRepository.OnBecameAvailable += delegate(Object sender, TradeBoxBasic box)
 			{
 				this.Dispatcher.BeginInvoke(new Action(() =>
@@ -823,6 +830,10 @@ namespace SyriNex
                 // The replacement can be null. The next pass then takes the null branch and shows
                 // the empty graph.
                 Model.TradeBox = tradeBoxRepository.GetPreferredTradeBox(Model.TradeBox.TradeBoxType, Model.TradeBox.AssetName, AppController.AppModel.UsedOptionInstances);
+                // ModelPropertyChanged, which runs this, does not hear its own change, so the
+                // replacement is loaded here; one no better than the box it replaces is not.
+                if (Model.TradeBox == null || Model.TradeBox.IsAvailableNotClosed())
+                    BeginLoadOptionInstance();
             }
         }
 
