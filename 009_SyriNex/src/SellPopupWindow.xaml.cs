@@ -34,6 +34,8 @@ namespace SyriNex
             // The handler holds a reference from the trade to this window; it is never removed
             // here, so a closed popup stays reachable while the trade lives.
             tradeActionBasic.PropertyChanged += tradeActionBasic_PropertyChanged;
+            // The amounts show from the start, not only once the trade changes.
+            tradeActionBasic_PropertyChanged(tradeActionBasic, null);
         }
 
         #endregion
