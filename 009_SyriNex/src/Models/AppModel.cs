@@ -12,7 +12,8 @@ namespace SyriNex.Models
 {
     /// <summary>
     /// The state of the main window: the four graphs, which of them are shown, the server clock,
-    /// the live feed's connection and the language; in a demo session it also invites the user to go live now and then.
+    /// the live feed's connection and the language; in a demo session it also invites the user to
+    /// go live now and then.
     /// </summary>
     public class AppModel : INotifyPropertyChanged
     {
