@@ -114,7 +114,15 @@ namespace SyriNex
         /// <summary>
         /// Tells us when drasarix instance is fully loaded into the graph
         /// </summary>
-        public bool IsOptionInstanceLoaded { get; private set; }
+        public bool IsOptionInstanceLoaded
+        {
+            get { return (bool)GetValue(IsOptionInstanceLoadedKey.DependencyProperty); }
+            private set { SetValue(IsOptionInstanceLoadedKey, value); }
+        }
+
+        // A dependency property, so that the invest control's buy rule follows it.
+        private static readonly DependencyPropertyKey IsOptionInstanceLoadedKey = DependencyProperty.RegisterReadOnly(
+            "IsOptionInstanceLoaded", typeof(bool), typeof(GraphControl), new PropertyMetadata(false));
 
         #endregion
 
@@ -325,6 +333,13 @@ namespace SyriNex
 						}
 					}
 				}));
+			};
+			// A box shown after its trading stopped raises no notice when it closes: the graph
+			// gives it up when the feed deletes it.
+			tradeBoxRepository.OnItemRemoved += (sender, box) =>
+			{
+				if (this.Model.OptionInstanceId == box.OptionInstanceID)
+					this.Model.TradeBox = tradeBoxRepository.GetPreferredTradeBox(box.TradeBoxType, box.AssetName, AppController.AppModel.UsedOptionInstances);
 			};
 			tradeBoxRepository.OnBecameAvailable += delegate(Object sender, TradeBoxBasic box)
 			{
@@ -815,6 +830,10 @@ namespace SyriNex
                 // The replacement can be null. The next pass then takes the null branch and shows
                 // the empty graph.
                 Model.TradeBox = tradeBoxRepository.GetPreferredTradeBox(Model.TradeBox.TradeBoxType, Model.TradeBox.AssetName, AppController.AppModel.UsedOptionInstances);
+                // ModelPropertyChanged, which runs this, does not hear its own change, so the
+                // replacement is loaded here; one no better than the box it replaces is not.
+                if (Model.TradeBox == null || Model.TradeBox.IsAvailableNotClosed())
+                    BeginLoadOptionInstance();
             }
         }
 
