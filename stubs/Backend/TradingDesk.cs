@@ -306,7 +306,8 @@ namespace SyriNex.Backend
         }
 
         /// <summary>
-        /// Sells an open trade back for sellPrice, which may not exceed what the trade pays when won.
+        /// Sells an open trade back, until its instance stops, for sellPrice, which may not exceed what
+        /// the trade pays when won.
         /// </summary>
         public ErrorCode Sell(Session session, int tradeActionID, decimal sellPrice)
         {
@@ -317,7 +318,7 @@ namespace SyriNex.Backend
                 {
                     return ErrorCode.TAInvalidTradeActionID;
                 }
-                if (trade.Status != EMPTradeActionStatus.Opened)
+                if (trade.Status != EMPTradeActionStatus.Opened || DateTime.UtcNow >= trade.StopTime)
                 {
                     return ErrorCode.TATradingNotAllowed;
                 }
