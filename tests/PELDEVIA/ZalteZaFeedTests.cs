@@ -116,7 +116,8 @@ namespace SyriNex.Tests.PELDEVIA
         [Fact]
         public void ALadderInstancesLevelsArriveWithTheirPricesPerLot()
         {
-            var ladder = Snapshot().First(b => b.TradeBoxType == ETradeBoxType.NewHighLow);
+            // The latest listed, whose levels lie around the price.
+            var ladder = Snapshot().Where(b => b.TradeBoxType == ETradeBoxType.NewHighLow).OrderBy(b => b.OpenTime).Last();
             var lists = new BlockingCollection<List<SoiDataModel>>();
             var prices = new BlockingCollection<SoiDataModel>();
             provider.UpdateSoiListEvent += soi => lists.Add(soi.ToList());
