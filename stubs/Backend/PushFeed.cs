@@ -215,6 +215,7 @@ namespace SyriNex.Backend
         private List<Dictionary<string, string>> Rows(string item, DateTime now)
         {
             int id;
+            OfferedOption option;
             if (item == TradeBoxPage)
             {
                 return desk.Board.Listed(now).Select(o => TradeBoxRow(o, now)).ToList();
@@ -224,7 +225,7 @@ namespace SyriNex.Backend
             {
                 return trades.Select(t => TradeActionRow(t, now)).ToList();
             }
-            if (Suffix(item, "ois_", out id) && desk.Board.Find(id) != null)
+            if (Suffix(item, "ois_", out id) && (option = desk.Board.Find(id)) != null)
             {
                 return new List<Dictionary<string, string>>
                 {
@@ -232,13 +233,12 @@ namespace SyriNex.Backend
                     {
                         { "KEY", "0" },
                         { "TIMESTAMP", Number((long)(now - Epoch).TotalMilliseconds) },
-                        { "STRIKE", Price(CandleSource.PriceAt(desk.Board.Find(id).AssetName, now)) }
+                        { "STRIKE", Price(CandleSource.PriceAt(option.AssetName, now)) }
                     }
                 };
             }
-            if ((Suffix(item, "soi_", out id) || Suffix(item, "soids_", out id)) && desk.Board.Find(id) != null)
+            if ((Suffix(item, "soi_", out id) || Suffix(item, "soids_", out id)) && (option = desk.Board.Find(id)) != null)
             {
-                var option = desk.Board.Find(id);
                 return option.Levels.Select((level, i) => SoiRow(option, i, now)).ToList();
             }
             throw new ArgumentException("Unknown item " + item);
@@ -282,13 +282,13 @@ namespace SyriNex.Backend
         }
 
         /// <summary>
-        /// A level's prices per lot of TradingDesk.LotSize: its chance of ending above (call) or
+        /// A level's prices per lot of TradingDesk.LotAmount: its chance of ending above (call) or
         /// below (put) the level, asked a fiftieth higher and bid a fiftieth lower, kept within the
         /// lot.
         /// </summary>
         private static Dictionary<string, string> SoiRow(OfferedOption option, int level, DateTime now)
         {
-            double lot = double.Parse(TradingDesk.LotSize.Split(',')[0], CultureInfo.InvariantCulture);
+            double lot = TradingDesk.LotAmount;
             double above = OptionBoard.ChanceAbove(option.AssetName, option.Levels[level], option.ExpirationTime, now);
             Func<double, string> perLot = chance => Math.Round(lot * Math.Min(0.99, Math.Max(0.01, chance)), 2).ToString("0.00", CultureInfo.InvariantCulture);
             return new Dictionary<string, string>

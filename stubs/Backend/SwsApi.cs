@@ -72,7 +72,7 @@ namespace SyriNex.Backend
                 TraderLastName = account.LastName,
                 CurrencyID = account.CurrencyID,
                 CurrencyText = account.Currency,
-                LotAmount = double.Parse(TradingDesk.LotSize.Split(',')[0]),
+                LotAmount = TradingDesk.LotAmount,
                 MinInvestmentAmount = TradingDesk.MinInvestment,
                 MaxInvestmentAmount = TradingDesk.MaxInvestment,
                 InvestmentIntervalAmount = TradingDesk.InvestmentInterval

@@ -117,6 +117,10 @@ namespace SyriNex.Backend
         public const int InvestmentInterval = 5;
         public const string LotSize = "10,20";
         /// <summary>
+        /// The lot a trader is given: the first of LotSize.
+        /// </summary>
+        public static readonly double LotAmount = double.Parse(LotSize.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture);
+        /// <summary>
         /// A won high-low option pays back its amount plus this share of it.
         /// </summary>
         public const decimal PayoutRate = 0.8m;
