@@ -3,6 +3,10 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using CA.Framework;
+using CA.Framework.Logging;
+using Castle.MicroKernel.Registration;
+using Castle.Windsor;
 using Model;
 using Model.Responses;
 using SyriNex.Backend;
@@ -24,6 +28,29 @@ namespace SyriNex.Tests
             var server = new BackendServer(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "backend.json"));
             server.Start();
             return server;
+        }
+
+        /// <summary>
+        /// The logger the program's classes resolve (003's ZalteZa.Logger, SWSConnector's), writing
+        /// to the local log; registered once for all tests.
+        /// </summary>
+        public static void RegisterLogger()
+        {
+            if (IoC.GetContainer() == null || !IoC.GetContainer().Kernel.HasComponent(typeof(ILoggerProvider)))
+                IoC.RegisterContainer(new WindsorContainer().Register(Component.For<ILoggerProvider>().ImplementedBy<LocalLoggerProvider>()));
+        }
+
+        public class LocalLoggerProvider : ILoggerProvider
+        {
+            public ILogger DefaultLogger
+            {
+                get { return new LocalLogger("tests"); }
+            }
+
+            public ILogger GetLogger(string name)
+            {
+                return new LocalLogger(name);
+            }
         }
 
         /// <summary>

@@ -1,13 +1,8 @@
 using System;
 using System.Net;
-using CA.Framework;
-using CA.Framework.Logging;
-using Castle.MicroKernel.Registration;
-using Castle.Windsor;
 using Model;
 using Model.Responses;
 using SyriNex.Backend;
-using SyriNex.Tests.PELDEVIA;
 using Xunit;
 
 namespace SyriNex.Tests.Login
@@ -24,8 +19,7 @@ namespace SyriNex.Tests.Login
 
         public OperatorConfigsTests()
         {
-            if (IoC.GetContainer() == null || !IoC.GetContainer().Kernel.HasComponent(typeof(ILoggerProvider)))
-                IoC.RegisterContainer(new WindsorContainer().Register(Component.For<ILoggerProvider>().ImplementedBy<ZalteZaFeedTests.LocalLoggerProvider>()));
+            TestBackend.RegisterLogger();
             connector = new SWSConnector(server.BaseUrl);
         }
 

@@ -3,10 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using CA.Framework;
-using CA.Framework.Logging;
-using Castle.MicroKernel.Registration;
-using Castle.Windsor;
 using Model;
 using Model.ClientModels;
 using PELDEVIA.ZalteZa;
@@ -33,8 +29,7 @@ namespace SyriNex.Tests.PELDEVIA
 
         public ZalteZaFeedTests()
         {
-            if (IoC.GetContainer() == null || !IoC.GetContainer().Kernel.HasComponent(typeof(ILoggerProvider)))
-                IoC.RegisterContainer(new WindsorContainer().Register(Component.For<ILoggerProvider>().ImplementedBy<LocalLoggerProvider>()));
+            TestBackend.RegisterLogger();
             server = TestBackend.Start();
             var configs = TestBackend.OperatorConfigs(server);
             trading = new TORDALOR.ZalteZa.ZalteZa(configs);
@@ -165,19 +160,6 @@ namespace SyriNex.Tests.PELDEVIA
             server.Stop();
 
             Assert.Equal(EConnectionStatus.DISCONNECTED, Until(statuses, s => true).Single());
-        }
-
-        public class LocalLoggerProvider : ILoggerProvider
-        {
-            public ILogger DefaultLogger
-            {
-                get { return new LocalLogger("tests"); }
-            }
-
-            public ILogger GetLogger(string name)
-            {
-                return new LocalLogger(name);
-            }
         }
     }
 }
