@@ -43,14 +43,18 @@ namespace SyriNex
         #region Events
 
         /// <summary>
-        /// Any property change refreshes all three amounts, formatted with the invariant culture so
-        /// the decimal separator ignores the user's locale.
+        /// Any property change refreshes all three amounts on the window's thread, as the trade's
+        /// updates arrive on the feed's thread, formatted with the invariant culture so the decimal
+        /// separator ignores the user's locale.
         /// </summary>
         private void tradeActionBasic_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            sellPayoutAmount.Text = TradeActionBasic.SellPayout.ToString(CultureInfo.InvariantCulture);
-            investmentAmount.Text = TradeActionBasic.Amount.ToString(CultureInfo.InvariantCulture);
-            pandLAmount.Text = TradeActionBasic.IncomeAmount.ToString(CultureInfo.InvariantCulture);
+            CommonServices.BeginSafeInvoke(this.Dispatcher, () =>
+            {
+                sellPayoutAmount.Text = TradeActionBasic.SellPayout.ToString(CultureInfo.InvariantCulture);
+                investmentAmount.Text = TradeActionBasic.Amount.ToString(CultureInfo.InvariantCulture);
+                pandLAmount.Text = TradeActionBasic.IncomeAmount.ToString(CultureInfo.InvariantCulture);
+            });
         }
 
         #endregion

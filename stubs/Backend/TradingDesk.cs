@@ -93,6 +93,13 @@ namespace SyriNex.Backend
         /// The instance's stop time: the trade may be sold until then.
         /// </summary>
         public DateTime StopTime { get; set; }
+        /// <summary>
+        /// What the trade's sell price is counted in: its lots for a ladder level, else the whole trade.
+        /// </summary>
+        public decimal SellLots
+        {
+            get { return SubOptionID != null ? LotAmount : 1; }
+        }
 
         public DateTime CancellableUntil
         {
@@ -310,8 +317,8 @@ namespace SyriNex.Backend
         }
 
         /// <summary>
-        /// Sells an open trade back, until its instance stops, for sellPrice, which may not exceed what
-        /// the trade pays when won.
+        /// Sells an open trade back, until its instance stops, for sellPrice per one of its SellLots,
+        /// which may not exceed what that share pays when won.
         /// </summary>
         public ErrorCode Sell(Session session, int tradeActionID, decimal sellPrice)
         {
@@ -326,11 +333,11 @@ namespace SyriNex.Backend
                 {
                     return ErrorCode.TATradingNotAllowed;
                 }
-                if (sellPrice < 0 || sellPrice > trade.Payout)
+                if (sellPrice < 0 || sellPrice > trade.Payout / trade.SellLots)
                 {
                     return ErrorCode.TASellPriceIsInvalid;
                 }
-                Close(session.Account, trade, EMPTradeActionStatus.Sold, DateTime.UtcNow, sellPrice);
+                Close(session.Account, trade, EMPTradeActionStatus.Sold, DateTime.UtcNow, sellPrice * trade.SellLots);
                 return ErrorCode.NoError;
             }
         }
@@ -393,14 +400,15 @@ namespace SyriNex.Backend
         }
 
         /// <summary>
-        /// What an open trade is bought back for at utc: nine tenths of its payout times its chance
-        /// of being won, by the rules of SettleExpired for ups and downs.
+        /// What an open trade is bought back for at utc, per one of its SellLots: nine tenths of that
+        /// share of its payout times its chance of being won, by the rules of SettleExpired for ups
+        /// and downs.
         /// </summary>
         public static decimal SellPrice(Trade trade, DateTime utc)
         {
             double above = OptionBoard.ChanceAbove(trade.AssetName, trade.Strike, trade.ExpirationTime, utc);
             bool up = trade.TradeType == EMPTradeActionType.Call || trade.TradeType == EMPTradeActionType.FixedPayoutCall || trade.TradeType == EMPTradeActionType.FixedStrikeCall;
-            return Math.Round(trade.Payout * (decimal)(0.9 * (up ? above : 1 - above)), 2);
+            return Math.Round(trade.Payout / trade.SellLots * (decimal)(0.9 * (up ? above : 1 - above)), 2);
         }
 
         /// <summary>

@@ -109,7 +109,7 @@ namespace SyriNex.Tests.PELDEVIA
         }
 
         [Fact]
-        public void ALadderInstancesLevelsArriveWithTheirPricesPerLot()
+        public void ALadderInstancesLevelsAndTradesArePricedPerLot()
         {
             // The latest listed, whose levels lie around the price.
             var ladder = Snapshot().Where(b => b.TradeBoxType == ETradeBoxType.NewHighLow).OrderBy(b => b.OpenTime).Last();
@@ -128,6 +128,11 @@ namespace SyriNex.Tests.PELDEVIA
             Assert.Equal(levels.Select(l => l.SoiID), priced.Select(p => p.SoiID));
             Assert.All(priced, p => Assert.True(0 < p.CallBidPrice && p.CallBidPrice < p.CallAskPrice && p.CallAskPrice < 10));
             Assert.True(priced.First().CallAskPrice > priced.Last().CallAskPrice && priced.First().PutAskPrice < priced.Last().PutAskPrice);
+
+            // Three lots of the lowest level's call: the trade sells for no more than its payout.
+            var bought = trading.Buy(new BuyProperties { User = user, OptionID = ladder.OptionInstanceID, InvestType = EInvestType.Up, Amount = (decimal)(3 * priced[0].CallAskPrice), SuboptionId = priced[0].SoiID, LotAmount = 3, LotSize = TradingDesk.LotAmount });
+            var trade = Until(trades, e => e.Item1.TradeActionID == bought.TradeActionID).Last().Item1;
+            Assert.InRange(trade.SellPayout, 0.01, 3 * TradingDesk.LotAmount);
         }
 
         [Fact]
