@@ -11,6 +11,7 @@ namespace SyriNex
         public UpdateInvitationPopup()
         {
             InitializeComponent();
+            Utils.Localization.SetDefaultDictionary(this);
             // The title is localized at runtime rather than in XAML.
             Title = SyriNex.Utils.Localization.GetUIString("NewInstallationPackageIsReady");
         }

@@ -2,7 +2,8 @@
 // SWSConnector posts to under its ServerUrl (and AppUpdaterService's update acceptance): each call
 // takes and answers the Model types the client sends and reads. User/GetOperatorConfigs hands out
 // configs that send the client to the provider API, candle history and clock of this same stand-in,
-// and to its go-live page (GoLive) and update file (Updates/...).
+// and to its go-live page (GoLive) and update file (Updates/...). The login window's sign-up button
+// opens its sign-up page (SignUp).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,6 +59,8 @@ namespace SyriNex.Backend
             routes["Updates/" + UpdateFile] = call => new Content("application/octet-stream", File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, UpdateFile)));
             routes["GoLive"] = call => new Content("text/html; charset=utf-8", Encoding.UTF8.GetBytes(
                 "<html><head><title>Go live</title></head><body><h1>Go live with " + desk.OperatorName + "</h1><p>Choose Live in the login window and log in with your account.</p></body></html>"));
+            routes["SignUp"] = call => new Content("text/html; charset=utf-8", Encoding.UTF8.GetBytes(
+                "<html><head><title>Sign up</title></head><body><h1>Sign up with " + desk.OperatorName + "</h1><p>Accounts are those of backend.json. Log in with one, or start a quick demo from the login window for a new demo account.</p></body></html>"));
         }
 
         /// <summary>
@@ -186,10 +189,6 @@ namespace SyriNex.Backend
         private object SendUserReportedIssue(Call call)
         {
             var request = call.Read<SendUserReportedIssueRequest>();
-            if (string.IsNullOrEmpty(request.userName))
-            {
-                return new SendUserReportedIssueResponse(-1, "userName is required");
-            }
             Console.WriteLine("Issue reported by {0} ({1}) with {2} file(s)", request.userName, request.operatorName, request.files == null ? 0 : request.files.Count);
             return new SendUserReportedIssueResponse { succes = true };
         }
