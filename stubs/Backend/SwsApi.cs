@@ -57,10 +57,17 @@ namespace SyriNex.Backend
             routes["Signals/GetUserSignalSubscriptions"] = GetUserSignalSubscriptions;
             routes["UpdateSuggestion/AcceptUpdateSuggestion"] = AcceptUpdateSuggestion;
             routes["Updates/" + UpdateFile] = call => new Content("application/octet-stream", File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, UpdateFile)));
-            routes["GoLive"] = call => new Content("text/html; charset=utf-8", Encoding.UTF8.GetBytes(
-                "<html><head><title>Go live</title></head><body><h1>Go live with " + desk.OperatorName + "</h1><p>Choose Live in the login window and log in with your account.</p></body></html>"));
-            routes["SignUp"] = call => new Content("text/html; charset=utf-8", Encoding.UTF8.GetBytes(
-                "<html><head><title>Sign up</title></head><body><h1>Sign up with " + desk.OperatorName + "</h1><p>Accounts are those of backend.json. Log in with one, or start a quick demo from the login window for a new demo account.</p></body></html>"));
+            routes["GoLive"] = call => Page("Go live", "Choose Live in the login window and log in with your account.");
+            routes["SignUp"] = call => Page("Sign up", "Accounts are those of backend.json. Log in with one, or start a quick demo from the login window for a new demo account.");
+        }
+
+        /// <summary>
+        /// A plain page titled "title with" the operator, holding one paragraph of text.
+        /// </summary>
+        private Content Page(string title, string text)
+        {
+            return new Content("text/html; charset=utf-8", Encoding.UTF8.GetBytes(
+                "<html><head><title>" + title + "</title></head><body><h1>" + title + " with " + desk.OperatorName + "</h1><p>" + text + "</p></body></html>"));
         }
 
         /// <summary>
