@@ -122,15 +122,18 @@ namespace PELDEVIA.ZalteZa
                 OptionInstance oi;
                 if (optionInstances.TryGetValue(optionInstanceID, out oi))
                 {
-                    // The first UPDATE after recover mode is set clears the cached strikes and
-                    // raises RECOVER before the update itself is passed on.
+                    // The first UPDATE after recover mode is set clears the cached strikes of every
+                    // instance and raises RECOVER for each before the update itself is passed on.
                     if (stockTicketAction == LSAction.UPDATE && ZalreLioController.IsRecoverModeOI)
                     {
-                        oi.IsEndOfSnapshot = false;
-                        oi.ClearStrikes();
                         ZalreLioController.IsRecoverModeOI = false;
+                        foreach (OptionInstance recoverOI in optionInstances.Values)
+                        {
+                            recoverOI.IsEndOfSnapshot = false;
+                            recoverOI.ClearStrikes();
 
-                        informListeners(oi, null, LSAction.RECOVER);
+                            informListeners(recoverOI, null, LSAction.RECOVER);
+                        }
 
                     }
                     Strike updatedStrike = getStrikeFromLSItem(update);
