@@ -31,10 +31,6 @@ namespace PELDEVIA.ZalteZa
         private object lockListeners = new object(); // lock object for blocking listeners
         private long mLastUpdateTimeStamp;
         /// <summary>
-        /// Held as a field, so calls to updateLightstreamerItem from several threads share it.
-        /// </summary>
-        string strCommand;
-        /// <summary>
         /// Indicates whether the ZalreLio system is running in CySec regulated environment
         /// </summary>
         private readonly bool isCySecRegulated;
@@ -268,7 +264,7 @@ namespace PELDEVIA.ZalteZa
                 {
                     return;
                 }
-                strCommand = update.GetNewValue((int)Fields.COMMAND);
+                string strCommand = update.GetNewValue((int)Fields.COMMAND);
 
                 var box = new TradeBox();
 
