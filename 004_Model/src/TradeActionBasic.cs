@@ -527,7 +527,7 @@ namespace Model
             }
             else
             {
-                var now = currentTime;
+                var now = currentTime.AddMilliseconds(offsetMiliseconds);
                 // Never negative. Once the expiry time has passed, the countdown stays at zero.
                 Expiration = now > ExpirationTime ? TimeSpan.Zero : (ExpirationTime - now);
 
