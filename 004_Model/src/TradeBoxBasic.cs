@@ -284,8 +284,11 @@ namespace Model
         /// </summary>
         public void SetDelta()
         {
-            // A missing value leaves the delta empty, so the results read "+" and "-".
-            if (BoundaryAbove == null || BoundaryBelow == null || Strike == null)
+            // A missing or non-numeric value leaves the delta empty, so the results read "+" and "-".
+            decimal boundaryAbove, boundaryBelow;
+            if (BoundaryAbove == null || BoundaryBelow == null || Strike == null
+                || !decimal.TryParse(_BoundaryAbove, out boundaryAbove)
+                || !decimal.TryParse(_BoundaryBelow, out boundaryBelow))
             {
                 _Delta = string.Empty;
             }
@@ -293,11 +296,11 @@ namespace Model
             {
                 // With a zero PipSize the half-width stays in price units, which also avoids
                 // dividing by zero.
-                _Delta = string.Format("{0:0.00}", ((decimal.Parse(_BoundaryAbove) - decimal.Parse(_BoundaryBelow)) / 2));
+                _Delta = string.Format("{0:0.00}", ((boundaryAbove - boundaryBelow) / 2));
             }
             else
             {
-                _Delta = string.Format("{0:0.00}", ((decimal.Parse(_BoundaryAbove) - decimal.Parse(_BoundaryBelow)) / 2 / _PipSize));
+                _Delta = string.Format("{0:0.00}", ((boundaryAbove - boundaryBelow) / 2 / _PipSize));
 
             }
             DeltaAbove = "+" + _Delta;
