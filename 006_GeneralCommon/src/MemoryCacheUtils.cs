@@ -15,7 +15,10 @@ namespace General.Common
                 obj = objectProvider();
                 // If another thread added the key first, Add keeps that entry, but this caller
                 // still gets the value it just built.
-                Cache.Add(key, obj, DateTime.Now.AddSeconds(expirationInSeconds));
+                if (obj != null)
+                {
+                    Cache.Add(key, obj, DateTime.Now.AddSeconds(expirationInSeconds));
+                }
             }
             return (T)obj;
         }
