@@ -31,6 +31,7 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
         private bool historySuccess = false;
         private bool isLoaded;
         private ConcurrentBag<Model.Strike> bufferedStrikes = new ConcurrentBag<Model.Strike>();
+        private readonly object bufferLock = new object();
 
 
         public CandlesDataProvider(IClientUpdaterProviderServices clientUpdaterProvider, CandleRepository repository, int optionInstanceId, string ticker, int historyPageSize)
@@ -89,7 +90,10 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
                                         Repository.Add(historyCandles);
                                         // This is set only after the history is in the repository,
                                         // so later trades go straight in on top of it.
-                                        isLoaded = true;
+                                        lock (bufferLock)
+                                        {
+                                            isLoaded = true;
+                                        }
 
                                         Repository.Initialized(true);
 
@@ -168,14 +172,17 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
         
         private void MpProviderOnStrikeAdded(object source, Model.Strike strike)
         {
-            if (isLoaded)
+            lock (bufferLock)
             {
-                var repository = (CandleRepository)Repository;
-                repository.Add(strike);
-            }
-            else
-            {
-                bufferedStrikes.Add(strike);
+                if (isLoaded)
+                {
+                    var repository = (CandleRepository)Repository;
+                    repository.Add(strike);
+                }
+                else
+                {
+                    bufferedStrikes.Add(strike);
+                }
             }
         }
 
