@@ -19,6 +19,8 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
         /// </summary>
         private static readonly ConcurrentDictionary<int, int> oiSubscrioptinCounts = new ConcurrentDictionary<int, int>();
         private readonly object syncObj = new object();
+        // 1 while this instance holds a share of the count, so only its first stop gives it back.
+        private int isCounted;
         private ConcurrentBag<Strike> snapshotStrikes = new ConcurrentBag<Strike>();
 
         public delegate void StrikeAddedDelegate(object source, Strike strike);
@@ -41,9 +43,10 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
 
         public Task<Tuple<List<Candle>, bool>> GetCandlesAndListen()
         {
-            // TryAdd followed by the increment in the else branch is not one atomic step; two
-            // callers may both take either path.
-            if (oiSubscrioptinCounts.TryAdd(OptionInstanceId, 1))
+            // The count is added or incremented in one atomic step; only the caller that brings it
+            // to 1 takes the first-subscriber path.
+            isCounted = 1;
+            if (oiSubscrioptinCounts.AddOrUpdate(OptionInstanceId, 1, (key, count) => count + 1) == 1)
             {
                 // The first subscriber blocks a worker thread until the snapshot arrives or the
                 // timeout passes, then builds candles from the strikes buffered so far.
@@ -60,6 +63,7 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
                         if (!Provider.SubscribeOptionInstance(OptionInstanceId))
                         {
                             //Candles aren't available, we stop listening here
+                            StopListening();
                             return Tuple.Create((List<Candle>)null, false);
                         }
 
@@ -89,7 +93,6 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
             {
                 // Later subscribers get no history from this path, an empty list, and only receive
                 // live strikes.
-                oiSubscrioptinCounts[OptionInstanceId]++;
                 return Task.Factory.StartNew(() =>
                     {
                         // Marked received at once because the snapshot already went to the first
@@ -110,16 +113,22 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
         public void StopListening()
         {
             UnsubscribeEvents();
-
-            if (!oiSubscrioptinCounts.ContainsKey(OptionInstanceId))
+            if (Interlocked.Exchange(ref isCounted, 0) == 0)
                 return;
 
-            oiSubscrioptinCounts[OptionInstanceId]--;
-            if (oiSubscrioptinCounts[OptionInstanceId] == 0)
+            int count;
+            while (oiSubscrioptinCounts.TryGetValue(OptionInstanceId, out count))
             {
-                int res;
-                oiSubscrioptinCounts.TryRemove(OptionInstanceId, out res);
-                Provider.UnsubscribeOptionInstance(OptionInstanceId);
+                if (count != 1)
+                {
+                    if (oiSubscrioptinCounts.TryUpdate(OptionInstanceId, count - 1, count))
+                        return;
+                }
+                else if (((ICollection<KeyValuePair<int, int>>)oiSubscrioptinCounts).Remove(new KeyValuePair<int, int>(OptionInstanceId, count)))
+                {
+                    Provider.UnsubscribeOptionInstance(OptionInstanceId);
+                    return;
+                }
             }
 
         }
