@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Reflection;
+using System.ComponentModel;
 using General.Common;
 using IDisposable = System.IDisposable;
 
@@ -15,6 +16,8 @@ namespace SyriNex.BusinessLogic.Services
 
 		public string CurrentVersion { get; private set; }
 		private readonly WebClient webClient = new WebClient();
+		private DownloadProgressChangedEventHandler progressHandler;
+		private AsyncCompletedEventHandler completedHandler;
 
 		public AppUpdaterService()
 		{
@@ -23,8 +26,12 @@ namespace SyriNex.BusinessLogic.Services
 
 		public void DownloadUpdate(string url, Action<long, long> downloadProgress, Action<Exception> completed)
 		{
-			webClient.DownloadProgressChanged += (sender, args) => downloadProgress(args.BytesReceived, args.TotalBytesToReceive);
-			webClient.DownloadFileCompleted += (sender, args) => completed(args.Error);
+			webClient.DownloadProgressChanged -= progressHandler;
+			webClient.DownloadFileCompleted -= completedHandler;
+			progressHandler = (sender, args) => downloadProgress(args.BytesReceived, args.TotalBytesToReceive);
+			completedHandler = (sender, args) => completed(args.Error);
+			webClient.DownloadProgressChanged += progressHandler;
+			webClient.DownloadFileCompleted += completedHandler;
 			webClient.DownloadFileAsync(new Uri(url), GetTempUpdateFilePath());
 		}
 
@@ -36,8 +43,7 @@ namespace SyriNex.BusinessLogic.Services
 			request.Timeout = 30 * 1000; // 30 seconds
 			request.ContentLength = 0;
 
-			var response = request.GetResponse();
-			var responseStream = response.GetResponseStream();
+			request.GetResponse().Close();
 		}
 
 		/// <summary>
