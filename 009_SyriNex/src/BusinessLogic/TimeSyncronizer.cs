@@ -73,9 +73,8 @@ namespace SyriNex.BusinessLogic
          if (DateTime.Now.Second % ApplicationContext.Current.Settings.ClockSynchronizationFrequency == 0)
          {
             Log.DefaultLogger.Warn(String.Format("ClockTimerOnTick sync:{0}", diffFromServerTime));
-            // The same mapping applies here: a negative millisecond part n gives a 1000+n ms
-            // delay.
-            var interval = currentDiff.Milliseconds >= 0 ? currentDiff.Milliseconds : 1000 + (currentDiff.Milliseconds);
+            // The delay runs from now to the next second boundary of server time.
+            var interval = 1000 - DateTime.Now.Add(currentDiff).Millisecond;
             timer.Change(interval, 1000);
          }
 
