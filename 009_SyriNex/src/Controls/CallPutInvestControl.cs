@@ -75,8 +75,8 @@ namespace SyriNex.Controls
             investBox.Child = investButton;
 
             // The graph's trade box (its model is the DataContext the graph hands down) must be
-            // open and the amount positive; then the feed's connection or the graph's loaded box
-            // allows the buy, which a demo session does not wait for.
+            // open and the amount positive; then the feed's connection and the graph's loaded box
+            // allow the buy, which a demo session does not wait for.
             var buyAllowed = new MultiBinding
             {
                 Converter = new HLBuyAllowedConverter(),

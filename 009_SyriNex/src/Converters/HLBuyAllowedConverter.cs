@@ -51,8 +51,8 @@ namespace SyriNex.Converters
             {
                 return false;
             }
-            // Either flag alone is enough to allow buying.
-            return isConnected || isDataLoaded;
+            // Both flags are needed to allow buying.
+            return isConnected && isDataLoaded;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
