@@ -157,6 +157,10 @@ namespace SyriNex
                 // A failed step registers itself here so Retry can run it again. The same pattern
                 // appears in every step that can fail.
                 FailedMethods += new NoArgsMethod(SaveScreenshot);
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    this.Show();
+                }));
                 ShowErrorIcon(SavingScreenShotStatusImage);
                 SetErrorTextColor(SavingScreenshotText);
             }
@@ -365,13 +369,20 @@ namespace SyriNex
                 // disturb it. A step that fails again re-subscribes itself from its own catch
                 // block, so after the loop FailedMethods holds only the steps that failed in this
                 // round.
+                bool sendQueued = false;
                 foreach (NoArgsMethod method in FailedMethods.GetInvocationList())
                 {
                 // Unsubscribe before running, so a step that now succeeds leaves the list and one
                 // that fails again is added exactly once.
                 FailedMethods -= method;
+                if (method.Equals(new NoArgsMethod(SendCollectedData)))
+                    sendQueued = true;
                 method();
                 }
+                // A round that leaves nothing failed sends the report again with what it now holds,
+                // unless the send itself ran in it.
+                if (!sendQueued && FailedMethods == null)
+                    SendCollectedData();
             }
             if (FailedMethods == null){
                 DeleteCreatedFiles();
