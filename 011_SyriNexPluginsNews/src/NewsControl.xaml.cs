@@ -142,16 +142,16 @@ namespace SyriNex.Plugins.News
             }
 
             rssUpdaterTimer = new DispatcherTimer();
-            // Tick runs on the UI thread, so the periodic download blocks it, unlike the
-            // Task-based first load.
-            rssUpdaterTimer.Tick += (sender, args) => { LoadRss(); };
+            // Tick runs on the UI thread, so the periodic download is handed to a Task, like the
+            // first load.
+            rssUpdaterTimer.Tick += (sender, args) => { Task.Factory.StartNew(() => LoadRss()); };
             rssUpdaterTimer.Interval = TimeSpan.FromMinutes(3);
             rssUpdaterTimer.Start();
 
         }
 
         /// <summary>
-        /// Runs on worker threads as well as on the UI thread. The collection is changed only
+        /// Runs on worker threads. The collection is changed only
         /// through Dispatcher.BeginInvoke, and the queued Clear runs before the queued Adds.
         /// </summary>
         private void LoadRss()
