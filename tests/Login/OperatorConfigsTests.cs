@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Net;
 using Model;
 using Model.Responses;
 using SyriNex.Backend;
+using SyriNex.BusinessLogic.Services;
 using Xunit;
 
 namespace SyriNex.Tests.Login
@@ -44,6 +46,23 @@ namespace SyriNex.Tests.Login
                 Assert.NotNull(client.DownloadData(older.UpdateInfo.UpdateFileUrl));
             }
             Assert.Null(Configs("1.0.0.0", DemoMode.None).UpdateInfo);
+        }
+
+        [Fact]
+        public void ADownloadOfTheUpdateTriedAgainEndsOnceForEachTry()
+        {
+            var url = Configs("0.9.0.0", DemoMode.None).UpdateInfo.UpdateFileUrl;
+            var updater = new AppUpdaterService();
+            var ends = new BlockingCollection<Exception>();
+            Exception end;
+
+            for (int attempt = 0; attempt < 2; attempt++)
+            {
+                updater.DownloadUpdate(url, (loaded, total) => { }, ends.Add);
+                Assert.True(ends.TryTake(out end, 10000));
+                Assert.Null(end);
+            }
+            Assert.False(ends.TryTake(out end, 1000));
         }
 
         [Fact]
