@@ -31,8 +31,8 @@ namespace SyriNex.Tests
         }
 
         /// <summary>
-        /// The logger the program's classes resolve (003's ZalteZa.Logger, SWSConnector's), writing
-        /// to the local log; registered once for all tests.
+        /// The logger the program's classes resolve (PELDEVIA.ZalteZa's ZalteZa.Logger,
+        /// SWSConnector's), writing to the local log; registered once for all tests.
         /// </summary>
         public static void RegisterLogger()
         {

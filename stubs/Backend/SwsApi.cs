@@ -134,7 +134,7 @@ namespace SyriNex.Backend
                     MaxTableSubscribesAttempts = 3,
                     DelayBetweenReconnectionsMillis = 1000,
                     ZalreLioLightStreamerUrl = url,
-                    // The live feed of this stand-in (PushFeed), in the field order 003 reads.
+                    // The live feed of this stand-in (PushFeed), in the field order PELDEVIA.ZalteZa reads.
                     ZalreLioLightStreamerAdapter = PushFeed.TradesAdapter,
                     ZalreLioLightStreamerQuotesAdapter = PushFeed.QuotesAdapter,
                     ZalreLioTradeBoxPages = new Dictionary<string, string> { { PushFeed.TradeBoxPage, ETradeBoxCategory.All.ToString() } },

@@ -14,8 +14,8 @@ namespace SyriNex.Tests.PELDEVIA
     /// <summary>
     /// The streaming provider joined as DataService joins it: started with the trader's id and the
     /// operator configs of a fresh back end, it receives the back end's push feed through the
-    /// Lightstreamer stand-in. Buys and sells go through the provider client (007), as the program
-    /// makes them.
+    /// Lightstreamer stand-in. Buys and sells go through the provider client (TORDALOR.ZalteZa), as
+    /// the program makes them.
     /// </summary>
     public sealed class ZalteZaFeedTests : IDisposable
     {
