@@ -33,11 +33,11 @@ namespace PELDEVIA.ZalteZa
         /// <summary>
         /// Lost updates, unsubscribe and unsubscribe-all events are ignored.
         /// </summary>
-        public void OnRawUpdatesLost(int arg0, string arg1, int arg2)
+        public void OnRawUpdatesLost(int itemPos, string itemName, int lostUpdates)
         {
         }
 
-        public void OnUnsubscr(int arg0, string arg1)
+        public void OnUnsubscr(int itemPos, string itemName)
         {
         }
 

@@ -118,13 +118,13 @@ namespace PELDEVIA.ZalteZa
                 var action = update.GetNewValue((int)Fields.COMMAND);
                 // The COMMAND value must match an LSAction name exactly. Any other value throws,
                 // and the exception is logged by the catch below.
-                LSAction stockTicketAction = (LSAction)Enum.Parse(typeof(LSAction), action);
+                LSAction lsAction = (LSAction)Enum.Parse(typeof(LSAction), action);
                 OptionInstance oi;
                 if (optionInstances.TryGetValue(optionInstanceID, out oi))
                 {
                     // The first UPDATE after recover mode is set clears the cached strikes of every
                     // instance and raises RECOVER for each before the update itself is passed on.
-                    if (stockTicketAction == LSAction.UPDATE && ZalreLioController.IsRecoverModeOI)
+                    if (lsAction == LSAction.UPDATE && ZalreLioController.IsRecoverModeOI)
                     {
                         ZalreLioController.IsRecoverModeOI = false;
                         foreach (OptionInstance recoverOI in optionInstances.Values)
@@ -137,7 +137,7 @@ namespace PELDEVIA.ZalteZa
 
                     }
                     Strike updatedStrike = getStrikeFromLSItem(update);
-                    informListeners(oi, updatedStrike, stockTicketAction);
+                    informListeners(oi, updatedStrike, lsAction);
                 }
             }
             catch (Exception e)
@@ -172,27 +172,27 @@ namespace PELDEVIA.ZalteZa
 
         #region listener stuff
 
-        public void registerListener(IOnChangeOIListener tbl)
+        public void registerListener(IOnChangeOIListener listener)
         {
             listenersLock.EnterWriteLock();
             try
             {
-                if (!listeners.Contains(tbl))
+                if (!listeners.Contains(listener))
                 {
-                    listeners.Add(tbl);
+                    listeners.Add(listener);
                 }
             }
             finally { listenersLock.ExitWriteLock(); }
         }
 
-        public void unregisterListener(IOnChangeOIListener tbl)
+        public void unregisterListener(IOnChangeOIListener listener)
         {
             listenersLock.EnterWriteLock();
             try
             {
-                if (listeners.Contains(tbl))
+                if (listeners.Contains(listener))
                 {
-                    listeners.Remove(tbl);
+                    listeners.Remove(listener);
                 }
             }
             finally { listenersLock.ExitWriteLock(); }

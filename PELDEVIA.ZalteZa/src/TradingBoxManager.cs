@@ -376,14 +376,14 @@ namespace PELDEVIA.ZalteZa
 
             box.timeStamp = ApplicationContext.Current.Settings.CurrentTime.Ticks;
 
-            String assetValue = info.GetNewValue((int)Fields.ASSET_NAME);
-            box.assetName = assetValue;
+            String fieldValue = info.GetNewValue((int)Fields.ASSET_NAME);
+            box.assetName = fieldValue;
 
             try
             {
-                assetValue = info.GetNewValue((int)Fields.OPEN_TIME);
-                if (assetValue != null)
-                    box.openTime = new DateTime(Convert.ToInt64(assetValue));
+                fieldValue = info.GetNewValue((int)Fields.OPEN_TIME);
+                if (fieldValue != null)
+                    box.openTime = new DateTime(Convert.ToInt64(fieldValue));
             }
             catch (Exception e)
             {
@@ -393,9 +393,9 @@ namespace PELDEVIA.ZalteZa
             try
             {
 
-                assetValue = info.GetNewValue((int)Fields.EXPIRATION_TIME);
-                if (assetValue != null)
-                    box.expirationTime = new DateTime(Convert.ToInt64(assetValue));
+                fieldValue = info.GetNewValue((int)Fields.EXPIRATION_TIME);
+                if (fieldValue != null)
+                    box.expirationTime = new DateTime(Convert.ToInt64(fieldValue));
             }
             catch (Exception e)
             {
@@ -404,9 +404,9 @@ namespace PELDEVIA.ZalteZa
 
             try
             {
-                assetValue = info.GetNewValue((int)Fields.STOP_TIME);
-                if (assetValue != null)
-                    box.stopTime = new DateTime(Convert.ToInt64(assetValue));
+                fieldValue = info.GetNewValue((int)Fields.STOP_TIME);
+                if (fieldValue != null)
+                    box.stopTime = new DateTime(Convert.ToInt64(fieldValue));
             }
             catch (Exception e)
             {

@@ -1752,8 +1752,8 @@ namespace SyriNex
             }
             else if (cboOptionType.SelectedItem != null)
             {
-                ETradeBoxType currentStatus = (ETradeBoxType) cboOptionType.SelectedItem;
-                this.Model.TradeBox = tradeBoxRepository.GetPreferredTradeBox(currentStatus,
+                ETradeBoxType selectedOptionType = (ETradeBoxType) cboOptionType.SelectedItem;
+                this.Model.TradeBox = tradeBoxRepository.GetPreferredTradeBox(selectedOptionType,
                                                                               (string) cboAssets.SelectedItem,
                                                                               AppController.AppModel.
                                                                                   UsedOptionInstances);

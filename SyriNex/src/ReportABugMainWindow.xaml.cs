@@ -89,16 +89,16 @@ namespace SyriNex
                 MaxAlloewFilesLabel.Visibility = Visibility.Visible;
                 return;
             }
-            OpenFileDialog openFileDialog1 = new OpenFileDialog();
-            openFileDialog1.Filter = "Images (.png)|*.png|Text Files (.txt)|*.txt";
-            openFileDialog1.ShowDialog();
+            OpenFileDialog openFileDialog = new OpenFileDialog();
+            openFileDialog.Filter = "Images (.png)|*.png|Text Files (.txt)|*.txt";
+            openFileDialog.ShowDialog();
 
             string attachedFilePath;
             TextBlock tb = new TextBlock() { FontFamily = new System.Windows.Media.FontFamily("Roboto-Regular"), Width = 50, TextTrimming = TextTrimming.CharacterEllipsis };
 
-            if (openFileDialog1.FileName != string.Empty)
+            if (openFileDialog.FileName != string.Empty)
             {
-                attachedFilePath = openFileDialog1.FileName;
+                attachedFilePath = openFileDialog.FileName;
 
                 if (new FileInfo(attachedFilePath).Length > 10000000)
                     return;
@@ -142,8 +142,8 @@ namespace SyriNex
             userMessage = IssueDescriptionContainer.Text;
             issueCategory = IssueCategory.Text;
             Close();
-            var ShowBugProgressWindow = new ReportABugProgressWindow(attachedFilesPath, userMessage, issueCategory);
-            ShowBugProgressWindow.Show();
+            var bugProgressWindow = new ReportABugProgressWindow(attachedFilesPath, userMessage, issueCategory);
+            bugProgressWindow.Show();
         }
 
         void CloseButtonClickEvent(object sender, EventArgs e)

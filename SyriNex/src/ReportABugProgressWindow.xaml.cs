@@ -280,11 +280,11 @@ namespace SyriNex
                 // The server URL is stripped down to a host name before resolving. The external
                 // server is set only in CySec mode. Every host named must resolve for the step to
                 // succeed.
-                string DNS = "DNS :" + Environment.NewLine + Environment.NewLine +
+                string dnsData = "DNS :" + Environment.NewLine + Environment.NewLine +
                     ResolveDNS("api.platform-services.example") +
                     (ApplicationContext.Current.Settings.UseExternalServer ? ResolveDNS(ApplicationContext.Current.Settings.ExternalServerUrl.Replace("http://", "").Replace("/Client.svc/", "").Replace("/client.svc/", "")) : string.Empty) +
                     ResolveDNS("historicdata.chart-data.example");
-                addDataToTextFile(DNS);
+                addDataToTextFile(dnsData);
                 ShowSuccessIcon(ConectivityCheckStatusImage);
                 SetSuccessTextColor(RunningConectivityText);
             }

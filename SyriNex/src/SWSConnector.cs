@@ -53,7 +53,7 @@ namespace SyriNex
         {
             // Each wrapper returns the GeneralError instance when the call fails, so callers never
             // receive null from a transport failure.
-            return Get<LoginData, LoginResponse>("User/Login", login, LoginResponse.GeneralError);
+            return Post<LoginData, LoginResponse>("User/Login", login, LoginResponse.GeneralError);
         }
 
         public LoginResponse QuickDemoLogin()
@@ -63,7 +63,7 @@ namespace SyriNex
 
         public SendUserReportedIssueResponse SendUserReportedIssue(SendUserReportedIssueRequest request)
         {
-            return Get<SendUserReportedIssueRequest, SendUserReportedIssueResponse>(
+            return Post<SendUserReportedIssueRequest, SendUserReportedIssueResponse>(
                 "User/SendUserReportedIssue", request, SendUserReportedIssueResponse.GeneralError);
         }
 
@@ -74,7 +74,7 @@ namespace SyriNex
         /// <returns>The login response from the SWS</returns>
         public LoginResponse GetOperatorConfigs(LoginData login)
         {
-            return Get<LoginData, LoginResponse>("User/GetOperatorConfigs", login, LoginResponse.GeneralError);
+            return Post<LoginData, LoginResponse>("User/GetOperatorConfigs", login, LoginResponse.GeneralError);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace SyriNex
         /// <returns>The logout success result from the SWS</returns>
         public LogoutResponse Logout(UserIdentification user)
         {
-            return Get<UserIdentification, LogoutResponse>("User/Logout", user, LogoutResponse.GeneralError);
+            return Post<UserIdentification, LogoutResponse>("User/Logout", user, LogoutResponse.GeneralError);
         }
 
         /// <summary>
@@ -94,12 +94,12 @@ namespace SyriNex
         /// <returns>The balance info from the SWS</returns>
         public GetBalanceResponse GetBalance(UserIdentification user)
         {
-            return Get<UserIdentification, GetBalanceResponse>("User/GetBalance", user, GetBalanceResponse.GeneralError);
+            return Post<UserIdentification, GetBalanceResponse>("User/GetBalance", user, GetBalanceResponse.GeneralError);
         }
 
         public MarketingResponse GetMarketingInfo(MarketingRequest req)
         {
-            return Get<MarketingRequest, MarketingResponse>("User/GetMarketingInfo", req, MarketingResponse.GeneralError);
+            return Post<MarketingRequest, MarketingResponse>("User/GetMarketingInfo", req, MarketingResponse.GeneralError);
         }
         
         /// <summary>
@@ -109,7 +109,7 @@ namespace SyriNex
         /// <returns>The buy resonse</returns>
         public BuyResponse Buy(BuyProperties buyProperties)
         {
-            return Get<BuyProperties, BuyResponse>("Trade/Buy", buyProperties, BuyResponse.GeneralError, 15);
+            return Post<BuyProperties, BuyResponse>("Trade/Buy", buyProperties, BuyResponse.GeneralError, 15);
         }
         
         /// <summary>
@@ -119,7 +119,7 @@ namespace SyriNex
         /// <returns>The sell resonse</returns>
         public SellResponse Sell(SellProperties sellProperties)
         {
-            return Get<SellProperties, SellResponse>("Trade/Sell", sellProperties, SellResponse.GeneralError, 15);
+            return Post<SellProperties, SellResponse>("Trade/Sell", sellProperties, SellResponse.GeneralError, 15);
         }
 
         /// <summary>
@@ -129,25 +129,25 @@ namespace SyriNex
         /// <returns>Trencd reports</returns>
         public GetReportResponse GetReport(ReportProperties reportProperties)
         {
-            return Get<ReportProperties, GetReportResponse>("Report/GetReport", reportProperties, GetReportResponse.GeneralError);
+            return Post<ReportProperties, GetReportResponse>("Report/GetReport", reportProperties, GetReportResponse.GeneralError);
         }
 
-        public GetOperatorSiteStateResponse GetOperatorSiteState(GetOperatorSiteStateRequest operatorName)
+        public GetOperatorSiteStateResponse GetOperatorSiteState(GetOperatorSiteStateRequest request)
         {
             // This endpoint has no controller prefix, unlike the other calls.
-            return Get<GetOperatorSiteStateRequest, GetOperatorSiteStateResponse>("IsOperatorSiteActive", operatorName, GetOperatorSiteStateResponse.GeneralError);
+            return Post<GetOperatorSiteStateRequest, GetOperatorSiteStateResponse>("IsOperatorSiteActive", request, GetOperatorSiteStateResponse.GeneralError);
         }
 
         public SignalSubscriptionResponse GetUserSignalSubscriptions(GetSignalSubscriptionRequest requestData )
         {
-            return Get<GetSignalSubscriptionRequest, SignalSubscriptionResponse>("Signals/GetUserSignalSubscriptions", requestData, SignalSubscriptionResponse.GeneralError);
+            return Post<GetSignalSubscriptionRequest, SignalSubscriptionResponse>("Signals/GetUserSignalSubscriptions", requestData, SignalSubscriptionResponse.GeneralError);
         }
         #region Private Helpers
 
         /// Execute HTTP post command to external (SWS) server
-        private TOut Get<TIn, TOut>(string endpoint, TIn requestData, TOut defaultResponse, int timeoutSeconds = 100)
+        private TOut Post<TIn, TOut>(string endpoint, TIn requestData, TOut defaultResponse, int timeoutSeconds = 100)
         {
-            // Every call, whatever its name, is an HTTP POST with a JSON body.
+            // Every call is an HTTP POST with a JSON body.
             try 
             {
                 // Result blocks the calling thread until the reply arrives; on the UI thread the

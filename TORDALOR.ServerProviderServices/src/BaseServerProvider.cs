@@ -43,7 +43,7 @@ namespace TORDALOR.ServerProviderServices
         protected abstract MarketingResponse ProviderGetMarketingInfo(MarketingRequest request);
 
         protected abstract GetOperatorSiteStateResponse ProviderGetOperatorSiteStateResponse(
-            GetOperatorSiteStateRequest operatorName);
+            GetOperatorSiteStateRequest request);
 
         /// <summary>
         /// This hook and the next lack the Provider prefix, yet they are the overrides behind
@@ -77,9 +77,9 @@ namespace TORDALOR.ServerProviderServices
             return ProviderLogin(login);
         }
 
-        public GetOperatorSiteStateResponse GetOperatorSiteState(GetOperatorSiteStateRequest operatorName)
+        public GetOperatorSiteStateResponse GetOperatorSiteState(GetOperatorSiteStateRequest request)
         {
-            return ProviderGetOperatorSiteStateResponse(operatorName);
+            return ProviderGetOperatorSiteStateResponse(request);
         }
 
         public CancelTradeActionResponse CancelTradeAction(CancelTradeActionRequest request)

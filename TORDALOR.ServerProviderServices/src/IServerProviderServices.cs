@@ -20,7 +20,7 @@ namespace TORDALOR.ServerProviderServices
         SellResponse Sell(SellProperties sellProperties);
         GetBalanceResponse GetBalance(UserIdentification user);
         GetReportResponse GetReport(ReportProperties reportProperties);
-        GetOperatorSiteStateResponse GetOperatorSiteState(GetOperatorSiteStateRequest operatorName);
+        GetOperatorSiteStateResponse GetOperatorSiteState(GetOperatorSiteStateRequest request);
         CancelTradeActionResponse CancelTradeAction(CancelTradeActionRequest request);
 
         GetTradeActionCancelationInformationResponse GetTradeActionCancelationInformation(

@@ -117,7 +117,7 @@ namespace TORDALOR.ZalteZa
                 clientApplication = "10Trader " + login.AppVersion
             };
 
-            var response = Get<LoginRequest, Models.LoginResponse>("Login", request);
+            var response = Post<LoginRequest, Models.LoginResponse>("Login", request);
             if (response == null || response.hasErrors)
             {
                 // A null response passes an empty error list, so the mapped code comes out as
@@ -134,7 +134,7 @@ namespace TORDALOR.ZalteZa
 
         protected override Model.Responses.GetOperatorSiteStateResponse ProviderGetOperatorSiteStateResponse(Model.Requests.GetOperatorSiteStateRequest request)
         {
-            var response = Get<Model.Requests.GetOperatorSiteStateRequest, Model.Responses.GetOperatorSiteStateResponse>("IsOperatorSiteActive", request);
+            var response = Post<Model.Requests.GetOperatorSiteStateRequest, Model.Responses.GetOperatorSiteStateResponse>("IsOperatorSiteActive", request);
             if (response == null || response.hasErrors)
             {
                 Logger.Warn("Get operator site state failed");
@@ -161,7 +161,7 @@ namespace TORDALOR.ZalteZa
                 request.currency = this.QuickDemoLoginCurrency;
             }
 
-            var response = Get<QuickDemoLoginRequest, QuickDemoLoginResponse>("QuickDemoLogin", request);
+            var response = Post<QuickDemoLoginRequest, QuickDemoLoginResponse>("QuickDemoLogin", request);
             if (response == null || response.hasErrors)
             {
                 return new Model.Responses.LoginResponse { ErrorMessage = string.Empty, ErrorCode = HandleLoginError(response != null ? response.errors : new ErrorMessage[] { }) };
@@ -173,37 +173,37 @@ namespace TORDALOR.ZalteZa
 
         private Model.Responses.LoginResponse FillTraderParams(Model.Responses.LoginResponse response)
         {
-            var request2 = new GetTraderParamsRequest
+            var traderParamsRequest = new GetTraderParamsRequest
             {
                 sessionID = response.SessionID
             };
 
-            var response2 = Get<GetTraderParamsRequest, GetTraderParamsResponse>("GetTraderParams", request2);
-            if (response2 == null || response2.hasErrors)
+            var traderParamsResponse = Post<GetTraderParamsRequest, GetTraderParamsResponse>("GetTraderParams", traderParamsRequest);
+            if (traderParamsResponse == null || traderParamsResponse.hasErrors)
             {
                 // A null response logs an empty error string, so the warning alone does not say
                 // whether the call or the back end failed.
-                string errors = response2 != null ? string.Join(Environment.NewLine, response2.errors.Select(x => x.errorCode + " - " + x.description)) : string.Empty;
+                string errors = traderParamsResponse != null ? string.Join(Environment.NewLine, traderParamsResponse.errors.Select(x => x.errorCode + " - " + x.description)) : string.Empty;
                 Logger.Warn("ZalreLio Provider GetTraderParams: " + errors);
                 return Model.Responses.LoginResponse.GeneralError;
             }
             var loginResponse = new Model.Responses.LoginResponse(response.SessionID, response.TraderID)
             {
-                TraderFirstName = response2.data.FirstName,
-                TraderLastName = response2.data.LastName,
-                CurrencyID = response2.data.CurrencyID,
-                CurrencyText = response2.data.CurrencyCode,
-                LotAmount = response2.data.LotSize.Split(',').Any() ? double.Parse(response2.data.LotSize.Split(',').First()) : double.Parse(response2.data.LotSize),
-                MinInvestmentAmount = response2.data.MinInvestment,
-                MaxInvestmentAmount = response2.data.MaxInvestment,
-                InvestmentIntervalAmount = response2.data.PurchaseSliderInterval,
+                TraderFirstName = traderParamsResponse.data.FirstName,
+                TraderLastName = traderParamsResponse.data.LastName,
+                CurrencyID = traderParamsResponse.data.CurrencyID,
+                CurrencyText = traderParamsResponse.data.CurrencyCode,
+                LotAmount = traderParamsResponse.data.LotSize.Split(',').Any() ? double.Parse(traderParamsResponse.data.LotSize.Split(',').First()) : double.Parse(traderParamsResponse.data.LotSize),
+                MinInvestmentAmount = traderParamsResponse.data.MinInvestment,
+                MaxInvestmentAmount = traderParamsResponse.data.MaxInvestment,
+                InvestmentIntervalAmount = traderParamsResponse.data.PurchaseSliderInterval,
             };
             return loginResponse;
         }
 
         protected override Model.Responses.CancelTradeActionResponse CancelTradeActionResponse(Model.Requests.CancelTradeActionRequest request)
         {
-            var response = Get<Model.Requests.CancelTradeActionRequest, Model.Responses.CancelTradeActionResponse>("CancelTradeAction", request);
+            var response = Post<Model.Requests.CancelTradeActionRequest, Model.Responses.CancelTradeActionResponse>("CancelTradeAction", request);
             if (response == null || response.hasErrors)
             {
                 Logger.Warn("Cancel trade action failed");
@@ -214,7 +214,7 @@ namespace TORDALOR.ZalteZa
 
         protected override Model.Responses.GetTradeActionCancelationInformationResponse GetTradeActionCancelationInformationResponse(Model.Requests.GetTradeActionCancelationInformationRequest infoRequest)
         {
-            var response = Get<Model.Requests.GetTradeActionCancelationInformationRequest, Model.Responses.GetTradeActionCancelationInformationResponse>("GetTradeActionCancellationInformation", infoRequest);
+            var response = Post<Model.Requests.GetTradeActionCancelationInformationRequest, Model.Responses.GetTradeActionCancelationInformationResponse>("GetTradeActionCancellationInformation", infoRequest);
             if (response == null || response.hasErrors)
             {
                 Logger.Warn("Get Trade Action Cancelation Information request failed");
@@ -235,7 +235,7 @@ namespace TORDALOR.ZalteZa
         protected override Model.GetBalanceResponse ProviderGetBalance(UserIdentification user)
         {
             var request = new GetBalanceRequest { sessionID = user.SessionID };
-            var response = Get<GetBalanceRequest, Models.GetBalanceResponse>("GetBalance", request);
+            var response = Post<GetBalanceRequest, Models.GetBalanceResponse>("GetBalance", request);
             if (response != null && !response.hasErrors)
             {
                 return new Model.GetBalanceResponse(response.data.balance, response.data.bonusBalance);
@@ -246,8 +246,8 @@ namespace TORDALOR.ZalteZa
         protected override Model.LogoutResponse ProviderLogout(UserIdentification user)
         {
             var request = new LogoutRequest { sessionID = user.SessionID };
-            Get<LogoutRequest, Models.LogoutResponse>("Logout", request);
-            // Logout always reports success. The back-end result is ignored, and Get only logs
+            Post<LogoutRequest, Models.LogoutResponse>("Logout", request);
+            // Logout always reports success. The back-end result is ignored, and Post only logs
             // failures.
             return Model.LogoutResponse.Success;
         }
@@ -299,7 +299,7 @@ namespace TORDALOR.ZalteZa
             }
             
 
-            var response = Get<Models.BuyRequest, Model.BuyResponse>("Buy", request);
+            var response = Post<Models.BuyRequest, Model.BuyResponse>("Buy", request);
             if (response == null || response.hasErrors)
             {
                 return new Model.BuyResponse {ErrorCode = HandleBuyError(response != null ? response.errors : new ErrorMessage[] { }), ErrorMessage = string.Empty };
@@ -326,7 +326,7 @@ namespace TORDALOR.ZalteZa
                 tradeActionID = sellProperties.TradeActionID
             };
 
-            var response = Get<Models.SellRequest, Models.SellResponse>("Sell", request);
+            var response = Post<Models.SellRequest, Models.SellResponse>("Sell", request);
             if (response != null && !response.hasErrors)
             {
                 return new Model.SellResponse();
@@ -401,7 +401,7 @@ namespace TORDALOR.ZalteZa
                         }
             };
 
-            var response = Get<ReportRequest, ReportResponse>("GetReport", request);
+            var response = Post<ReportRequest, ReportResponse>("GetReport", request);
 
             if (response == null || response.hasErrors)
             {
@@ -445,7 +445,7 @@ namespace TORDALOR.ZalteZa
         {
             // The marketing API uses its own base address, so it gets a separate client. No
             // Timeout is set here, so the HttpClient default of 100 seconds applies rather than
-            // the configured TimeOut. Exceptions here are not caught the way Get catches them.
+            // the configured TimeOut. Exceptions here are not caught the way Post catches them.
             var client = new HttpClient
             {
                 BaseAddress = new Uri(MarketingApiUrl)
@@ -495,7 +495,7 @@ namespace TORDALOR.ZalteZa
 
         protected override Model.Responses.GetTokenResponse ProviderGetToken(Model.Requests.GetTokenRequest requestObject)
         {
-            var response = Get<Model.Requests.GetTokenRequest, Model.Responses.GetTokenResponse>("GetToken", requestObject);
+            var response = Post<Model.Requests.GetTokenRequest, Model.Responses.GetTokenResponse>("GetToken", requestObject);
             // A null result covers transport and HTTP failures. It is reported as -1 with an empty
             // message.
             if (response == null)
@@ -579,7 +579,7 @@ namespace TORDALOR.ZalteZa
         /// hasErrors. The timeout and Accept header come from the shared client built in the
         /// constructor.
         /// </summary>
-        private GenericResponse<TOut> Get<TIn, TOut>(string endpoint, TIn requestData)
+        private GenericResponse<TOut> Post<TIn, TOut>(string endpoint, TIn requestData)
             where TOut : class
         {
             lock (new object())

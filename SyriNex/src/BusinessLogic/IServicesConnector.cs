@@ -25,7 +25,7 @@ namespace SyriNex.BusinessLogic
 
         SellResponse Sell(SellProperties sellProperties);
 
-        GetOperatorSiteStateResponse GetOperatorSiteState(GetOperatorSiteStateRequest operatorName);
+        GetOperatorSiteStateResponse GetOperatorSiteState(GetOperatorSiteStateRequest request);
 
         SignalSubscriptionResponse GetUserSignalSubscriptions(GetSignalSubscriptionRequest requestData);
 

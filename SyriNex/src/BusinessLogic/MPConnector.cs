@@ -152,9 +152,9 @@ namespace SyriNex.BusinessLogic
         /// Failures come back as GetOperatorSiteStateResponse.GeneralError rather than an
         /// exception.
         /// </summary>
-        public GetOperatorSiteStateResponse GetOperatorSiteState(Model.Requests.GetOperatorSiteStateRequest operatorName)
+        public GetOperatorSiteStateResponse GetOperatorSiteState(Model.Requests.GetOperatorSiteStateRequest request)
         {
-            return this.Get(p => p.GetOperatorSiteState(operatorName), GetOperatorSiteStateResponse.GeneralError);
+            return this.Get(p => p.GetOperatorSiteState(request), GetOperatorSiteStateResponse.GeneralError);
         }
 
         /// <summary>

@@ -109,9 +109,9 @@ namespace SyriNex.BusinessLogic
             BlockingCollection<PluginContainer> tempList = new BlockingCollection<PluginContainer>();
             // A failed activation leaves Plugin null, so this also drops plugins that threw in
             // ActivatePlugin.
-            foreach (var container1 in pluginContainers.Where(x=>x.Plugin != null))
+            foreach (var activeContainer in pluginContainers.Where(x=>x.Plugin != null))
             {
-                tempList.Add(container1);
+                tempList.Add(activeContainer);
             }
             // The field is replaced rather than cleared, so enumerables handed out earlier by the
             // Get methods keep reading the old collection.
