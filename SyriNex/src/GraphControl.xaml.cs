@@ -112,7 +112,7 @@ namespace SyriNex
         public IOptionInvestControl OptionInvestControl { get; private set; }
 
         /// <summary>
-        /// Tells us when drasarix instance is fully loaded into the graph
+        /// Tells us when the option instance is fully loaded into the graph
         /// </summary>
         public bool IsOptionInstanceLoaded
         {
@@ -807,7 +807,7 @@ namespace SyriNex
 
                 // The user's candle width is kept only when it was chosen from the open drop-down
                 // and the asset is unchanged. In every other case the width is derived again from
-                // drasarix duration.
+                // the option duration.
                 if (candleWidthsIsUserSelected && Model.TradeBox != null && Model.TradeBox.AssetName == previouslyLoadedAsset)
                     BindCandlesToGraph();
                 else

@@ -265,7 +265,7 @@ namespace TORDALOR.ZalteZa
                 strike = buyProperties.Strike,
             };
 
-            // A sub-option takes precedence over drasarix type, so its 9/8 trade action types
+            // A sub-option takes precedence over the option type, so its 9/8 trade action types
             // apply whatever optionType holds. The Up branch picks the first number of each pair
             // and every other invest type the second. If no branch matches, tradeActionType keeps
             // its default value.

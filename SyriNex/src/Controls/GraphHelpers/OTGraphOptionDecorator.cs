@@ -63,7 +63,7 @@ namespace SyriNex.Controls.GraphHelpers
                 // Clear ran before this assignment, so it unsubscribed from the previous trade box
                 // rather than the new one.
                 tradebox = value;
-                // The boundary lines and the status listener exist only while drasarix is
+                // The boundary lines and the status listener exist only while the option is
                 // Opened. Parse throws on a boundary string that is not a number.
                 if (tradebox.OptionStatus == EOptionStatus.Opened)
                 {

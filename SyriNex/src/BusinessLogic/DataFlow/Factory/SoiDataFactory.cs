@@ -18,7 +18,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Factory
         }
 
         /// <summary>
-        /// Drasarix instance id is not used here; each call returns a new, empty repository.
+        /// The option instance id is not used here; each call returns a new, empty repository.
         /// </summary>
         public IObservableRepository<SoiModel> CreateRepository(int optionInstaceId)
         {
