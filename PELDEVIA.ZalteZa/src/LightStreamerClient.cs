@@ -31,7 +31,7 @@ namespace PELDEVIA.ZalteZa
 
         /// <summary>
         /// Returns at once; the connection is opened on a worker thread. Opening is tried again,
-        /// after 2, 3 and 4 seconds, on the errors LiteStreamerTransientErrorDetectionStrategy calls
+        /// after 2, 3 and 4 seconds, on the errors LightstreamerTransientErrorDetectionStrategy calls
         /// transient.
         /// </summary>
         public void start()
@@ -41,7 +41,7 @@ namespace PELDEVIA.ZalteZa
             {
                 try
                 {
-                    var retry = new RetryPolicy<LiteStreamerTransientErrorDetectionStrategy>(new Incremental(3, TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(1)));
+                    var retry = new RetryPolicy<LightstreamerTransientErrorDetectionStrategy>(new Incremental(3, TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(1)));
                     retry.ExecuteAction(() => client.OpenConnection(connectionInfo, new ConnectionListener(this)));
                 }
                 catch (Exception ex)

@@ -300,7 +300,7 @@ namespace SyriNex
 			MainWindow mainWin = IoC.Resolve<MainWindow>();
 			return ApplicationContext.Current.Settings.MaintenanceMode == MaintenanceMode.InMaintenance 
 				&& mainWin != null 
-				&& ApplicationContext.Current.Settings.LiteStreamerIsOn;
+				&& ApplicationContext.Current.Settings.LightstreamerIsOn;
 		}
 
 		public static void StartMaintenanceMode(object sender, object args)

@@ -109,7 +109,7 @@ namespace SyriNex
 
         public MaintenanceMode MaintenanceMode { get; set; }
 
-        public bool LiteStreamerIsOn { get; set; }
+        public bool LightstreamerIsOn { get; set; }
 
         public int MaxReconnectionAttempts { get; set; }
         public int MaxTableSubscribesAttempts { get; set; }

@@ -95,7 +95,7 @@ namespace SyriNex.Controls
             // enters maintenance mode.
             if(tradeBoxRepository.Items.Count == 0)
             {
-                ApplicationContext.Current.Settings.LiteStreamerIsOn = false;
+                ApplicationContext.Current.Settings.LightstreamerIsOn = false;
                 AppController.StartMaintenanceMode(null, null);
             }
             

@@ -36,7 +36,7 @@ namespace SyriNex.ViewModels
             // Each tick clears the exit request so the window is not treated as a decision to
             // quit.
             ExitApplication = false;
-            EventSystem.Current.PublishEvent(new RetryConnectToLiteStreamerCommand());
+            EventSystem.Current.PublishEvent(new RetryConnectToLightstreamerCommand());
          };
       }
 
@@ -47,7 +47,7 @@ namespace SyriNex.ViewModels
 
       public void RetryToConnect(object window)
       {
-         EventSystem.Current.PublishEvent(new RetryConnectToLiteStreamerCommand());
+         EventSystem.Current.PublishEvent(new RetryConnectToLightstreamerCommand());
          ((NoConnectionWindow) window).ReconnectProgressBar.Visibility = Visibility.Visible;
          RetryToConnectTimer.Start();
       }

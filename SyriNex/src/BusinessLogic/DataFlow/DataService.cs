@@ -12,7 +12,7 @@ using PELDEVIA.ZalteZa;
 
 namespace SyriNex.BusinessLogic.DataFlow
 {
-    public class DataService : IDataService, ISubscriber<RetryConnectToLiteStreamerCommand>
+    public class DataService : IDataService, ISubscriber<RetryConnectToLightstreamerCommand>
     {
         private ProviderBinder<SoiModel> soiProviderBinder;
         private CandlesProviderBinder candlesProviderBinder;
@@ -79,7 +79,7 @@ namespace SyriNex.BusinessLogic.DataFlow
         /// <summary>
         /// The lost connection is closed and opened again with the session's settings.
         /// </summary>
-        public void OnEventHandler(RetryConnectToLiteStreamerCommand e)
+        public void OnEventHandler(RetryConnectToLightstreamerCommand e)
         {
             clientUpdaterProvider.Shutdown();
             Connect();

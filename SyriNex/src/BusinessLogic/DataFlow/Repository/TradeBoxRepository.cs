@@ -66,14 +66,14 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 
 		public override void Add(TradeBoxBasic item)
 		{
-			// The first offer into an empty list turns LiteStreamerIsOn on and starts normal mode.
+			// The first offer into an empty list turns LightstreamerIsOn on and starts normal mode.
 			// That happens only when the setting is off. It happens before the offer is queued to
 			// the dispatcher, so two quick adds can both see an empty list.
 			if (this.Items.Count == 0)
 			{
-				if (!ApplicationContext.Current.Settings.LiteStreamerIsOn)
+				if (!ApplicationContext.Current.Settings.LightstreamerIsOn)
 				{
-					ApplicationContext.Current.Settings.LiteStreamerIsOn = true;
+					ApplicationContext.Current.Settings.LightstreamerIsOn = true;
 					AppController.StartNormalMode();
 				}
 			}

@@ -3,7 +3,7 @@ namespace EventAggregator.Commands
     /// <summary>
     /// Asks for the streaming connection to the provider to be opened again.
     /// </summary>
-    public class RetryConnectToLiteStreamerCommand
+    public class RetryConnectToLightstreamerCommand
     {
     }
 }

@@ -6,16 +6,16 @@ using Microsoft.Practices.TransientFaultHandling;
 namespace PELDEVIA.ZalteZa.TransientErrorDetectionStrategies
 {
     /// <summary>
-    /// Use this class to retry on LiteStream connection exceptions
+    /// Use this class to retry on Lightstreamer connection exceptions
     /// </summary>
-    public class LiteStreamerTransientErrorDetectionStrategy : ITransientErrorDetectionStrategy
+    public class LightstreamerTransientErrorDetectionStrategy : ITransientErrorDetectionStrategy
     {
         /// <summary>
         /// Types are matched exactly, so exceptions derived from these four are not retried.
         /// </summary>
         private readonly ICollection<Type> transientErrorTypes;
 
-        public LiteStreamerTransientErrorDetectionStrategy()
+        public LightstreamerTransientErrorDetectionStrategy()
         {
             // The four Lightstreamer client errors for subscription, connection, server and user
             // failures are treated as transient.
