@@ -258,9 +258,9 @@ namespace PELDEVIA.ZalteZa
         {
             try
             {
-                // Position 24 is DURATION_TYPE. Only boxes whose duration type is "Fixed" are
-                // handled; all others are ignored. A DELETE carries only the key and goes through.
-                if (update.GetNewValue(24) != "Fixed" && update.GetNewValue((int)Fields.COMMAND) != "DELETE")
+                // Only boxes whose duration type is "Fixed" are handled; all others are ignored. A
+                // DELETE carries only the key and goes through.
+                if (update.GetNewValue((int)Fields.DURATION_TYPE) != "Fixed" && update.GetNewValue((int)Fields.COMMAND) != "DELETE")
                 {
                     return;
                 }

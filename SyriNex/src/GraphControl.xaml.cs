@@ -1831,7 +1831,7 @@ namespace SyriNex
 
                             var cboAssetsGroups = tradeBoxRepository.GetAssetNamesGroupedView(Model.TradeBox.TradeBoxType);
                             cboAssets.ItemsSource = cboAssetsGroups;
-                            cboAssets.SelectedItem = (string)Model.TradeBox.AssetName;
+                            cboAssets.SelectedItem = Model.TradeBox.AssetName;
 
                             var durationsView = tradeBoxRepository.GetTradeBoxDurationsView(Model.TradeBox.TradeBoxType, Model.TradeBox.AssetName);
                             cboDurations.ItemsSource = durationsView;
@@ -2449,7 +2449,7 @@ namespace SyriNex
 
                 // A box dragged from the list is replaced by the repository's preferred box for
                 // the same type and asset. Nothing changes if none is available.
-                var dataOption = tradeBoxRepository.GetPreferredTradeBox(tradeBoxData.TradeBoxType, (string) tradeBoxData.AssetName, AppController.AppModel.UsedOptionInstances);
+                var dataOption = tradeBoxRepository.GetPreferredTradeBox(tradeBoxData.TradeBoxType, tradeBoxData.AssetName, AppController.AppModel.UsedOptionInstances);
                 if (dataOption == null)
                     return;
 

@@ -265,7 +265,7 @@ namespace SyriNex
                         // position in OperatorConfigs, so the layout of that list must not change.
                         var obj = new Model.Requests.GetOperatorSiteStateRequest
                         {
-                            operatorName = lastLoginResponse.OperatorConfigs[12]
+                            operatorName = lastLoginResponse.OperatorConfigs[(int)EApplicationConfig.ProviderOperatorName]
                         };
 
                         GetOperatorSiteStateResponse resp = connectr.GetOperatorSiteState(obj);

@@ -11,8 +11,7 @@ namespace SyriNex
         {
             // A star-sized GridLength gives half scale, and any other size gives full scale. A
             // non-GridLength value throws.
-            var myscale = ((GridLength)value).IsStar ? 0.5 : 1.0;
-            return myscale;
+            return ((GridLength)value).IsStar ? 0.5 : 1.0;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -321,7 +321,7 @@ namespace TORDALOR.ZalteZa
         {
             var request = new Models.SellRequest
             {
-                sellPrice = (decimal)(double)sellProperties.SellPrice,
+                sellPrice = (decimal)sellProperties.SellPrice,
                 sessionID = sellProperties.User.SessionID,
                 tradeActionID = sellProperties.TradeActionID
             };
@@ -532,8 +532,7 @@ namespace TORDALOR.ZalteZa
             byte[] hashmessage = hmacsha256.ComputeHash(messageBytes);
             var encodedResult = Convert.ToBase64String(hashmessage);
 
-            var result = Uri.EscapeDataString(encodedResult);
-            return result;
+            return Uri.EscapeDataString(encodedResult);
         }
 
         /// <summary>
@@ -555,8 +554,7 @@ namespace TORDALOR.ZalteZa
             byte[] hashmessage = hmacsha256.ComputeHash(messageBytes);
             var encodedResult = Convert.ToBase64String(hashmessage);
 
-            var result = Uri.EscapeDataString(encodedResult);
-            return result;
+            return Uri.EscapeDataString(encodedResult);
         }
 
         /// <summary>

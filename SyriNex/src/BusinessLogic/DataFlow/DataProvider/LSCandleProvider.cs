@@ -234,8 +234,7 @@ namespace SyriNex.BusinessLogic.DataFlow.DataProvider
                 }
             }
 
-            var ret = candles.OrderBy(x => x.Date).ToList();
-            return ret;
+            return candles.OrderBy(x => x.Date).ToList();
         }
     }
 }

@@ -22,8 +22,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Factory
         /// </summary>
         public IObservableRepository<SoiModel> CreateRepository(int optionInstaceId)
         {
-            var repo = new ObservableRepository<SoiModel>();
-            return repo;
+            return new ObservableRepository<SoiModel>();
         }
 
         /// <summary>

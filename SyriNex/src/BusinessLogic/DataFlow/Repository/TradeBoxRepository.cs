@@ -227,15 +227,13 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 			// The names come from a snapshot taken now. Offers added later or changing
 			// availability do not show in this view.
 			var collection = new CollectionViewSource { Source = (from x in this.Items.OrderBy(x => x.AssetName) where x.IsAvailable() select x.AssetName).Distinct() };
-			var view = collection.View;
-			return view;
+			return collection.View;
 		}
 
 		public ICollectionView GetAssetNamesGroupedView(ETradeBoxType type)
 		{
 			var collection = new CollectionViewSource { Source = (from x in this.Items.OrderBy(x => x.AssetName) where x.TradeBoxType == type && x.IsAvailable() select x.AssetName).Distinct() };
-			var view = collection.View;
-			return view;
+			return collection.View;
 		}
 
 		public ICollectionView GetTradeBoxDurationsView(ETradeBoxType type, string assetName)
@@ -283,8 +281,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 				list.Add(ETradeBoxType.SpreadOOD);
 
 			var collection = new CollectionViewSource { Source = list };
-			var view = collection.View;
-			return view;
+			return collection.View;
 		}
 		/// <summary>
 		/// assetName is not used. This overload returns the same types as the one without
@@ -313,8 +310,7 @@ namespace SyriNex.BusinessLogic.DataFlow.Repository
 				list.Add(ETradeBoxType.SpreadOOD);
 
 			var collection = new CollectionViewSource { Source = list };
-			var view = collection.View;
-			return view;
+			return collection.View;
 		}
 
 		#endregion
