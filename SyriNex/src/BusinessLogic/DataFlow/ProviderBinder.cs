@@ -165,13 +165,13 @@ namespace SyriNex.BusinessLogic.DataFlow
             if (provider.Value == null)
                 return;
 
-            provider.Key.Repository.OnInitialized -= RepositoryOnInitialized;
             provider.Value.Remove(requester);
 
             // Only the last requester to leave stops the provider. Removing it from the map first
             // lets a later Bind create a fresh one while the stop is still queued.
             if (provider.Value.Count == 0)
             {
+                provider.Key.Repository.OnInitialized -= RepositoryOnInitialized;
                 providerUsages.Remove(provider);
                 tasksQueue.EnqueueTask(provider.Key.OptionInstanceId, provider.Key.GetStopAsync());
             }
