@@ -430,8 +430,8 @@ namespace SyriNex
             if (Model.TradeBox == null)
                 return;
 
-            // The continuation runs on a pool thread. UI work is therefore dispatched, and faulted
-            // tasks are ignored without notifying the invest control.
+            // The continuation runs on a pool thread. UI work is therefore dispatched, and a
+            // faulted task finishes the invest control with the general error.
             AppController.Services.Trading.BuyAsync(Model.TradeBox, investType, amount).ContinueWith(t =>
             {
                 if(!t.IsFaulted)
@@ -460,6 +460,8 @@ namespace SyriNex
                         }
                     }
                 }
+                else
+                    Dispatcher.BeginInvoke(new Action(() => FinishInvest(false, TranslateBuyError(EErrorBuy.GeneralError))));
             });
         }
 
@@ -485,13 +487,15 @@ namespace SyriNex
             if (Model.TradeBox == null)
                 return;
 
-			// DispatcherContinueWith runs FinishInvest on the UI thread. Again, faulted tasks
-			// produce no message.
+			// DispatcherContinueWith runs FinishInvest on the UI thread. Again, a faulted task
+			// finishes with the general error.
 			AppController.Services.Trading.BuyAsync(Model.TradeBox, investType, amount, soiId, lotAmount)
 				.DispatcherContinueWith(t =>
 				{
 					if (!t.IsFaulted)
 						FinishInvest(t.Result.ErrorCode == (int)EErrorBuy.NoError, TranslateBuyError((EErrorBuy)t.Result.ErrorCode));
+					else
+						FinishInvest(false, TranslateBuyError(EErrorBuy.GeneralError));
 				});
         }
 
