@@ -811,8 +811,8 @@ namespace SyriNex
 
                 // The user's candle width is kept only when it was chosen from the open drop-down
                 // and the asset is unchanged. In every other case the width is derived again from
-                // the option duration.
-                if (candleWidthsIsUserSelected && Model.TradeBox != null && Model.TradeBox.AssetName == previouslyLoadedAsset)
+                // the option duration. A null box is bound at once, which drops the old candles.
+                if (Model.TradeBox == null || (candleWidthsIsUserSelected && Model.TradeBox.AssetName == previouslyLoadedAsset))
                     BindCandlesToGraph();
                 else
                 {
